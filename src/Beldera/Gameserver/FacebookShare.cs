@@ -1,0 +1,28 @@
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Beldera.Gameserver {
+	public class FacebookShare : MonoBehaviour {
+		public string shareLink;
+		public string shareTitle;
+		public string shareDescription;
+		public string shareImage;
+		public UnityEvent onSuccess;
+		public UnityEvent onError;
+
+		public void Share(){
+		}
+
+		/// <summary>
+		/// An empty or null Error counts as success; any error text fires onError.
+		/// </summary>
+		private void OnShareResult(IShareResult result){
+			if(string.IsNullOrEmpty(result.Error)){
+				onSuccess.Invoke();
+			}else{
+				onError.Invoke();
+			}
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using Beldera.Gameserver;
+using Beldera.UI;
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+
+namespace Beldera.Gameserver {
+	public class FriendlistViewer : LeaderboardViewer {
+		
+		[System.NonSerialized, HideInInspector]
+		public bool global;
+
+		public override void Reload(){
+		}
+
+		/// <summary>
+		/// Unwraps the friends list and hands its entries to the list-based Render.
+		/// </summary>
+		private void Render(GetFriendsListResult list){
+			Render(list.Friends);
+		}
+
+		/// <summary>
+		/// Mirrors the failure handling in the base viewer: show the error panel, stop the spinner,
+		/// optionally hide content.
+		/// </summary>
+		private void RenderError(PlayFabError a){
+			if(error != null)
+				error.gameObject.SetActive(true);
+
+			if(spinner != null)
+				spinner.gameObject.SetActive(false);
+
+			if(hideContentWhenFail)
+				content.gameObject.SetActive(false);
+		}
+		protected void Render(List<FriendInfo> list){}
+		
+	}
+}

@@ -1,0 +1,6 @@
+namespace Beldera.Gameserver {
+
+public class Menu {
+	
+}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Pool of leaderboard markers.
+/// </summary>
+public class LeaderboardMarkManager : InstanceManager<LeaderboardMark>
+{
+ 
+}
