@@ -299,7 +299,7 @@ namespace Beldera.Persist
 
             try
             {
-                var keyValues = JsonConvert.DeserializeObject<KeyValuePair<String, System.Object>[]>(serialised, settings);
+                var keyValues = JsonConvert.DeserializeObject<Dictionary<String, System.Object>>(serialised, settings);
 
                 Dictionary<String, System.Object> deserialisedData = keyValues.ToDictionary(keyItem => keyItem.Key, valueItem => valueItem.Value);
 

@@ -1,0 +1,124 @@
+// The start: does the engine's part. Loads the boot scene, runs frames and reads commands from standard input.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Program
+    {
+        const string Help = "commands: wait SECONDS | click NAME | touch X Y | drag X1 Y1 X2 Y2 SECONDS | release | key NAME | screen | quit";
+
+        public static int Main(string[] args)
+        {
+            Scenes.Register();
+            SceneManager.LoadScene("boot");
+            EngineLoop.Frame();
+            string line;
+            while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0) continue;
+                if (words[0] == "quit") break;
+                try
+                {
+                    Run(words);
+                }
+                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+                {
+                    Console.WriteLine(Help);
+                }
+            }
+            EngineLoop.Pause(true);
+            EngineLoop.Run(0.5f);
+            EngineLoop.Quit();
+            return 0;
+        }
+
+        static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
+
+        static void Run(string[] words)
+        {
+            switch (words[0])
+            {
+                case "wait":
+                    EngineLoop.Run(Number(words[1]));
+                    break;
+                case "click":
+                    Click(string.Join(" ", words.Skip(1)));
+                    break;
+                case "touch":
+                    Input.PointerDown(new Vector2(Number(words[1]), Number(words[2])));
+                    EngineLoop.Frame();
+                    break;
+                case "drag":
+                    Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), Number(words[5]));
+                    break;
+                case "release":
+                    Input.PointerUp();
+                    EngineLoop.Frame();
+                    break;
+                case "key":
+                    Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                    EngineLoop.Frame();
+                    break;
+                case "screen":
+                    Screen();
+                    break;
+                default:
+                    Console.WriteLine(Help);
+                    break;
+            }
+        }
+
+        static void Drag(Vector2 from, Vector2 to, float seconds)
+        {
+            Input.PointerDown(from);
+            EngineLoop.Frame();
+            int frames = Math.Max(1, Mathf.CeilToInt(seconds / EngineLoop.Step));
+            for (int i = 1; i <= frames && !EngineLoop.QuitRequested; i++)
+            {
+                float t = (float)i / frames;
+                Input.PointerMove(new Vector2(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t));
+                EngineLoop.Frame();
+            }
+        }
+
+        /// <summary>Clicks the active, interactable button on the GameObject of that name.</summary>
+        public static bool Click(string name)
+        {
+            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.IsActive() && b.interactable);
+            if (button == null)
+            {
+                Console.WriteLine("no active button named " + name);
+                return false;
+            }
+            button.onClick.Invoke();
+            EngineLoop.Frame();
+            return true;
+        }
+
+        /// <summary>Prints the active scene's name, then the texts and buttons on active objects.</summary>
+        public static void Screen()
+        {
+            Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+            foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<Behaviour>())
+            {
+                if (!behaviour.isActiveAndEnabled) continue;
+                var button = behaviour as Button;
+                if (button != null)
+                {
+                    Console.WriteLine("button: " + button.name + (button.interactable ? string.Empty : " (disabled)"));
+                    continue;
+                }
+                var text = behaviour.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
+                if (text != null && text.PropertyType == typeof(string))
+                    Console.WriteLine("text: " + behaviour.name + ": " + text.GetValue(behaviour, null));
+            }
+        }
+    }
+}

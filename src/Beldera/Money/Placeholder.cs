@@ -1,0 +1,6 @@
+namespace Beldera.Money
+{
+	internal static class Placeholder
+	{
+	}
+}

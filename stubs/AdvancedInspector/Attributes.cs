@@ -1,0 +1,24 @@
+// Replacement for the AdvancedInspector editor extension: the attributes and interface that the game's
+// scripts carry. They only describe how an editor shows a field, so they do nothing here.
+using System;
+
+namespace AdvancedInspector
+{
+    public delegate void GenericEventHandler();
+
+    public interface IDataChanged
+    {
+        void DataChanged();
+        event GenericEventHandler OnDataChanged;
+    }
+
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
+    public class InspectAttribute : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Class)]
+    public class ExpandableAttribute : Attribute
+    {
+        public ExpandableAttribute(bool expandable) { Expandable = expandable; }
+        public bool Expandable { get; private set; }
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for the Unity engine's Component: a part of a GameObject.
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        public GameObject gameObject { get; internal set; }
+
+        public Transform transform { get { return gameObject.transform; } }
+
+        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+
+        public bool CompareTag(string other) { return gameObject.CompareTag(other); }
+
+        public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+
+        public Component GetComponent(System.Type type) { return gameObject.GetComponent(type); }
+
+        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+
+        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
+    }
+}

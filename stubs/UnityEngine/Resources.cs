@@ -1,0 +1,61 @@
+// Stand-in for the Unity engine's Resources: reads src/Resources as copied next to the program.
+// Text files load as TextAsset; a ScriptableObject type is made from a JSON file of its serialized fields.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly string content;
+        public TextAsset(string text) { content = text; }
+        public string text { get { return content; } }
+        public override string ToString() { return content; }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        static string Root { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources"); } }
+
+        internal static void Clear() { loaded.Clear(); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static Object Load(string path, Type type)
+        {
+            var key = type.FullName + ":" + path;
+            Object asset;
+            if (loaded.TryGetValue(key, out asset) && asset != null) return asset;
+            var dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? string.Empty);
+            if (!Directory.Exists(dir)) return null;
+            var file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault();
+            if (file == null) return null;
+            asset = Make(file, type);
+            if (asset != null)
+            {
+                asset.name = Path.GetFileName(path);
+                loaded[key] = asset;
+            }
+            return asset;
+        }
+
+        static Object Make(string file, Type type)
+        {
+            var text = File.ReadAllText(file);
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                var instance = ScriptableObject.Create(type);
+                Serialization.Populate(text, instance);
+                ScriptableObject.Wake(instance);
+                return instance;
+            }
+            return type.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(text) : null;
+        }
+    }
+}

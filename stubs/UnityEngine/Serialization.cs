@@ -1,0 +1,55 @@
+// Part of the engine stand-in: the engine's serialization rules (public fields and [SerializeField] fields,
+// no properties, objects made without their constructor when they lack a parameterless one), handed to Json.NET.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    internal static class Serialization
+    {
+        class EngineContractResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var members = new List<MemberInfo>();
+                for (var t = objectType; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+                {
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                        if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) members.Add(f);
+                    }
+                }
+                return members;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Readable = property.Writable = true;
+                return property;
+            }
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (!objectType.IsValueType && objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                    contract.DefaultCreator = () => FormatterServices.GetUninitializedObject(objectType);
+                return contract;
+            }
+        }
+
+        internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            ContractResolver = new EngineContractResolver(),
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+        };
+
+        internal static void Populate(string json, object target) { JsonConvert.PopulateObject(json, target, Settings); }
+    }
+}

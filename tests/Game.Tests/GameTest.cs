@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>Each test starts from a reset engine with its own data folder and the program's scenes.</summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        protected readonly List<string> Log = new List<string>();
+
+        protected GameTest()
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+            Restart(false);
+        }
+
+        /// <summary>A new run of the program on the same data folder; the boot scene is loaded when asked.</summary>
+        protected void Restart(bool boot = true)
+        {
+            EngineLoop.Reset();
+            Host.Scenes.Register();
+            Application.logMessageReceived += (message, stack, type) => { lock (Log) Log.Add(message); };
+            if (boot) Boot();
+        }
+
+        protected static void Boot()
+        {
+            SceneManager.LoadScene("boot");
+            EngineLoop.Frame();
+        }
+
+        protected static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
+        }
+    }
+}
