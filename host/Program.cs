@@ -102,13 +102,26 @@ namespace Host
             return true;
         }
 
+        /// <summary>Shrunk to nothing or faded out, an object does not show.</summary>
+        static bool Visible(Transform t)
+        {
+            var scale = t.lossyScale;
+            if (scale.x == 0f || scale.y == 0f) return false;
+            for (; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.alpha < 0.01f) return false;
+            }
+            return true;
+        }
+
         /// <summary>Prints the active scene's name, then the texts and buttons on active objects.</summary>
         public static void Screen()
         {
             Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
             foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<Behaviour>())
             {
-                if (!behaviour.isActiveAndEnabled) continue;
+                if (!behaviour.isActiveAndEnabled || !Visible(behaviour.transform)) continue;
                 var button = behaviour as Button;
                 if (button != null)
                 {
@@ -116,8 +129,8 @@ namespace Host
                     continue;
                 }
                 var text = behaviour.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
-                if (text != null && text.PropertyType == typeof(string))
-                    Console.WriteLine("text: " + behaviour.name + ": " + text.GetValue(behaviour, null));
+                var value = text != null && text.PropertyType == typeof(string) ? (string)text.GetValue(behaviour, null) : null;
+                if (!string.IsNullOrEmpty(value)) Console.WriteLine("text: " + behaviour.name + ": " + value);
             }
         }
     }

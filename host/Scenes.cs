@@ -1,10 +1,16 @@
 // The scenes of the game: each builder makes the GameObjects and components that the scene holds and sets
 // the values that the scene file carries. Registered with the engine stand-in's SceneManager.
+using Beldera.Common;
 using Beldera.Persist;
+using Confirmator;
 using Levels;
+using Popup;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using ValueAnimator;
 
 namespace Host
 {
@@ -51,11 +57,132 @@ namespace Host
             {
                 new MessageProccess { message = "BONUS_UPDATE" }
             };
+            ValAnimator animator;
+            var canvas = Canvas("Menu canvas", out animator);
+            var settings = ButtonObject(canvas, "Settings", "settings");
+            var invoker = settings.AddComponent<PopupWindowInvoker>();
+            invoker.content = LanguagePopup();
+            invoker.header = "language";
+            settings.GetComponent<Button>().onClick.AddListener(invoker.Invoke);
+            Overlays(canvas, animator);
+            new GameObject("Exit").AddComponent<ExitOnDoubleBack>();
         }
 
         public static void Game()
         {
             new GameObject("LevelMessages").AddComponent<LevelMessageProccessor>().proccesses = new MessageProccess[0];
+            ValAnimator animator;
+            var canvas = Canvas("Game canvas", out animator);
+            var message = Ui(canvas, "Message");
+            message.AddComponent<TextMeshProUGUI>();
+            message.AddComponent<GuiUpdatableTextAnimated>().id = "universal";
+            Overlays(canvas, animator);
+        }
+
+        static GameObject Ui(GameObject parent, string name, bool active = true)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            go.SetActive(active);
+            return go;
+        }
+
+        static TMP_Text Label(GameObject parent, string name, string text = "")
+        {
+            var label = Ui(parent, name).AddComponent<TextMeshProUGUI>();
+            label.text = text;
+            return label;
+        }
+
+        static GameObject ButtonObject(GameObject parent, string name, string text, bool active = true)
+        {
+            var go = Ui(parent, name, active);
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            Label(go, "Label", text);
+            return go;
+        }
+
+        /// <summary>The root of a scene's UI, scaled to the screen, with the language manager beside it.</summary>
+        static GameObject Canvas(string name, out ValAnimator animator)
+        {
+            new GameObject("LanguageManager").AddComponent<LanguageManager>();
+            animator = new GameObject("GuiAnimator").AddComponent<ValAnimator>();
+            animator.id = "gui";
+            var canvas = Ui(null, name);
+            canvas.AddComponent<CanvasScaler>();
+            canvas.AddComponent<GuiScaler>();
+            return canvas;
+        }
+
+        /// <summary>The popup window and the confirmation dialog, over the rest of the UI.</summary>
+        static void Overlays(GameObject canvas, ValAnimator animator)
+        {
+            var layer = Ui(canvas, "Popup");
+            var popup = layer.AddComponent<PopupWindow>();
+            popup.animator = animator;
+            popup.overlay = Ui(layer, "Overlay", false).AddComponent<CanvasGroup>();
+            var window = Ui(layer, "Window", false);
+            popup.window = window.transform;
+            var header = Ui(window, "Header");
+            popup.header = header.transform;
+            popup.headerText = Label(header, "Title");
+            var back = ButtonObject(header, "Back", "back", false);
+            back.GetComponent<Button>().onClick.AddListener(popup.Back);
+            popup.backButton = back;
+            popup.closeButtons = new[] { ButtonObject(header, "Close", "close").GetComponent<Button>() };
+            var scroll = Ui(window, "Scroll");
+            scroll.AddComponent<Image>();
+            popup.mask = scroll.AddComponent<Mask>();
+            popup.scrollingArea = scroll.AddComponent<ScrollRect>();
+            var content = Ui(scroll, "Content");
+            popup.scrollingArea.content = (RectTransform)content.transform;
+            popup.content = content.transform;
+            popup.loader = Ui(window, "Loader", false);
+
+            var dialog = Ui(canvas, "Confirm");
+            var manager = dialog.AddComponent<ConfirmationManager>();
+            var connector = dialog.AddComponent<ConfirmationConnector>();
+            manager.animationSpeed = 10f;
+            manager.overlay = Ui(dialog, "Overlay", false).AddComponent<CanvasGroup>();
+            var frame = Ui(dialog, "Dialog");
+            manager.window = (RectTransform)frame.transform;
+            manager.header = Label(frame, "Header");
+            manager.text = Label(frame, "Text");
+            manager.cofirm = DialogButton(frame, "Yes", connector.Confirm, out manager.confirmText);
+            manager.cancel = DialogButton(frame, "No", connector.Cancel, out manager.cancelText);
+            manager.ok = DialogButton(frame, "Ok", connector.Confirm, out manager.okText);
+        }
+
+        static RectTransform DialogButton(GameObject parent, string name, UnityAction action, out TMP_Text label)
+        {
+            var button = Ui(parent, name);
+            button.AddComponent<Image>();
+            button.AddComponent<Button>().onClick.AddListener(action);
+            label = Label(button, "Label");
+            return (RectTransform)button.transform;
+        }
+
+        /// <summary>The language choice shown in a popup: one button a language.</summary>
+        static GameObject LanguagePopup()
+        {
+            var content = EngineLoop.NewPrefab("Languages");
+            content.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 300f);
+            var connector = content.AddComponent<LanguageManagerSelectConnector>();
+            connector.languages = new[]
+            {
+                new LanguageManagerSelectConnector.LangSetup { name = "English", code = "en" },
+                new LanguageManagerSelectConnector.LangSetup { name = "Čeština", code = "cs" },
+            };
+            foreach (var language in connector.languages)
+            {
+                var button = Ui(content, language.name);
+                button.AddComponent<Image>();
+                var name = language.name;
+                button.AddComponent<Button>().onClick.AddListener(() => connector.setLanguage(name));
+                Label(button, "Label", name);
+            }
+            return content;
         }
     }
 }

@@ -58,7 +58,7 @@ public class HintBulb : MonoBehaviour
         if (gameObject.activeSelf)
         {
             enabled = false;
-            ValueAnimator.ValAnimator.GetDefault().addAnimation(tr, new ValueAnimator.GroupOpacity(0), 1f, () => gameObject.SetActive(false), 1f, ValueAnimator.AnimatorCurve.EaseOut, ValueAnimator.TimeType.RealTime);
+            ValueAnimator.ValAnimator.GetDefault().addAnimation(tr, new ValueAnimator.GroupOpacity(0), 1f, () => gameObject.SetActive(false), 1f, ValueAnimator.AnimatorCurve.EaseOut, TimeType.RealTime);
         }
     }
 

@@ -22,16 +22,15 @@ using UnityEngine;
         {
             if (activeGroups.ContainsKey(groupName))
             {
-                // In aggressive mode the current holder is switched off, and its OnDisable frees
-                // the group entry.
+                // In aggressive mode the current holder is switched off, its OnDisable frees the
+                // group entry, and the newcomer takes it.
                 if (agresiveMode)
                 {
                     activeGroups[groupName].gameObject.SetActive(false);
-                    return;
                 }
                 // A newcomer that is not aggressive turns itself off, so the existing holder keeps
                 // the group.
-                if (activeGroups[groupName] != this)
+                else if (activeGroups[groupName] != this)
                 {
                     gameObject.SetActive(false);
                     return;

@@ -160,7 +160,7 @@ public class TutorialManager : MonoBehaviour
 			
 			for (int i = 0; i < groupHideWhenTutorialise.Length; i++)
 			{
-				anim.addAnimation(groupHideWhenTutorialise[i].transform, new ValueAnimator.GroupOpacity(1), hideDuration, null, 0, null, ValueAnimator.TimeType.RealTime);
+				anim.addAnimation(groupHideWhenTutorialise[i].transform, new ValueAnimator.GroupOpacity(1), hideDuration, null, 0, null, TimeType.RealTime);
 			}
 			promotingTrick = false;
 		}
@@ -262,7 +262,7 @@ public class TutorialManager : MonoBehaviour
 												Singleton<GuiTutorialFinger, DontDestroyOnLoad>.Instance.showGesture(tested.gesture, 0, true);
 												for (int z = 0; z < groupHideWhenTutorialise.Length; z++)
 												{
-													anim.addAnimation(groupHideWhenTutorialise[z].transform, new ValueAnimator.GroupOpacity(0), hideDuration, null, 0, null, ValueAnimator.TimeType.RealTime);
+													anim.addAnimation(groupHideWhenTutorialise[z].transform, new ValueAnimator.GroupOpacity(0), hideDuration, null, 0, null, TimeType.RealTime);
 												}
 											
 												lastPromoted = tested;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
@@ -98,7 +99,7 @@ namespace Confirmator
             });
         }
 
-        public void Info(string header, string text, string buttonText, Action buttonCallback)
+        public void Info(string header, string text, string buttonText, Action buttonCallback = null)
         {
             this.Confirm(new Confirmation()
             {
@@ -143,6 +144,28 @@ namespace Confirmator
             ok.gameObject.SetActive(cancelAction == null);
 
             showConfirm();
+        }
+
+        /// <summary>
+        /// Shows the dialog as it is set up in the scene, with these button actions.
+        /// </summary>
+        protected void showConfirm(Action successCallback, Action cancelCallback)
+        {
+            successAction = successCallback;
+            cancelAction = cancelCallback;
+            showConfirm();
+        }
+
+        /// <summary>
+        /// Keeps this dialog drawn over its siblings for as long as it is shown.
+        /// </summary>
+        protected IEnumerator PermanteFocus()
+        {
+            do
+            {
+                transform.SetAsLastSibling();
+                yield return null;
+            } while (isActive);
         }
 
         protected void showConfirm()

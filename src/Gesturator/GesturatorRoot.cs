@@ -548,7 +548,7 @@ namespace Gesturator
 
             if (enabled)
             {
-                gAnimator.addAnimation(transform, new Scale(Vector3.one), 0.1f, null, 0, null, ValueAnimator.TimeType.RealTime);
+                gAnimator.addAnimation(transform, new Scale(Vector3.one), 0.1f, null, 0, null, TimeType.RealTime);
             }
         }
 
@@ -627,12 +627,12 @@ namespace Gesturator
                 if (i == 0) lastGestureDirection = gestureLeafs[0]._number;
                 gestureLeafs[i].setInPath();
                 actualGesture = gestureLeafs[i].gesture;
-                gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new ValueAnimator.GraphicColor(new Color(1, 1, 1, 0.3f)), 1, null, 0, null, ValueAnimator.TimeType.RealTime);
+                gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new ValueAnimator.GraphicColor(new Color(1, 1, 1, 0.3f)), 1, null, 0, null, TimeType.RealTime);
             }
 
             actualGesture.resolveIfAllowed(false);
 
-            gAnimator.addAnimation(hoverImage.transform, new ValueAnimator.GraphicColor(new Color(1, 1, 1, 0.3f)), 1, null, 0, null, ValueAnimator.TimeType.RealTime);
+            gAnimator.addAnimation(hoverImage.transform, new ValueAnimator.GraphicColor(new Color(1, 1, 1, 0.3f)), 1, null, 0, null, TimeType.RealTime);
 
             setInPath();
             if (gestureLeafs.Length == 0)
@@ -762,13 +762,13 @@ namespace Gesturator
                     {
                         gestureLeafs[i].hoverImage.color = usedColor;
                         gestureLeafs[i].image.color = usedColor;
-                        gAnimator.addAnimation(gestureLeafs[i].transform, new MultiValue(new Scale(Vector3.one * 1f)), 0.3f, null, 0, null, ValueAnimator.TimeType.RealTime);
-                        gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0))), 0.3f, null, 0, null, ValueAnimator.TimeType.RealTime);
+                        gAnimator.addAnimation(gestureLeafs[i].transform, new MultiValue(new Scale(Vector3.one * 1f)), 0.3f, null, 0, null, TimeType.RealTime);
+                        gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0))), 0.3f, null, 0, null, TimeType.RealTime);
                     }
                     image.color = usedColor;
                     hoverImage.color = usedColor;
-                    gAnimator.addAnimation(transform, new MultiValue(new Scale(Vector3.one * 0.4f)), 0.3f, null, 0, null, ValueAnimator.TimeType.RealTime);
-                    gAnimator.addAnimation(hoverImage.transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0))), 0.3f, null, 0, null, ValueAnimator.TimeType.RealTime);
+                    gAnimator.addAnimation(transform, new MultiValue(new Scale(Vector3.one * 0.4f)), 0.3f, null, 0, null, TimeType.RealTime);
+                    gAnimator.addAnimation(hoverImage.transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0))), 0.3f, null, 0, null, TimeType.RealTime);
                 }
             }
         }
@@ -791,13 +791,13 @@ namespace Gesturator
                     {
                         gestureLeafs[i].image.color = unusedColor;
                         gestureLeafs[i].hoverImage.color = unusedColor;
-                        gAnimator.addAnimation(gestureLeafs[i].transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0)), new Scale(Vector3.one * 0.45f)), 0.3f, null, 0, null, ValueAnimator.TimeType.RealTime);
-                        gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0))), 0.3f, null, 0, null, ValueAnimator.TimeType.RealTime);
+                        gAnimator.addAnimation(gestureLeafs[i].transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0)), new Scale(Vector3.one * 0.45f)), 0.3f, null, 0, null, TimeType.RealTime);
+                        gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0))), 0.3f, null, 0, null, TimeType.RealTime);
                     }
                     image.color = unusedColor;
                     hoverImage.color = unusedColor;
-                    gAnimator.addAnimation(transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0)), new Scale(Vector3.one * 0.45f)), 0.3f, null, 0, null, ValueAnimator.TimeType.RealTime);
-                    gAnimator.addAnimation(hoverImage.transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0))), 0.3f, null, 0, null, ValueAnimator.TimeType.RealTime);
+                    gAnimator.addAnimation(transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0)), new Scale(Vector3.one * 0.45f)), 0.3f, null, 0, null, TimeType.RealTime);
+                    gAnimator.addAnimation(hoverImage.transform, new MultiValue(new GraphicColor(new Color(1, 1, 1, 0))), 0.3f, null, 0, null, TimeType.RealTime);
                 }
             }
         }
@@ -813,13 +813,13 @@ namespace Gesturator
             setHiddenImmediate();
             for (int i = 0; i < gestureLeafs.Length; i++)
             {
-                gAnimator.addAnimation(gestureLeafs[i].transform, new GraphicColor(defaultColor), 0, null, 0, null, ValueAnimator.TimeType.RealTime);
-                gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new GraphicColor(defaultColor), 0, null, 0, null, ValueAnimator.TimeType.RealTime);
+                gAnimator.addAnimation(gestureLeafs[i].transform, new GraphicColor(defaultColor), 0, null, 0, null, TimeType.RealTime);
+                gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new GraphicColor(defaultColor), 0, null, 0, null, TimeType.RealTime);
             }
             gestureLeafs = new GesturatorLeaf[0];
             setActual();
-            gAnimator.addAnimation(transform, new GraphicColor(defaultColor), 0, null, 0, null, ValueAnimator.TimeType.RealTime);
-            gAnimator.addAnimation(hoverImage.transform, new GraphicColor(defaultColor), 0, null, 0, null, ValueAnimator.TimeType.RealTime);
+            gAnimator.addAnimation(transform, new GraphicColor(defaultColor), 0, null, 0, null, TimeType.RealTime);
+            gAnimator.addAnimation(hoverImage.transform, new GraphicColor(defaultColor), 0, null, 0, null, TimeType.RealTime);
             root.localScale = Vector3.one;
         }
 

@@ -548,12 +548,12 @@ namespace SkillVisualiser
                 // 0.42 of the offset for the list and 0.75 for a fan-out.
                 storedLocalPosition = transform.localPosition;
                 state = TricksLayoutState.trickList;
-                valAnimation.animator.addAnimation(transform, new LocalPostion(-transform.InverseTransformPoint(part.rootButton.transform.position) * 0.42f, false, false, false), animationDuration, null, 0f, AnimatorCurve.SmoothestEaseInOut, ValueAnimator.TimeType.RealTime);
+                valAnimation.animator.addAnimation(transform, new LocalPostion(-transform.InverseTransformPoint(part.rootButton.transform.position) * 0.42f, false, false, false), animationDuration, null, 0f, AnimatorCurve.SmoothestEaseInOut, TimeType.RealTime);
             }
             else
             {
                 playAnimationOnChilds(part, showAnimationName);
-                valAnimation.animator.addAnimation(transform, new LocalPostion(-transform.InverseTransformPoint(part.rootButton.transform.position) * 0.75f, false, false, false), animationDuration, null, 0f, AnimatorCurve.SmoothestEaseInOut, ValueAnimator.TimeType.RealTime);
+                valAnimation.animator.addAnimation(transform, new LocalPostion(-transform.InverseTransformPoint(part.rootButton.transform.position) * 0.75f, false, false, false), animationDuration, null, 0f, AnimatorCurve.SmoothestEaseInOut, TimeType.RealTime);
             }
 
         }
@@ -814,7 +814,7 @@ namespace SkillVisualiser
         public void showRoot()
         {
             level = 0;
-            valAnimation.animator.addAnimation(transform, new LocalPostion(Vector3.zero, false, false, false), animationDuration, null, 0f, AnimatorCurve.SmoothestEaseInOut, ValueAnimator.TimeType.RealTime);
+            valAnimation.animator.addAnimation(transform, new LocalPostion(Vector3.zero, false, false, false), animationDuration, null, 0f, AnimatorCurve.SmoothestEaseInOut, TimeType.RealTime);
             hidePath(actualPart);
             for (int k = 0; k < parts.Length; k++)
             {

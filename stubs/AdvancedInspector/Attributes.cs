@@ -13,7 +13,17 @@ namespace AdvancedInspector
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
-    public class InspectAttribute : Attribute { }
+    public class InspectAttribute : Attribute
+    {
+        public InspectAttribute() { }
+        public InspectAttribute(string condition) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method, AllowMultiple = true)]
+    public class GroupAttribute : Attribute
+    {
+        public GroupAttribute(string name) { }
+    }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Class)]
     public class ExpandableAttribute : Attribute

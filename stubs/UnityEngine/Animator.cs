@@ -1,8 +1,12 @@
-// Stand-in for the Unity engine's Animator and Animation; no clips are played.
+// Stand-in for the Unity engine's Animator (a store of parameters; no clips are played) and Animation.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
+        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+
         /// <summary>A stable 32-bit FNV-1a hash of the name.</summary>
         public static int StringToHash(string name)
         {
@@ -13,6 +17,19 @@ namespace UnityEngine
                 return (int)hash;
             }
         }
+
+        public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public float normalizedTime { get; internal set; }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class Animation : Behaviour

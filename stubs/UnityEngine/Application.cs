@@ -7,6 +7,8 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { WindowsEditor = 7, Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
 
+    public enum SystemLanguage { Chinese = 6, Czech = 7, English = 10, French = 14, German = 15, Russian = 30, Spanish = 34, Unknown = 42 }
+
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -18,6 +20,13 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static int targetFrameRate { get; set; }
+
+        /// <summary>The phone's language; the host may set it.</summary>
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+
+        public static string dataPath { get { return AppDomain.CurrentDomain.BaseDirectory; } }
+
+        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
         public static string persistentDataPath
         {

@@ -60,5 +60,8 @@ namespace UnityEngine
         public static void LogError(object message) { unityLogger.Log(LogType.Error, message); }
         public static void LogErrorFormat(string format, params object[] args) { unityLogger.LogFormat(LogType.Error, format, args); }
         public static void LogException(Exception exception) { unityLogger.LogException(exception, null); }
+
+        /// <summary>Pauses the editor; a player has no editor, so it does nothing.</summary>
+        public static void Break() { }
     }
 }

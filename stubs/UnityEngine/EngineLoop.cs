@@ -15,7 +15,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
-        static int building;
+        internal static int building;
         static float fixedTime;
 
         /// <summary>True once Application.Quit was called; the host then ends its run.</summary>
@@ -149,8 +149,21 @@ namespace UnityEngine
             {
                 building--;
             }
-            foreach (var go in new Scene(scene).GetRootGameObjects())
-                if (go.activeInHierarchy) Activate(go);
+            foreach (var go in new Scene(scene).GetRootGameObjects()) Built(go);
+        }
+
+        /// <summary>Wakes a hierarchy that was made with the messages held back (a scene or a copy).</summary>
+        internal static void Built(GameObject go)
+        {
+            if (building == 0 && go.activeInHierarchy) Activate(go);
+        }
+
+        /// <summary>Makes a prefab: a GameObject in no scene, which gets no messages and is only copied.</summary>
+        public static GameObject NewPrefab(string name)
+        {
+            var go = new GameObject(name);
+            go.sceneData = null;
+            return go;
         }
 
         internal static void ComponentAdded(Component component)

@@ -42,7 +42,7 @@ namespace UnityEngine
         {
             get
             {
-                if (destroyed || !active) return false;
+                if (destroyed || !active || sceneData == null) return false;
                 var parent = transform.parent;
                 return parent == null || parent.gameObject.activeInHierarchy;
             }
@@ -72,12 +72,34 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(Type type)
+        public Component AddComponent(Type type) { return AddComponent(type, true); }
+
+        internal Component AddComponent(Type type, bool addRequired)
         {
+            if (typeof(Transform).IsAssignableFrom(type)) return type.IsInstanceOfType(transform) ? transform : ReplaceTransform(type);
+            if (addRequired)
+                foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    if (!required.type.IsAbstract && GetComponent(required.type) == null) AddComponent(required.type);
             var component = (Component)Activator.CreateInstance(type, true);
             Attach(component);
             EngineLoop.ComponentAdded(component);
             return component;
+        }
+
+        /// <summary>A RectTransform takes the place of the plain Transform, as in the engine.</summary>
+        Transform ReplaceTransform(Type type)
+        {
+            var old = transform;
+            var replacement = (Transform)Activator.CreateInstance(type, true);
+            replacement.gameObject = this;
+            replacement.localPosition = old.localPosition;
+            replacement.localRotation = old.localRotation;
+            replacement.localScale = old.localScale;
+            components[components.IndexOf(old)] = replacement;
+            transform = replacement;
+            old.TakeOver(replacement);
+            old.destroyed = true;
+            return replacement;
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

@@ -45,6 +45,14 @@ namespace UnityEngine
             return asset;
         }
 
+        public static Object[] LoadAll(string path, Type type)
+        {
+            var dir = Path.Combine(Root, path);
+            if (!Directory.Exists(dir)) return new Object[0];
+            return Directory.GetFiles(dir).Select(f => Load(Path.Combine(path, Path.GetFileNameWithoutExtension(f)), type))
+                .Where(o => o != null).Distinct().ToArray();
+        }
+
         static Object Make(string file, Type type)
         {
             var text = File.ReadAllText(file);

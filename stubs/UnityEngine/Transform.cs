@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Transform: the parent and child hierarchy of GameObjects.
+// Stand-in for the Unity engine's Transform: the hierarchy of GameObjects and their local and world
+// position, rotation and scale (world scale is taken per axis, with no skew).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -8,6 +9,80 @@ namespace UnityEngine
     {
         Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
+
+        public Vector3 localPosition { get; set; }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+
+        static Vector3 Divide(Vector3 a, Vector3 b)
+        {
+            return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
+        }
+
+        public Vector3 lossyScale
+        {
+            get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
+            set { localRotation = parentTransform == null ? value : Inverse(parentTransform.rotation) * value; }
+        }
+
+        public Vector3 position
+        {
+            get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
+            set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return localRotation.eulerAngles; }
+            set { localRotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
+
+        public Vector3 TransformPoint(Vector3 point) { return position + rotation * Vector3.Scale(lossyScale, point); }
+
+        public Vector3 InverseTransformPoint(Vector3 point) { return Divide(Inverse(rotation) * (point - position), lossyScale); }
+
+        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+
+        public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
+
+        public void LookAt(Transform target) { LookAt(target.position); }
+
+        public void LookAt(Vector3 worldPosition)
+        {
+            var direction = worldPosition - position;
+            if (direction != Vector3.zero) rotation = Quaternion.LookRotation(direction);
+        }
+
+        public void SetAsLastSibling()
+        {
+            if (parentTransform == null) return;
+            parentTransform.children.Remove(this);
+            parentTransform.children.Add(this);
+        }
+
+        public void SetAsFirstSibling()
+        {
+            if (parentTransform == null) return;
+            parentTransform.children.Remove(this);
+            parentTransform.children.Insert(0, this);
+        }
 
         public Transform parent
         {
@@ -35,6 +110,8 @@ namespace UnityEngine
         {
             if (parentTransform == newParent) return;
             bool was = gameObject.activeInHierarchy;
+            Vector3 worldPosition = position, worldScale = lossyScale;
+            Quaternion worldRotation = rotation;
             if (parentTransform != null) parentTransform.children.Remove(this);
             parentTransform = newParent;
             if (newParent != null)
@@ -42,7 +119,21 @@ namespace UnityEngine
                 newParent.children.Add(this);
                 gameObject.MoveToScene(newParent.gameObject.sceneData);
             }
+            if (worldPositionStays)
+            {
+                rotation = worldRotation;
+                position = worldPosition;
+                localScale = parentTransform == null ? worldScale : Divide(worldScale, parentTransform.lossyScale);
+            }
             EngineLoop.ActivationChanged(gameObject, was);
+        }
+
+        internal void TakeOver(Transform replacement)
+        {
+            replacement.parentTransform = parentTransform;
+            if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(this)] = replacement;
+            replacement.children.AddRange(children);
+            foreach (var child in children) child.parentTransform = replacement;
         }
 
         internal void Detach()

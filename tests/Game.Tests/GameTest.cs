@@ -36,6 +36,21 @@ namespace Game.Tests
             EngineLoop.Frame();
         }
 
+        /// <summary>Starts the program and goes on to a scene through the level loader.</summary>
+        protected static void GoTo(string scene)
+        {
+            Boot();
+            EngineLoop.Run(3);
+            Levels.LevelLoader.Instance.loadLevel(scene);
+            EngineLoop.Run(3);
+        }
+
+        protected static void Press(KeyCode key)
+        {
+            Input.PressKey(key);
+            EngineLoop.Frame();
+        }
+
         protected static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
 
         public void Dispose()

@@ -3,6 +3,8 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
+        protected virtual void Start() { }
+
         public virtual bool IsActive() { return isActiveAndEnabled; }
 
         public bool IsDestroyed() { return this == null; }

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine's UnityEvent: listeners that a scene builder or the code adds, called in order.
+// Instantiate points a copied listener whose target is in the copied hierarchy at the copy.
 using System;
 using System.Collections.Generic;
 
@@ -11,11 +12,12 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        protected readonly List<Delegate> listeners = new List<Delegate>();
+        protected List<Delegate> listeners = new List<Delegate>();
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        public int GetPersistentEventCount() { return 0; }
+        /// <summary>The listeners that a scene builder adds stand for the scene's persistent calls.</summary>
+        public int GetPersistentEventCount() { return listeners.Count; }
     }
 
     [Serializable]

@@ -1,0 +1,12 @@
+using System;
+
+namespace Beldera
+{
+	public static class ArrayUtils
+	{
+		public static bool Contains<T>(T[] array, T value)
+		{
+			return Array.IndexOf(array, value) >= 0;
+		}
+	}
+}

@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine's AnimationCurve and Keyframe: keys evaluated for real.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct Keyframe
+    {
+        [SerializeField] float m_Time;
+        [SerializeField] float m_Value;
+        [SerializeField] float m_InTangent;
+        [SerializeField] float m_OutTangent;
+
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            m_Time = time;
+            m_Value = value;
+            m_InTangent = inTangent;
+            m_OutTangent = outTangent;
+        }
+
+        public float time { get { return m_Time; } set { m_Time = value; } }
+        public float value { get { return m_Value; } set { m_Value = value; } }
+        public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
+        public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+    }
+
+    public class AnimationCurve
+    {
+        [SerializeField] List<Keyframe> m_Curve = new List<Keyframe>();
+
+        public AnimationCurve() { }
+
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+        /// <summary>A copy of the keys in time order; setting it replaces them all.</summary>
+        public Keyframe[] keys
+        {
+            get { return m_Curve.ToArray(); }
+            set
+            {
+                m_Curve = new List<Keyframe>(value ?? new Keyframe[0]);
+                m_Curve.Sort((p, q) => p.time.CompareTo(q.time));
+            }
+        }
+
+        public int length { get { return m_Curve.Count; } }
+
+        public Keyframe this[int index] { get { return m_Curve[index]; } }
+
+        /// <summary>Adds a key in time order and returns its index, or -1 when a key already sits at that time.</summary>
+        public int AddKey(Keyframe key)
+        {
+            int i = 0;
+            while (i < m_Curve.Count && m_Curve[i].time < key.time) i++;
+            if (i < m_Curve.Count && m_Curve[i].time == key.time) return -1;
+            m_Curve.Insert(i, key);
+            return i;
+        }
+
+        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+
+        /// <summary>
+        /// The curve's value at time: a cubic Hermite spline between the two keys around it (the first key's
+        /// outTangent and the second's inTangent, as slopes per unit of time; an infinite tangent holds the first
+        /// key's value), the end keys' values before the first and after the last key, 0 with no keys.
+        /// </summary>
+        public float Evaluate(float time)
+        {
+            int n = m_Curve.Count;
+            if (n == 0) return 0f;
+            if (time <= m_Curve[0].time) return m_Curve[0].value;
+            if (time >= m_Curve[n - 1].time) return m_Curve[n - 1].value;
+            int i = 1;
+            while (m_Curve[i].time < time) i++;
+            Keyframe k0 = m_Curve[i - 1], k1 = m_Curve[i];
+            float span = k1.time - k0.time;
+            if (span <= 0f) return k1.value;
+            if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
+            float s = (time - k0.time) / span, s2 = s * s, s3 = s2 * s;
+            return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * span * k0.outTangent
+                + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * span * k1.inTangent;
+        }
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+        }
+
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
+        {
+            return Linear(timeStart, value, timeEnd, value);
+        }
+    }
+}
