@@ -88,10 +88,11 @@ namespace Host
             }
         }
 
-        /// <summary>Clicks the active, interactable button on the GameObject of that name.</summary>
+        /// <summary>Clicks the active, interactable button on the GameObject of that name, else the one showing that label.</summary>
         public static bool Click(string name)
         {
-            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.IsActive() && b.interactable);
+            var buttons = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.IsActive() && b.interactable).ToArray();
+            var button = buttons.FirstOrDefault(b => b.name == name) ?? buttons.FirstOrDefault(b => Label(b) == name);
             if (button == null)
             {
                 Console.WriteLine("no active button named " + name);
@@ -100,6 +101,18 @@ namespace Host
             button.onClick.Invoke();
             EngineLoop.Frame();
             return true;
+        }
+
+        static string TextOf(Component c)
+        {
+            var text = c.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
+            return text != null && text.PropertyType == typeof(string) ? (string)text.GetValue(c, null) : null;
+        }
+
+        /// <summary>The first text shown on a button or its children.</summary>
+        static string Label(Button button)
+        {
+            return button.GetComponentsInChildren<Behaviour>().Select(TextOf).FirstOrDefault(t => !string.IsNullOrEmpty(t));
         }
 
         /// <summary>Shrunk to nothing or faded out, an object does not show.</summary>
@@ -125,11 +138,12 @@ namespace Host
                 var button = behaviour as Button;
                 if (button != null)
                 {
-                    Console.WriteLine("button: " + button.name + (button.interactable ? string.Empty : " (disabled)"));
+                    var label = Label(button);
+                    Console.WriteLine("button: " + button.name + (string.IsNullOrEmpty(label) || label == button.name ? string.Empty : " [" + label + "]")
+                        + (button.interactable ? string.Empty : " (disabled)"));
                     continue;
                 }
-                var text = behaviour.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
-                var value = text != null && text.PropertyType == typeof(string) ? (string)text.GetValue(behaviour, null) : null;
+                var value = TextOf(behaviour);
                 if (!string.IsNullOrEmpty(value)) Console.WriteLine("text: " + behaviour.name + ": " + value);
             }
         }

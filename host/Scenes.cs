@@ -5,6 +5,7 @@ using Beldera.Persist;
 using Confirmator;
 using Levels;
 using Popup;
+using Store;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -59,7 +60,24 @@ namespace Host
             };
             ValAnimator animator;
             var canvas = Canvas("Menu canvas", out animator);
-            var settings = ButtonObject(canvas, "Settings", "settings");
+            var home = Ui(canvas, "Home");
+            Ui(home, "menu canvas");
+            Ui(home, "no backup message");
+            var coins = Ui(home, "Coins").AddComponent<GuiStoredIntViewer>();
+            coins.text = coins.gameObject.AddComponent<TextMeshProUGUI>();
+            coins.intToView = Beldera.Money.MoneyManager.moneyKey;
+            coins.postfix = " coins";
+            var store = StoreWindow(canvas);
+            ButtonObject(home, "Store", "store").GetComponent<Button>().onClick.AddListener(store.showStore);
+            var operations = new GameObject("MenuOperations").AddComponent<MenuOperations>();
+            operations.operations = new[]
+            {
+                new MenuOperations.Operation { name = MenuOperation.HomeShow, actions = new UnityEvent() },
+                new MenuOperations.Operation { name = MenuOperation.GetMoreCoinsPopup, actions = new UnityEvent() },
+            };
+            operations.operations[1].actions.AddListener(() => store.showStore(2));
+            store.menuOperations = operations;
+            var settings = ButtonObject(home, "Settings", "settings");
             var invoker = settings.AddComponent<PopupWindowInvoker>();
             invoker.content = LanguagePopup();
             invoker.header = "language";
@@ -161,6 +179,69 @@ namespace Host
             button.AddComponent<Button>().onClick.AddListener(action);
             label = Label(button, "Label");
             return (RectTransform)button.transform;
+        }
+
+        /// <summary>The store window, hidden until it is opened, with the prefabs its items are made from.</summary>
+        static StoreGui StoreWindow(GameObject canvas)
+        {
+            var window = Ui(canvas, "Store", false);
+            var gui = window.AddComponent<StoreGui>();
+            var icons = new[] { "bonuses", "coins", "clothes", "destroy", "pause", "levels", "cap" };
+            canvas.AddComponent<StoreIcons>().icons = System.Array.ConvertAll(icons, icon => new Icon(icon, new Sprite { name = icon }));
+            window.AddComponent<Animation>().clip = new AnimationClip { name = "storeShow", length = 0.5f };
+            var back = ButtonObject(window, "StoreBack", "back");
+            var scroll = Ui(window, "StoreScroll");
+            var container = Ui(scroll, "Lists");
+            gui.storeRenderrer = new StoreRenderer
+            {
+                back = back.GetComponent<Button>(),
+                header = Ui(window, "StoreHeader").AddComponent<Text>(),
+                scrollRect = scroll.AddComponent<ScrollRect>(),
+                scrollableContainer = (RectTransform)container.transform,
+                verticalSc = Ui(window, "VerticalBar").AddComponent<Scrollbar>(),
+                horizonatlSc = Ui(window, "HorizontalBar").AddComponent<Scrollbar>(),
+            };
+            gui.itemRenderrer = new ItemRenderer { name = "Name", icon = "Icon", nextPointer = "Next", actionButton = "Action" };
+            var list = EngineLoop.NewPrefab("List");
+            list.AddComponent<RectTransform>();
+            var bonus = StoreItem("BonusProduct");
+            var bonusType = bonus.AddComponent<BonusProduct>();
+            bonusType.price = Ui(bonus, "Price").AddComponent<Text>();
+            bonusType.unit = Ui(bonus, "Unit").AddComponent<Text>();
+            bonusType.count = Ui(bonus, "Count").AddComponent<Text>();
+            var coins = StoreItem("AddCoinsProduct");
+            coins.AddComponent<AddCoinsProduct>();
+            var wearable = StoreItem("WearableProduct");
+            var wearableType = wearable.AddComponent<WearableProduct>();
+            wearableType.price = Ui(wearable, "Price").AddComponent<Text>();
+            wearableType.background = wearable.AddComponent<Image>();
+            gui.prefabs = new Prefabs
+            {
+                category = StoreItem("Category"),
+                listContainer = list,
+                products = new[]
+                {
+                    new ProductPrefab { name = "BonusProduct", prefab = bonus },
+                    new ProductPrefab { name = "AddCoinsProduct", prefab = coins },
+                    new ProductPrefab { name = "WearableProduct", prefab = wearable },
+                },
+            };
+            return gui;
+        }
+
+        /// <summary>A store entry: an action button showing the name and icon, and the point where the next entry goes.</summary>
+        static GameObject StoreItem(string name)
+        {
+            var item = EngineLoop.NewPrefab(name);
+            item.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 100f);
+            var action = Ui(item, "Action");
+            action.AddComponent<Button>();
+            Ui(action, "Name").AddComponent<Text>();
+            Ui(action, "Icon").AddComponent<Image>();
+            var next = (RectTransform)Ui(item, "Next").transform;
+            next.sizeDelta = Vector2.zero;
+            next.anchoredPosition = new Vector2(0f, -100f);
+            return item;
         }
 
         /// <summary>The language choice shown in a popup: one button a language.</summary>

@@ -126,7 +126,7 @@ public class LevelSelect : MonoBehaviour {
             //-----------bonus---------------------
             Store.StoreManager stm = Store.StoreManager.Instance;
             
-            var items = stm.getCatergory(bonusCategory).childrens;
+            var items = stm.getCategoryById(bonusCategory).childrens;
 			int j = 0;
 			bonuses = new Dictionary<int, LevelSelectBonus>();
 			foreach (Store.Item item in items) {

@@ -150,8 +150,9 @@ namespace Store
             else
             {
                 // Activating the object for the first time runs Start, which renders the store and
-                // shows categoryOnLoad.
+                // shows categoryOnLoad; after destroyStore, Start has run already, so it renders here.
                 gameObject.SetActive(true);
+                if (sm != null) { renderStore(); showCategory(categoryOnLoad); }
             }
 
         }
@@ -170,6 +171,7 @@ namespace Store
             {
                 categoryOnLoad = category;
                 gameObject.SetActive(true);
+                if (sm != null) { renderStore(); showCategory(category); }
 
             }
 

@@ -20,8 +20,15 @@ namespace Store
 		{
 		}
 
+		/// <summary>
+		/// Offers an item that is not owned yet; buying it charges its price (parameter 0).
+		/// </summary>
 		public override void action()
 		{
+			if (product.storedCount == 0 && product.getIntParameter(0) > 0)
+			{
+				ConfirmationManager.instance.Confirm(product.name, "BUY ITEM?", "CANCEL", "BUY", buyConfirmed, buyCanceled);
+			}
 		}
 
 		public void focus()

@@ -19,6 +19,12 @@ namespace AdvancedInspector
         public InspectAttribute(string condition) { }
     }
 
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public class RestrictAttribute : Attribute
+    {
+        public RestrictAttribute(string listMethod) { }
+    }
+
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method, AllowMultiple = true)]
     public class GroupAttribute : Attribute
     {

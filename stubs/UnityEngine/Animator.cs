@@ -32,8 +32,42 @@ namespace UnityEngine
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public class AnimationState
+    {
+        public string name { get; internal set; }
+        public float speed { get; set; } = 1f;
+        public float time { get; set; }
+        public float length { get; internal set; }
+    }
+
+    /// <summary>The legacy animation component: it keeps its clip's state and the last clip asked to play.</summary>
     public class Animation : Behaviour
     {
+        AnimationState state;
+
+        public AnimationClip clip { get; set; }
+
         public bool isPlaying { get { return false; } }
+
+        public AnimationState this[string name]
+        {
+            get
+            {
+                if (clip == null || clip.name != name) return null;
+                if (state == null) state = new AnimationState { name = name, length = clip.length };
+                return state;
+            }
+        }
+
+
+        public bool Play(string animation)
+        {
+            return this[animation] != null;
+        }
     }
 }

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
+
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
@@ -15,6 +17,8 @@ namespace UnityEngine.Events
         protected List<Delegate> listeners = new List<Delegate>();
 
         public void RemoveAllListeners() { listeners.Clear(); }
+
+        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 
         /// <summary>The listeners that a scene builder adds stand for the scene's persistent calls.</summary>
         public int GetPersistentEventCount() { return listeners.Count; }

@@ -1,0 +1,6 @@
+namespace Beldera.Gem
+{
+    internal static class Placeholder
+    {
+    }
+}

@@ -1,6 +1,0 @@
-namespace Beldera.Money
-{
-	internal static class Placeholder
-	{
-	}
-}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The menu's states; MenuOperations runs the scene's actions for each.
+/// </summary>
+public enum MenuOperation
+{
+	HomeShow,
+	GetMoreCoinsPopup
+}

@@ -1,0 +1,8 @@
+namespace Store
+{
+    public enum Layout
+    {
+        vertical,
+        horizontal
+    }
+}
