@@ -81,7 +81,7 @@ public class InGameLeaderboard : MonoBehaviour
 
         // Without login or connection the leaderboard can't load, so the whole object turns off;
         // initialised stays false.
-        if (!GameserverManager.IsAuthenticated || Connection.Instance.status == Connection.Status.UNREACHABLE)
+        if (!GameserverManager.IsAuthenticated || Connection.Instance.status == Status.Disconnected)
         {
             gameObject.SetActive(false);
             

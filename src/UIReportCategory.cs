@@ -1,3 +1,4 @@
+using Beldera.Gameserver;
 using Beldera.Gameserver.Debugger;
 using Beldera.UI;
 using Popup;
@@ -6,7 +7,7 @@ using UnityEngine;
 public class UIReportCategory : MonoBehaviour
 {
     public UIListViewer reportsList;
-    public UIReport reportDetail;
+    public UIReportDetail reportDetail;
 
     private int categoryId;
 
@@ -29,13 +30,13 @@ public class UIReportCategory : MonoBehaviour
                 {
                     PopupWindow.instance.ShowPopup(reportDetail.gameObject, cat2.name, true, (GameObject obj) =>
                     {
-                        UIReport rc = obj.GetComponent<UIReport>();
+                        UIReportDetail rc = obj.GetComponent<UIReportDetail>();
                         rc.ShowReport(cat2);
                     });
                 })).gameObject;
 
                 // Setting color
-                ListItem la = newGO.GetComponent<ListItem>();
+                UIListItem la = newGO.GetComponent<UIListItem>();
 
                 // The array index matches srtatusColors, and an unknown status stays at -1, which
                 // means no tint.

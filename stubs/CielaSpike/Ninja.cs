@@ -1,5 +1,6 @@
 // Replacement for the Thread Ninja coroutine library: StartCoroutineAsync runs a coroutine on a worker
-// thread until it yields Ninja.JumpToUnity, then goes on in the main thread's player loop.
+// thread until it yields Ninja.JumpToUnity, then goes on in the main thread's player loop until it
+// yields Ninja.JumpBack.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -9,6 +10,7 @@ namespace CielaSpike
     public static class Ninja
     {
         public static readonly object JumpToUnity = new object();
+        public static readonly object JumpBack = new object();
     }
 
     public class Task : IEnumerator
@@ -26,17 +28,30 @@ namespace CielaSpike
         public bool MoveNext()
         {
             current = null;
-            if (background)
+            while (true)
             {
-                if (worker == null) worker = System.Threading.Tasks.Task.Run((Action)RunInBackground);
-                // A short job ends within the frame, as it would on the device; a long one goes on over frames.
-                if (!worker.Wait(TimeSpan.FromSeconds(1))) return true;
-                background = false;
-                if (finished) return false;
+                if (background)
+                {
+                    if (worker == null)
+                    {
+                        worker = System.Threading.Tasks.Task.Run((Action)RunInBackground);
+                        // A short job ends within the frame, as it would on the device; a long one goes on over frames.
+                        worker.Wait(TimeSpan.FromMilliseconds(250));
+                    }
+                    if (!worker.IsCompleted) return true;
+                    worker = null;
+                    background = false;
+                    if (finished) return false;
+                }
+                if (!routine.MoveNext()) return false;
+                if (routine.Current == Ninja.JumpBack)
+                {
+                    background = true;
+                    continue;
+                }
+                current = routine.Current;
+                return true;
             }
-            if (!routine.MoveNext()) return false;
-            current = routine.Current;
-            return true;
         }
 
         void RunInBackground()
@@ -60,7 +75,14 @@ namespace CielaSpike
     {
         public static Coroutine StartCoroutineAsync(this MonoBehaviour behaviour, IEnumerator routine)
         {
-            return behaviour.StartCoroutine(new Task(routine));
+            Task task;
+            return StartCoroutineAsync(behaviour, routine, out task);
+        }
+
+        public static Coroutine StartCoroutineAsync(this MonoBehaviour behaviour, IEnumerator routine, out Task task)
+        {
+            task = new Task(routine);
+            return behaviour.StartCoroutine(task);
         }
     }
 }

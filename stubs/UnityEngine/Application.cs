@@ -21,6 +21,11 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static int targetFrameRate { get; set; }
 
+        public static string version { get { return "1.0"; } }
+
+        /// <summary>Calls a function of the web page around a web build; a phone has none.</summary>
+        public static void ExternalCall(string functionName, params object[] args) { }
+
         /// <summary>The phone's language; the host may set it.</summary>
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 

@@ -1,7 +1,12 @@
 // Stand-in for the Unity engine's rendering assets: they hold the values set on them and draw nothing.
 namespace UnityEngine
 {
-    public class Sprite : Object { }
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture }; }
+    }
 
     public class Mesh : Object
     {

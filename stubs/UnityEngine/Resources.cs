@@ -58,6 +58,9 @@ namespace UnityEngine
             var text = File.ReadAllText(file);
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
+                // An asset of a derived type names it, as "$type" in its JSON.
+                var named = Newtonsoft.Json.Linq.JObject.Parse(text)["$type"];
+                if (named != null) type = Type.GetType((string)named, true);
                 var instance = ScriptableObject.Create(type);
                 Serialization.Populate(text, instance);
                 ScriptableObject.Wake(instance);

@@ -44,10 +44,26 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A reference to another asset is written as its path in Resources.</summary>
+        class AssetReferenceConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                return reader.TokenType == JsonToken.String ? Resources.Load((string)reader.Value, objectType) : null;
+            }
+
+            public override bool CanWrite { get { return false; } }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
+        }
+
         internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new EngineContractResolver(),
             ObjectCreationHandling = ObjectCreationHandling.Replace,
+            Converters = { new AssetReferenceConverter() },
         };
 
         internal static void Populate(string json, object target) { JsonConvert.PopulateObject(json, target, Settings); }

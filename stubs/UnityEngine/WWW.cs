@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's WWW: a real HTTP request (through HttpWebRequest) made on a worker thread;
+// Stand-in for the Unity engine's WWW: a real HTTP request (through HttpWebRequest) made on a worker thread,
+// a POST when a form is given;
 // yielding it waits until the answer or the error is in. The device holds no asset bundles.
 using System;
 using System.IO;
@@ -16,14 +17,26 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            request = Task.Run(() => Fetch(url));
+            request = Task.Run(() => Fetch(url, null));
         }
 
-        void Fetch(string url)
+        public WWW(string url, WWWForm form)
+        {
+            request = Task.Run(() => Fetch(url, form));
+        }
+
+        void Fetch(string url, WWWForm form)
         {
             try
             {
                 var web = (HttpWebRequest)WebRequest.Create(url);
+                if (form != null)
+                {
+                    var data = form.Body();
+                    web.Method = "POST";
+                    web.ContentType = form.ContentType;
+                    using (var stream = web.GetRequestStream()) stream.Write(data, 0, data.Length);
+                }
                 using (var response = web.GetResponse())
                 using (var stream = response.GetResponseStream())
                 using (var memory = new MemoryStream())
@@ -47,5 +60,7 @@ namespace UnityEngine
         public string text { get { return isDone ? Encoding.UTF8.GetString(body) : string.Empty; } }
 
         public AssetBundle assetBundle { get { return null; } }
+
+        public Texture2D texture { get { return isDone ? Texture2D.FromFile(body) : new Texture2D(8, 8); } }
     }
 }

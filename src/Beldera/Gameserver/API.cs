@@ -281,6 +281,7 @@ namespace Beldera.Gameserver
         var constraints = new PlayerProfileViewConstraints();
 
         constraints.ShowAvatarUrl = true;
+        constraints.ShowStatistics = true;
 
         GameserverManager.Instance.Wait("LinkUserData");
         GameserverManager.CacheInvalidation.Remove("LoadLocalUser");
@@ -298,7 +299,7 @@ namespace Beldera.Gameserver
 
           var statistics = profile.Statistics;
           foreach(var s in statistics){
-            newUser.SetScore(s.StatisticName, s.Value < int.MaxValue ? (int)s.Value : int.MaxValue);
+            newUser.SetScore(s.Name, s.Value < int.MaxValue ? (int)s.Value : int.MaxValue);
           }
           
           PlayFabClientAPI.GetUserData(new PlayFab.ClientModels.GetUserDataRequest(){PlayFabId = PlayerDataCache.PlayerData.PlayFabId},
@@ -311,10 +312,12 @@ namespace Beldera.Gameserver
               
               PlayFabClientAPI.GetPlayerStatistics(new PlayFab.ClientModels.GetPlayerStatisticsRequest(), 
               (statisticsResult) => {
-                foreach(var scoreStat in SingletonScriptable<GameserverSettings>.Instance.leaderboards){
+                foreach(var scoreStat in SingletonScriptable<GameserverSettings>.Instance.leaderboardNameToId){
                   var stat = statisticsResult.Statistics.Find(s => s.StatisticName == scoreStat);
                   newUser.SetScore(scoreStat, stat != null ? stat.Value : 0);
                 }
+                GameserverManager.LocalUser.LoadUserFromServer(newUser);
+                GameserverManager.Instance.Ready("LoadLeaderboard");
                 GameserverManager.Instance.Ready("LoadLocalUser");
 
                 var emailIndex = newUser.GetData("userEmail");
@@ -378,13 +381,12 @@ namespace Beldera.Gameserver
               GameserverManager.Instance.Ready("LinkUserData");
               #endif
               }, (message) => {HandleError(message, (e) => HandleCallback(error));});
-            GameserverManager.LocalUser = newUser;
         }, (message) => {HandleError(message, (e) => HandleCallback(error));GameserverManager.Instance.Ready("LinkUserData");});
       }
     }
 
     [System.Serializable]
-    public class PromoCodeResult{
+    public class PromoCodeResult : IAPIResult{
       public bool status;
       public string message;
     }
@@ -392,7 +394,7 @@ namespace Beldera.Gameserver
     public static void PromoCode(string code, Action<string>success, Action<string>error){
       var form = new WWWForm();
       form.AddField("code", code);
-      GameserverManager.Request("/code",success,error,form);
+      GameserverManager.Request<PromoCodeResult>("/code", result => success(result.message), result => error(result.error), form);
     }
 
     public static void NotifyFriendsAboutNewUser(){

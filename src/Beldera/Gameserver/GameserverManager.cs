@@ -39,6 +39,14 @@ public static class GameserverManager
 	public static event Action OnUserSynced;
 
 	public static event NewAchievements OnAchievementsUnlocked;
+
+	public static readonly GameserverTasks Instance = new GameserverTasks();
+
+	/// <summary>
+	/// Names of server reads whose cached answers are stale.
+	/// </summary>
+	public static readonly HashSet<string> CacheInvalidation = new HashSet<string>();
+
 	static Beldera.Gameserver.Model.LocalUser _localUser;
 	public static Beldera.Gameserver.Model.LocalUser LocalUser
 	{
@@ -199,6 +207,7 @@ public static class GameserverManager
             dvc_request.CreateAccount = setup.autoCreateAccount;
             PlayFabClientAPI.LoginWithAndroidDeviceID(dvc_request, result =>
             {
+                PlayerDataCache.PlayerData = result;
                 // Success is invoked before the user finishes loading; sign-in listeners fire only
                 // after the load.
                 API.LoadLocalUser(() =>
@@ -223,6 +232,7 @@ public static class GameserverManager
             dvc_request.CreateAccount = false;
             PlayFabClientAPI.LoginWithIOSDeviceID(dvc_request, result =>
             {
+                PlayerDataCache.PlayerData = result;
                 API.LoadLocalUser(() =>
                 {
                     PerformSignedIn(Platform.NoPlatform);

@@ -165,7 +165,7 @@ namespace Beldera.Persist
 								// save is then dropped until the next call.
 								if(Confirmator.ConfirmationManager.instance != null && Confirmator.ConfirmationManager.instance.isActive == false)
 								{
-									Confirmator.ConfirmationManager.instance.Confirm("Progress not synchronised", "You have different progress saved from other device. What saves do you want to use?", "Use current progress", "Restore server version", () =>
+									Confirmator.ConfirmationManager.instance.Confirm("Progress not synchronised", "You have different progress saved from other device. What saves do you want to use?", "Restore server version", "Use current progress", () =>
 									{
 										SaveSerialisedData(data, version+1, false);
 									}, () =>

@@ -7,7 +7,7 @@ using VoxelBusters.NativePlugins;
 namespace Beldera.Gameserver.GameService {
 
 
-public class GameServiceData : PlatformData {
+public abstract class GameServiceData : PlatformData {
 	public GameServiceData() {
 		platform = Platform.GameService;
 	}

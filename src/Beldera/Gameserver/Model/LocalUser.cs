@@ -100,9 +100,9 @@ public class LocalUser : User {
 			storedKeys         = SyleMex.DataStore.Instance.GetStringArray( localUserStoredKeys );
 
 		try {
-			KeyValuePair<string, int> [] statisticsSimpleArray =
+			Dictionary<string, int> statisticsSimpleArray =
 				Newtonsoft.Json.JsonConvert
-					.DeserializeObject<KeyValuePair<string, int> []>( SyleMex.DataStore.Instance.GetString( localUserStatsKey ) );
+					.DeserializeObject<Dictionary<string, int>>( SyleMex.DataStore.Instance.GetString( localUserStatsKey ) );
 			foreach( KeyValuePair<string, int> pair in statisticsSimpleArray ) {
 				statistic.Add( pair.Key, pair.Value );
 				Debug.LogFormat( "#gameserver# load statistic: {0}={1}", pair.Key, pair.Value );
@@ -137,6 +137,18 @@ public class LocalUser : User {
 		localUserLoaded = true;
 	}
 
+
+	/// <summary>
+	/// Takes in the profile loaded from the server and keeps it on the device.
+	/// </summary>
+	public void LoadUserFromServer( User user ) {
+		id = user.id;
+		SetNameWithoutSync( user.name );
+		SetIconWithoutSync( user.icon );
+		SetStatistic( user.statistic );
+		foreach( var data in user.userData ) SetData( data.Key, data.Value );
+		SaveLocalCopy();
+	}
 
 	public void SaveLocalCopy() {
 		SyleMex.DataStore.Instance.SetString(localUserStatsKey,
@@ -297,6 +309,15 @@ public class LocalUser : User {
 			SaveAchievements();
 			PerformDataChanged();
 		}
+	}
+
+	/// <summary>
+	/// Keeps a value that is already on the server, on the device only.
+	/// </summary>
+	public override void SetData( string key, string value ) {
+		base.SetData( key, value );
+		SyleMex.DataStore.Instance.SetString( keyPefix + key, value );
+		SaveStoredDataKeys();
 	}
 
 	public void SaveUserData() {

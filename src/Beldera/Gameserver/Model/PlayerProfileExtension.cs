@@ -9,7 +9,7 @@ public static class PlayerProfileExtension {
 		
 		GameserverManager.Instance.PostOnExecuteSync( () => {
 			                                           GameserverManager.platform[Platform.Facebook]
-			                                                            .GetProfileImageUrl( new User( item ),
+			                                                            .GetProfileImageUrl( User.FromPlayFab( item ),
 			                                                                                url => {
 				                                                                                Connection.Instance
 				                                                                                          .LoadImage( url,

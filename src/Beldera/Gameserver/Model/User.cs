@@ -177,8 +177,32 @@ namespace Beldera.Gameserver.Model
       }
     }
 
+    /// <summary>
+    /// Takes in saved progress, keeping the higher value of each achievement.
+    /// </summary>
     public void LoadAchievementsFromDictionary(Dictionary<string, float> data)
     {
+      foreach (var item in data)
+      {
+        if (!achievements.ContainsKey(item.Key) || achievements[item.Key] < item.Value)
+          achievements[item.Key] = item.Value;
+      }
+    }
+
+    public void SetScore(string key, int value)
+    {
+      statistic[key.ToUpper()] = value;
+    }
+
+    public virtual void SetData(string key, string value)
+    {
+      userData[key] = value;
+      PostProcessDataValue(key, ref value);
+    }
+
+    public string GetData(string key)
+    {
+      return GetUserData(key);
     }
 
     /// <summary>

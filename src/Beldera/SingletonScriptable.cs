@@ -1,4 +1,6 @@
-namespace UnityEngine
+using UnityEngine;
+
+namespace Beldera
 {
 	/// <summary>
 	/// A settings asset reached from anywhere: the asset in Resources named after the type.

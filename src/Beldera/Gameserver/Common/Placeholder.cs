@@ -1,0 +1,6 @@
+namespace Beldera.Gameserver.Common
+{
+	internal static class Placeholder
+	{
+	}
+}

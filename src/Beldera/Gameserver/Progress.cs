@@ -1,0 +1,9 @@
+namespace Beldera.Gameserver
+{
+	/// <summary>
+	/// Progress of the connection's current transfer.
+	/// </summary>
+	public class Progress
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Beldera.Purchasing
+{
+	internal static class Placeholder
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace BelderaSystem.Security
+{
+	internal static class Placeholder
+	{
+	}
+}

@@ -1,0 +1,5 @@
+// Replacement for the BestHTTP JSON namespace, which the game only imports.
+namespace BestHTTP.JSON
+{
+    internal static class Placeholder { }
+}

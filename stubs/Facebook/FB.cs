@@ -1,0 +1,140 @@
+// Stand-in for the Facebook SDK for Unity: FB.Init succeeds, a login succeeds as a user made from the device id,
+// the Graph API answers the user and the friends list that FacebookTestHooks holds, and sharing succeeds.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+
+    public delegate void HideUnityDelegate(bool isUnityShown);
+
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    public enum HttpMethod { GET, POST, DELETE }
+
+    /// <summary>Every callback is answered directly, within the call.</summary>
+    public static class FB
+    {
+        static int postCount, requestCount;
+
+        public static bool IsInitialized { get; private set; }
+
+        public static bool IsLoggedIn { get { return IsInitialized && AccessToken.CurrentAccessToken != null; } }
+
+        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        {
+            IsInitialized = true;
+            if (onInitComplete != null) onInitComplete();
+        }
+
+        public static void ActivateApp() { CheckInit(); }
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            LogIn(permissions, callback);
+        }
+
+        public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            LogIn(permissions, callback);
+        }
+
+        public static void LogOut()
+        {
+            CheckInit();
+            AccessToken.CurrentAccessToken = null;
+        }
+
+        /// <summary>Graph API: "me", "me/friends", a known user's id; anything else answers a Graph error.</summary>
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        {
+            CheckInit();
+            var result = StandInGraph.Answer(query, method);
+            if (callback != null) callback(result);
+        }
+
+        public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null,
+            FacebookDelegate<IShareResult> callback = null)
+        {
+            CheckInit();
+            var user = AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.UserId : "0";
+            var postId = user + "_" + (++postCount);
+            FacebookTestHooks.shares.Add(new FacebookTestHooks.Share(contentURL, contentTitle, contentDescription, photoURL, postId));
+            var raw = new Dictionary<string, object> { { "postId", postId }, { "posted", true } };
+            if (callback != null) callback(new StandInResult(MiniJSON.Json.Serialize(raw)) { PostId = postId });
+        }
+
+        /// <summary>Sends the request at once; the answer names the request and the recipients given.</summary>
+        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
+            IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
+            FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            CheckInit();
+            var recipients = to != null ? to.ToList() : new List<string>();
+            var requestId = (++requestCount).ToString();
+            var raw = new Dictionary<string, object> { { "request", requestId }, { "to", recipients.Cast<object>().ToList() } };
+            if (callback != null) callback(new StandInResult(MiniJSON.Json.Serialize(raw)) { RequestID = requestId, To = recipients });
+        }
+
+        public static class Mobile
+        {
+            public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
+            {
+                CheckInit();
+                var raw = new Dictionary<string, object> { { "didComplete", true } };
+                if (callback != null) callback(new StandInResult(MiniJSON.Json.Serialize(raw)));
+            }
+        }
+
+        static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        {
+            CheckInit();
+            StandInResult result;
+            if (FacebookTestHooks.NextLoginFails)
+            {
+                FacebookTestHooks.NextLoginFails = false;
+                const string message = "Facebook login failed.";
+                result = new StandInResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "error", message } })) { Error = message };
+            }
+            else if (FacebookTestHooks.NextLoginCancelled)
+            {
+                FacebookTestHooks.NextLoginCancelled = false;
+                result = new StandInResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "cancelled", true } })) { Cancelled = true };
+            }
+            else
+            {
+                var granted = permissions != null ? permissions.ToList() : new List<string>();
+                if (!granted.Contains("public_profile")) granted.Insert(0, "public_profile");
+                var token = new AccessToken(StandInIdentity.FacebookToken, StandInIdentity.FacebookUserId,
+                    DateTime.UtcNow.AddDays(60), granted, DateTime.UtcNow);
+                AccessToken.CurrentAccessToken = token;
+                var raw = new Dictionary<string, object>
+                {
+                    { "access_token", token.TokenString },
+                    { "user_id", token.UserId },
+                    { "expiration_timestamp", (long)(token.ExpirationTime - new DateTime(1970, 1, 1)).TotalSeconds },
+                    { "permissions", granted.Cast<object>().ToList() },
+                    { "granted_permissions", granted.Cast<object>().ToList() },
+                    { "declined_permissions", new List<object>() }
+                };
+                result = new StandInResult(MiniJSON.Json.Serialize(raw)) { AccessToken = token };
+            }
+            if (callback != null) callback(result);
+        }
+
+        static void CheckInit()
+        {
+            if (!IsInitialized)
+                throw new InvalidOperationException("Facebook object is not yet loaded.  Did you call FB.Init()?");
+        }
+
+        internal static void Reset()
+        {
+            IsInitialized = false;
+            AccessToken.CurrentAccessToken = null;
+            postCount = requestCount = 0;
+        }
+    }
+}
