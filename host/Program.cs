@@ -3,6 +3,8 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Beldera;
+using Beldera.Gameserver.Debugger;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -15,6 +17,8 @@ namespace Host
 
         public static int Main(string[] args)
         {
+            Scenes.Tester = args.Contains("--tester");
+            var reports = ReportServer.Server.Start(new Uri(SingletonScriptable<DebuggerSettings>.Instance.serverAddress).Port);
             Scenes.Register();
             SceneManager.LoadScene("boot");
             EngineLoop.Frame();
@@ -34,8 +38,9 @@ namespace Host
                 }
             }
             EngineLoop.Pause(true);
-            EngineLoop.Run(0.5f);
+            Wait(0.5f);
             EngineLoop.Quit();
+            reports.Stop();
             return 0;
         }
 
@@ -46,7 +51,7 @@ namespace Host
             switch (words[0])
             {
                 case "wait":
-                    EngineLoop.Run(Number(words[1]));
+                    Wait(Number(words[1]));
                     break;
                 case "click":
                     Click(string.Join(" ", words.Skip(1)));
@@ -72,6 +77,19 @@ namespace Host
                 default:
                     Console.WriteLine(Help);
                     break;
+            }
+        }
+
+        /// <summary>Runs frames for that much game time, paced to real time as on the device, so servers and threads keep up.</summary>
+        static void Wait(float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            int frames = Mathf.CeilToInt(seconds / EngineLoop.Step - 0.001f);
+            for (int i = 1; i <= frames && !EngineLoop.QuitRequested; i++)
+            {
+                EngineLoop.Frame();
+                var ahead = TimeSpan.FromSeconds(i * EngineLoop.Step) - clock.Elapsed;
+                if (ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
             }
         }
 

@@ -1,7 +1,11 @@
 // The scenes of the game: each builder makes the GameObjects and components that the scene holds and sets
 // the values that the scene file carries. Registered with the engine stand-in's SceneManager.
+using Beldera;
 using Beldera.Common;
+using Beldera.Gameserver;
+using Beldera.Gameserver.Debugger;
 using Beldera.Persist;
+using Beldera.UI;
 using Confirmator;
 using Levels;
 using Popup;
@@ -17,6 +21,9 @@ namespace Host
 {
     public static class Scenes
     {
+        /// <summary>A tester's build: the boot scene holds the bug reporter, and the menu its windows.</summary>
+        public static bool Tester;
+
         public static void Register()
         {
             SceneManager.RegisterBuilder("boot", Boot);
@@ -35,7 +42,8 @@ namespace Host
         {
             var persist = new GameObject("PersistData");
             var local = persist.AddComponent<Beldera.Persist.DataStoreConnector>();
-            persist.AddComponent<PersistData>().connectors = new Connector[] { local };
+            var cloud = persist.AddComponent<PlayFabConnector>();
+            persist.AddComponent<PersistData>().connectors = new Connector[] { local, cloud };
 
             var loaderObject = new GameObject("LevelLoader");
             var loader = loaderObject.AddComponent<LevelLoader>();
@@ -50,6 +58,14 @@ namespace Host
             var initializer = new GameObject("GameInitializer").AddComponent<GameInitializer>();
             initializer.firstLoadScene = "game";
             initializer.normalScene = "menu";
+            initializer.always.AddListener(GameserverManager.init);
+            initializer.always.AddListener(new GameObject("PushRegistration").AddComponent<NotificationRegistrationConnector>().RegisterNotification);
+            if (Tester)
+            {
+                var debugger = new GameObject("Debugger").AddComponent<Debugger>();
+                debugger.settings = SingletonScriptable<DebuggerSettings>.Instance;
+                debugger.lastError = Label(Ui(null, "Debug canvas"), "LastError");
+            }
         }
 
         public static void Menu()
@@ -84,6 +100,8 @@ namespace Host
             settings.GetComponent<Button>().onClick.AddListener(invoker.Invoke);
             Overlays(canvas, animator);
             new GameObject("Exit").AddComponent<ExitOnDoubleBack>();
+            Gameserver(home);
+            if (Tester) Reports(home);
         }
 
         public static void Game()
@@ -95,6 +113,233 @@ namespace Host
             message.AddComponent<TextMeshProUGUI>();
             message.AddComponent<GuiUpdatableTextAnimated>().id = "universal";
             Overlays(canvas, animator);
+            new GameObject("Nicknames").AddComponent<NicknameGenerator>().defaultNames = Nicknames;
+            new GameObject("Analytics").AddComponent<UserAnalytics>();
+        }
+
+        const string Nicknames = "Runner;Jumper;Climber;Dasher;Sprinter";
+
+        static Button Opens(GameObject parent, string name, GameObject content, string header)
+        {
+            var button = ButtonObject(parent, name, header).GetComponent<Button>();
+            button.onClick.AddListener(() => PopupWindow.instance.ShowPopup(content, header));
+            return button;
+        }
+
+        /// <summary>The player's profile, leaderboard, achievements, sign-in and promo code in the menu.</summary>
+        static void Gameserver(GameObject home)
+        {
+            new GameObject("Nicknames").AddComponent<NicknameGenerator>().defaultNames = Nicknames;
+            new GameObject("Analytics").AddComponent<UserAnalytics>();
+            new GameObject("Notifications").AddComponent<NotificationManager>();
+            var achievements = new GameObject("Achievements");
+            var byLevel = achievements.AddComponent<LevelAchievements>();
+            byLevel.checkOnStart = true;
+            byLevel.achievements = new[]
+            {
+                new LevelAchievements.LevelAchievementSetup { key = "level_2", level = 2 },
+                new LevelAchievements.LevelAchievementSetup { key = "level_5", level = 5 },
+            };
+            var byData = achievements.AddComponent<AchievementsByUserData>();
+            byData.checkOnStart = true;
+            byData.userDataKey = "tricks";
+            byData.achievements = new[] { new AchievementsByUserData.AchievementSetup { key = "tricks_10", value = 10, asProgress = true } };
+
+            var stats = StatsWindow();
+            Opens(home, "Profile", stats.gameObject, "profile");
+            Opens(home, "Leaderboard", LeaderboardWindow(stats), "leaderboard");
+            Opens(home, "AchievementList", AchievementsWindow(), "achievements");
+            Opens(home, "PromoCode", PromoWindow(), "promo code");
+            var facebook = ButtonObject(home, "Facebook", "facebook");
+            facebook.AddComponent<PlatformStatusEnabler>().platform = Platform.Facebook;
+            facebook.GetComponent<PlatformStatusEnabler>().showIfSigned = false;
+            facebook.GetComponent<Button>().onClick.AddListener(() => GameserverManager.SignIn(Platform.Facebook));
+            var signOut = ButtonObject(home, "FacebookSignOut", "sign out");
+            signOut.AddComponent<PlatformStatusEnabler>().platform = Platform.Facebook;
+            signOut.GetComponent<Button>().onClick.AddListener(() => GameserverManager.SignOut(Platform.Facebook));
+            var share = signOut.AddComponent<FacebookShare>();
+            share.shareLink = "https://example.com/game";
+            share.shareTitle = "Run with me";
+            share.onSuccess = new UnityEvent();
+            share.onError = new UnityEvent();
+            ButtonObject(signOut, "Share", "share").GetComponent<Button>().onClick.AddListener(share.Share);
+
+            var rate = EngineLoop.NewPrefab("Rate");
+            rate.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 200f);
+            var rateWindow = rate.AddComponent<RateWindow>();
+            for (int stars = 1; stars <= 5; stars++)
+            {
+                int count = stars;
+                Ui(rate, "Star" + stars).AddComponent<Button>().onClick.AddListener(() => rateWindow.Rate(count));
+            }
+            var ask = home.AddComponent<CheckUserRate>();
+            ask.action.AddListener(() => PopupWindow.instance.ShowPopup(rate, "rate"));
+
+            LoginWindow(home);
+        }
+
+        /// <summary>A list of rows, each with three texts, an image, two buttons and a background.</summary>
+        static UIListViewer List(GameObject parent, string name)
+        {
+            var list = Ui(parent, name).AddComponent<UIListViewer>();
+            var row = EngineLoop.NewPrefab("Row");
+            row.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 80f);
+            var item = row.AddComponent<UIListItem>();
+            item.background = row.AddComponent<Image>();
+            item.texts = new[] { Label(row, "Text1"), Label(row, "Text2"), Label(row, "Text3") };
+            item.images = new[] { Ui(row, "Picture").AddComponent<Image>() };
+            item.vectorImages = new[] { Ui(row, "Icon").AddComponent<SVGImporter.SVGImage>() };
+            item.buttons = new[] { Ui(row, "Open").AddComponent<Button>(), Ui(row, "Vote").AddComponent<Button>() };
+            list.itemTemplate = item;
+            return list;
+        }
+
+        static UIStatsWindow StatsWindow()
+        {
+            var window = EngineLoop.NewPrefab("Stats");
+            window.AddComponent<RectTransform>().sizeDelta = new Vector2(650f, 600f);
+            var stats = window.AddComponent<UIStatsWindow>();
+            stats.onLoadAction = UIStatsWindow.OnLoadAction.LocalUser;
+            stats.totalScoreKey = "TOTAL_SCORE";
+            stats.stats = new[]
+            {
+                new UIStatsWindow.Stat { value = Label(window, "TotalScore"), key = "TOTAL_SCORE" },
+                new UIStatsWindow.Stat { value = Label(window, "BestCombo"), key = "BEST_COMBO" },
+                new UIStatsWindow.Stat { value = Label(window, "PlayTime"), key = "TOTAL_PLAYTIME", isTime = true },
+            };
+            stats.userData = new[] { new UIStatsWindow.UserData { value = Label(window, "Tricks"), key = "tricks", defaultValue = "0" } };
+            stats.wheelData = new UIStatsWindow.WheelData[0];
+            stats.achievementsCountText = Label(window, "AchievementCount");
+            stats.achievementsMask = Ui(window, "AchievementBar").AddComponent<Image>();
+            stats.progressCounter = Label(window, "Progress");
+            stats.currentLevel = Label(window, "Level");
+            stats.nextLevel = Label(window, "NextLevel");
+            stats.progressLoader = (RectTransform)Ui(window, "ProgressBar").transform;
+            stats.profileImage = Ui(window, "Avatar").AddComponent<Image>();
+            stats.showInLocalUser = new GameObject[0];
+            stats.showInUser = new GameObject[0];
+            return stats;
+        }
+
+        static GameObject LeaderboardWindow(UIStatsWindow stats)
+        {
+            var window = EngineLoop.NewPrefab("Leaderboard");
+            window.AddComponent<RectTransform>().sizeDelta = new Vector2(650f, 800f);
+            var board = window.AddComponent<LeaderboardViewer>();
+            board.leaderboardKey = "TOTAL_SCORE";
+            board.global = true;
+            board.topLimit = 10;
+            board.enableUserDetail = true;
+            board.userDetailPrefab = stats;
+            board.content = (RectTransform)Ui(window, "Rows").transform;
+            board.viewer = List(board.content.gameObject, "Entries");
+            board.spinner = (RectTransform)Ui(window, "Spinner").transform;
+            board.error = (RectTransform)Ui(window, "Error", false).transform;
+            Label(board.error.gameObject, "Message", "The leaderboard can't be loaded.");
+            board.noResultsSlide = (RectTransform)Ui(window, "NoResults", false).transform;
+            Label(board.noResultsSlide.gameObject, "Message", "No results yet.");
+            var divider = EngineLoop.NewPrefab("Divider");
+            divider.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 20f);
+            board.divider = divider.AddComponent<UIListItem>();
+            board.colorByPosition = new[] { new Color(1f, 0.84f, 0f), new Color(0.75f, 0.75f, 0.75f), new Color(0.8f, 0.5f, 0.2f), Color.white };
+            return window;
+        }
+
+        static GameObject AchievementsWindow()
+        {
+            var window = EngineLoop.NewPrefab("Achievements");
+            window.AddComponent<RectTransform>().sizeDelta = new Vector2(650f, 600f);
+            var viewer = window.AddComponent<AchievementsViewer>();
+            viewer.viewer = List(window, "List");
+            viewer.achievedText = "done";
+            viewer.achievedColor = new Color(0.3f, 0.8f, 0.3f);
+            viewer.basicColor = Color.white;
+            return window;
+        }
+
+        static GameObject PromoWindow()
+        {
+            var window = EngineLoop.NewPrefab("Promo");
+            window.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 200f);
+            var promo = window.AddComponent<PromoCodeWindow>();
+            promo.input = Ui(window, "Code").AddComponent<TMP_InputField>();
+            promo.loader = Ui(window, "Sending", false);
+            promo.button = ButtonObject(window, "Redeem", "redeem").GetComponent<Button>();
+            promo.button.onClick.AddListener(promo.Send);
+            return window;
+        }
+
+        /// <summary>The sign-in dialog that custom server requests show to a player who is not signed in.</summary>
+        static void LoginWindow(GameObject home)
+        {
+            var window = Ui(home, "Login");
+            window.AddComponent<GameserverConnector>();
+            var login = window.AddComponent<LoginWindowManager>();
+            login.animationSpeed = 10f;
+            login.overlay = Ui(window, "LoginOverlay", false).AddComponent<CanvasGroup>();
+            var frame = Ui(window, "LoginDialog");
+            login.window = (RectTransform)frame.transform;
+            login.window.localScale = Vector3.zero;
+            login.header = Label(frame, "LoginHeader", "Sign in");
+            login.text = Label(frame, "LoginText", "Sign in to use this.");
+            login.spinner = Ui(frame, "LoginSpinner", false);
+            login.content = Ui(frame, "LoginContent", false);
+            login.cofirm = DialogButton(frame, "SignIn", login.confirmHitted, out login.confirmText);
+            login.cancel = DialogButton(frame, "NotNow", login.cancelHitted, out login.cancelText);
+            login.ok = DialogButton(frame, "LoginOk", login.confirmHitted, out login.okText);
+            login.confirmText.text = "Sign in";
+            login.cancelText.text = "Not now";
+        }
+
+        /// <summary>The bug reporter's windows: categories, a category's reports, one report and a new report.</summary>
+        static void Reports(GameObject home)
+        {
+            var screenshots = home.AddComponent<ScreenhotManager>();
+            screenshots.screenshotCount = Label(home, "ScreenshotCount");
+            screenshots.resetButton = ButtonObject(home, "ClearScreenshots", "clear").GetComponent<Button>();
+            screenshots.sendButton = ButtonObject(home, "Screenshot", "screenshot").GetComponent<Button>();
+            screenshots.sendButton.onClick.AddListener(screenshots.MakeScreenshot);
+            screenshots.resetButton.onClick.AddListener(screenshots.ClearCache);
+
+            var add = EngineLoop.NewPrefab("AddReport");
+            add.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 400f);
+            var adding = add.AddComponent<UIReportAdd>();
+            adding.nameField = Ui(add, "ReportName").AddComponent<TMP_InputField>();
+            adding.descritpionField = Ui(add, "ReportText").AddComponent<TMP_InputField>();
+            adding.btn = ButtonObject(add, "SendReport", "send").GetComponent<Button>();
+            adding.btn.onClick.AddListener(adding.Send);
+
+            var viewer = EngineLoop.NewPrefab("ScreenshotView");
+            viewer.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 400f);
+            var screenshotViewer = viewer.AddComponent<ScreenshotViewer>();
+            screenshotViewer.destination = viewer.AddComponent<Image>();
+
+            var detail = EngineLoop.NewPrefab("Report");
+            detail.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 600f);
+            var report = detail.AddComponent<UIReportDetail>();
+            report.description = Label(detail, "Description");
+            report.author = Label(detail, "Author");
+            report.status = Label(detail, "Status");
+            report.comments = List(detail, "Comments");
+            report.screenshots = List(detail, "Screenshots");
+            report.addWindow = adding;
+            report.screenshotViewer = screenshotViewer;
+            ButtonObject(detail, "Comment", "comment").GetComponent<Button>().onClick.AddListener(report.ShowAdd);
+
+            var category = EngineLoop.NewPrefab("ReportList");
+            category.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 600f);
+            var reports = category.AddComponent<Beldera.Gameserver.Debugger.UIReportCategory>();
+            reports.buglist = List(category, "Reports");
+            reports.reportDetail = report;
+            reports.addWindow = adding;
+            ButtonObject(category, "NewReport", "new report").GetComponent<Button>().onClick.AddListener(reports.ShowAdd);
+
+            var categories = EngineLoop.NewPrefab("ReportCategories");
+            categories.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 400f);
+            var list = categories.AddComponent<UIReportCategories>();
+            list.categoriesList = List(categories, "Categories");
+            list.categoryDetail = reports;
+            Opens(home, "Reports", categories, "reports");
         }
 
         static GameObject Ui(GameObject parent, string name, bool active = true)

@@ -29,7 +29,7 @@ namespace Confirmator
 
         public float animationSpeed;
 
-        protected Queue<Confirmation> que;
+        protected Queue<Confirmation> que = new Queue<Confirmation>();
         public bool isActive;
         protected Action successAction;
         protected Action cancelAction;

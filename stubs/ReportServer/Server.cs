@@ -43,19 +43,20 @@ namespace ReportServer
             foreach (string name in new[] { "Gameplay", "Graphics", "Other" }) AddCategory(name);
         }
 
-        public static Server Start()
+        /// <summary>Starts on the given port, or on a free one when it is 0.</summary>
+        public static Server Start(int fixedPort = 0)
         {
             var server = new Server();
             for (int attempt = 0; ; attempt++)
             {
-                int port = FreePort();
+                int port = fixedPort != 0 ? fixedPort : FreePort();
                 var candidate = new HttpListener();
                 candidate.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 try { candidate.Start(); }
                 catch (HttpListenerException)
                 {
                     candidate.Close();
-                    if (attempt >= 10) throw;
+                    if (attempt >= 10 || fixedPort != 0) throw;
                     continue; // someone took the port in between
                 }
                 server.listener = candidate;

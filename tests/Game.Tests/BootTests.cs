@@ -18,7 +18,7 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("firststart"));
 
             PersistData.Instance.Set("tutorialDoneKey", 1);
-            EngineLoop.Pause(true);
+            EndRun();
             Restart(false);
             bool normal = false, first = false;
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>

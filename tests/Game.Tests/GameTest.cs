@@ -25,6 +25,7 @@ namespace Game.Tests
         protected void Restart(bool boot = true)
         {
             EngineLoop.Reset();
+            StaticState.Restore();
             Host.Scenes.Register();
             Application.logMessageReceived += (message, stack, type) => { lock (Log) Log.Add(message); };
             if (boot) Boot();
@@ -43,6 +44,19 @@ namespace Game.Tests
             EngineLoop.Run(3);
             Levels.LevelLoader.Instance.loadLevel(scene);
             EngineLoop.Run(3);
+        }
+
+        /// <summary>The player leaves the game: it pauses, finishes its saves and the device writes the preferences.</summary>
+        protected static void EndRun()
+        {
+            EngineLoop.Pause(true);
+            var end = DateTime.Now.AddSeconds(0.5);
+            while (DateTime.Now < end)
+            {
+                EngineLoop.Frame();
+                System.Threading.Thread.Sleep(5);
+            }
+            PlayerPrefs.Save();
         }
 
         protected static void Press(KeyCode key)

@@ -25,7 +25,7 @@ namespace Game.Tests
         public void EachRunCountsAGame()
         {
             Boot();
-            EngineLoop.Pause(true);
+            EndRun();
             Restart();
             Assert.Equal(2, PlayerPrefs.GetInt(StoredInt.gameCount.ToString()));
         }

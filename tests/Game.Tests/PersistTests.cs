@@ -28,8 +28,7 @@ namespace Game.Tests
             persist.Increment("title", 1);
             Assert.Equal("twelve", persist.Get<string>("title"));
 
-            EngineLoop.Pause(true);
-            EngineLoop.Frame();
+            EndRun();
             Restart();
             Assert.Equal(12, PersistData.Instance.Get<int>("coins"));
             Assert.Equal(5, PersistData.Instance.Get<int>("lives"));

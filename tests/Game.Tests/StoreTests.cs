@@ -78,7 +78,7 @@ namespace Game.Tests
             Assert.Equal("Bonuses", GameObject.Find("StoreHeader").GetComponent<Text>().text);
             Assert.NotNull(GameObject.Find("Bonuses/BonusProduct(Clone)"));
 
-            EngineLoop.Pause(true);
+            EndRun();
             Restart();
             Assert.Equal(3, StoreManager.Instance.getProduct(17).storedCount);
             Assert.Equal(1, StoreManager.Instance.getProduct(40).storedCount);

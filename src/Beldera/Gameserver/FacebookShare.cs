@@ -12,6 +12,8 @@ namespace Beldera.Gameserver {
 		public UnityEvent onError;
 
 		public void Share(){
+			FB.ShareLink(new System.Uri(shareLink), shareTitle, shareDescription,
+				string.IsNullOrEmpty(shareImage) ? null : new System.Uri(shareImage), OnShareResult);
 		}
 
 		/// <summary>

@@ -12,6 +12,9 @@ namespace Beldera.Gameserver {
 		public bool global;
 
 		public override void Reload(){
+			if(spinner != null)
+				spinner.gameObject.SetActive(true);
+			API.GetFriends(Render, RenderError);
 		}
 
 		/// <summary>
@@ -35,7 +38,21 @@ namespace Beldera.Gameserver {
 			if(hideContentWhenFail)
 				content.gameObject.SetActive(false);
 		}
-		protected void Render(List<FriendInfo> list){}
+		/// <summary>
+		/// One row per friend with their name, in the order the server gives.
+		/// </summary>
+		protected void Render(List<FriendInfo> list){
+			viewer.Empty();
+			if(noResultsSlide != null)
+				noResultsSlide.gameObject.SetActive(list.Count == 0);
+			foreach(var friend in list){
+				viewer.Add(Model.User.ValidateUsername(friend.TitleDisplayName, friend.FriendPlayFabId));
+			}
+			viewer.AutoResize();
+			content.gameObject.SetActive(true);
+			if(spinner != null)
+				spinner.gameObject.SetActive(false);
+		}
 		
 	}
 }

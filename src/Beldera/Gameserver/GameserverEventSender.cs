@@ -7,6 +7,7 @@ namespace Beldera.Gameserver {
 		public string eventBodyKey;
 
 		public void SentCustomEvent(string value){
+			API.CustomEvent(eventName, new System.Collections.Generic.Dictionary<string, object> { { eventBodyKey, value } });
 		}
 	}
 }

@@ -8,14 +8,24 @@ namespace Beldera.Gameserver {
 		public UnityEvent actions = new UnityEvent();
 
 		void Awake(){
+			GameserverManager.OnSignedIn += OnSignedIn;
+			GameserverManager.OnSignedOut += OnSignedOut;
 		}
 
 		void OnDestroy() {
+			GameserverManager.OnSignedIn -= OnSignedIn;
+			GameserverManager.OnSignedOut -= OnSignedOut;
 		}
 
 		public void OnSignedIn(Platform platform){
+			if((eventToWatch == Actions.OnSignedInFacebook && platform == Platform.Facebook)
+			   || (eventToWatch == Actions.OnSignedInGoogleCenter && platform == Platform.GameService))
+				actions.Invoke();
 		}
 		public void OnSignedOut(Platform platform){
+			if((eventToWatch == Actions.OnSignedOutFacebook && platform == Platform.Facebook)
+			   || (eventToWatch == Actions.OnSignedOutGoogleCenter && platform == Platform.GameService))
+				actions.Invoke();
 		}
 
 		/// <summary>

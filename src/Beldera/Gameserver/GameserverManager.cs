@@ -158,6 +158,7 @@ public static class GameserverManager
 
         // Each time the connection comes back online a device id login is attempted.
         conn.onBecameOnline += tryDeviceIdLoginForDelegate;
+        conn.StartConnectionCheck();
 		_localUser = new Beldera.Gameserver.Model.LocalUser();
 		accessToken = PlayerPrefs.GetString("GS_LU_token", string.Empty);
 		platform = new Dictionary<Platform, PlatformManager>();
