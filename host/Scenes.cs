@@ -49,7 +49,7 @@ namespace Host
             var loader = loaderObject.AddComponent<LevelLoader>();
             loader.black = Child(loaderObject, "Black").AddComponent<Image>();
             loader.black.color = Color.black;
-            var progress = Child(loaderObject, "Progress");
+            var progress = Child(loaderObject, "LoadingProgress");
             loader.fillProgress = progress.AddComponent<Image>();
             loader.loading = progress.AddComponent<Animation>();
 
@@ -131,7 +131,6 @@ namespace Host
         {
             new GameObject("Nicknames").AddComponent<NicknameGenerator>().defaultNames = Nicknames;
             new GameObject("Analytics").AddComponent<UserAnalytics>();
-            new GameObject("Notifications").AddComponent<NotificationManager>();
             var achievements = new GameObject("Achievements");
             var byLevel = achievements.AddComponent<LevelAchievements>();
             byLevel.checkOnStart = true;
@@ -147,7 +146,8 @@ namespace Host
 
             var stats = StatsWindow();
             Opens(home, "Profile", stats.gameObject, "profile");
-            Opens(home, "Leaderboard", LeaderboardWindow(stats), "leaderboard");
+            var leaderboard = LeaderboardPage(home, stats);
+            ButtonObject(home, "Leaderboard", "leaderboard").GetComponent<Button>().onClick.AddListener(() => leaderboard.SetActive(true));
             Opens(home, "AchievementList", AchievementsWindow(), "achievements");
             Opens(home, "PromoCode", PromoWindow(), "promo code");
             var facebook = ButtonObject(home, "Facebook", "facebook");
@@ -221,28 +221,29 @@ namespace Host
             return stats;
         }
 
-        static GameObject LeaderboardWindow(UIStatsWindow stats)
+        /// <summary>The leaderboard page of the menu, hidden until it is opened; a row opens that player's stats.</summary>
+        static GameObject LeaderboardPage(GameObject home, UIStatsWindow stats)
         {
-            var window = EngineLoop.NewPrefab("Leaderboard");
-            window.AddComponent<RectTransform>().sizeDelta = new Vector2(650f, 800f);
-            var board = window.AddComponent<LeaderboardViewer>();
+            var page = Ui(home, "LeaderboardPage", false);
+            ButtonObject(page, "CloseLeaderboard", "close").GetComponent<Button>().onClick.AddListener(() => page.SetActive(false));
+            var board = Ui(page, "Board").AddComponent<LeaderboardViewer>();
             board.leaderboardKey = "TOTAL_SCORE";
             board.global = true;
             board.topLimit = 10;
             board.enableUserDetail = true;
             board.userDetailPrefab = stats;
-            board.content = (RectTransform)Ui(window, "Rows").transform;
+            board.content = (RectTransform)Ui(page, "Rows").transform;
             board.viewer = List(board.content.gameObject, "Entries");
-            board.spinner = (RectTransform)Ui(window, "Spinner").transform;
-            board.error = (RectTransform)Ui(window, "Error", false).transform;
+            board.spinner = (RectTransform)Ui(page, "Spinner").transform;
+            board.error = (RectTransform)Ui(page, "Error", false).transform;
             Label(board.error.gameObject, "Message", "The leaderboard can't be loaded.");
-            board.noResultsSlide = (RectTransform)Ui(window, "NoResults", false).transform;
+            board.noResultsSlide = (RectTransform)Ui(page, "NoResults", false).transform;
             Label(board.noResultsSlide.gameObject, "Message", "No results yet.");
             var divider = EngineLoop.NewPrefab("Divider");
             divider.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 20f);
             board.divider = divider.AddComponent<UIListItem>();
             board.colorByPosition = new[] { new Color(1f, 0.84f, 0f), new Color(0.75f, 0.75f, 0.75f), new Color(0.8f, 0.5f, 0.2f), Color.white };
-            return window;
+            return page;
         }
 
         static GameObject AchievementsWindow()
@@ -387,7 +388,7 @@ namespace Host
             popup.overlay = Ui(layer, "Overlay", false).AddComponent<CanvasGroup>();
             var window = Ui(layer, "Window", false);
             popup.window = window.transform;
-            var header = Ui(window, "Header");
+            var header = Ui(window, "PopupHeader");
             popup.header = header.transform;
             popup.headerText = Label(header, "Title");
             var back = ButtonObject(header, "Back", "back", false);

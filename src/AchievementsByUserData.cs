@@ -44,7 +44,7 @@ public class AchievementsByUserData : MonoBehaviour
     }
     else
     {
-      Debug.LogError("Key {0} cannt be parsed to float for achievement check.");
+      Debug.LogErrorFormat("Key {0} cannt be parsed to float for achievement check.", userDataKey);
     }
   }
 }

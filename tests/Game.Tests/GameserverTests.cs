@@ -16,11 +16,19 @@ namespace Game.Tests
     /// <summary>Tests that talk to the program's servers: the report server is started on the settings' address.</summary>
     public abstract class ServerTest : GameTest, IDisposable
     {
-        protected readonly ReportServer.Server Server;
+        protected ReportServer.Server Server;
 
         protected ServerTest()
         {
             PlayFabServer.Reset();
+            Facebook.Unity.FacebookTestHooks.Reset();
+            VoxelBusters.NativePlugins.GameServicesTestHooks.Reset();
+            VoxelBusters.NativePlugins.NotificationTestHooks.Reset();
+            StartServer();
+        }
+
+        protected void StartServer()
+        {
             Server = ReportServer.Server.Start(new Uri(SingletonScriptable<DebuggerSettings>.Instance.serverAddress).Port);
         }
 
@@ -52,13 +60,15 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>Starts the program and waits until the device has signed in.</summary>
+        /// <summary>Starts the program, goes on to the scene, and then waits until the device has signed in.</summary>
         protected void SignIn(string scene = null)
         {
             bool signed = false;
             GameserverManager.OnSignedIn += platform => signed = true;
+            Server.Stop();
             if (scene == null) Boot();
             else GoTo(scene);
+            StartServer();
             RunUntil(() => signed);
         }
 
