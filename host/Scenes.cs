@@ -292,7 +292,7 @@ namespace Host
             login.cancelText.text = "Not now";
         }
 
-        /// <summary>The bug reporter's windows: categories, a category's reports, one report and a new report.</summary>
+        /// <summary>The bug reporter's page of categories, and its windows: a category's reports, one report and a new report.</summary>
         static void Reports(GameObject home)
         {
             var screenshots = home.AddComponent<ScreenhotManager>();
@@ -335,12 +335,12 @@ namespace Host
             reports.addWindow = adding;
             ButtonObject(category, "NewReport", "new report").GetComponent<Button>().onClick.AddListener(reports.ShowAdd);
 
-            var categories = EngineLoop.NewPrefab("ReportCategories");
-            categories.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 400f);
+            var categories = Ui(home, "ReportsPage", false);
+            ButtonObject(categories, "CloseReports", "close").GetComponent<Button>().onClick.AddListener(() => categories.SetActive(false));
             var list = categories.AddComponent<UIReportCategories>();
             list.categoriesList = List(categories, "Categories");
             list.categoryDetail = reports;
-            Opens(home, "Reports", categories, "reports");
+            ButtonObject(home, "Reports", "reports").GetComponent<Button>().onClick.AddListener(() => categories.SetActive(true));
         }
 
         static GameObject Ui(GameObject parent, string name, bool active = true)

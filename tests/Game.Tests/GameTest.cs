@@ -18,6 +18,7 @@ namespace Game.Tests
         protected GameTest()
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+            Host.Scenes.Tester = false;
             Restart(false);
         }
 
