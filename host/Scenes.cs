@@ -147,6 +147,18 @@ namespace Host
             var stats = StatsWindow();
             Opens(home, "Profile", stats.gameObject, "profile");
             var leaderboard = LeaderboardPage(home, stats);
+            var friends = Ui(home, "FriendsPage", false);
+            ButtonObject(friends, "CloseFriends", "close").GetComponent<Button>().onClick.AddListener(() => friends.SetActive(false));
+            var friendList = Ui(friends, "FriendList").AddComponent<FriendlistViewer>();
+            friendList.content = (RectTransform)Ui(friends, "FriendRows").transform;
+            friendList.viewer = List(friendList.content.gameObject, "Friends");
+            friendList.noResultsSlide = (RectTransform)Ui(friends, "NoFriends", false).transform;
+            Label(friendList.noResultsSlide.gameObject, "Message", "No friends yet.");
+            ButtonObject(home, "Friends", "friends").GetComponent<Button>().onClick.AddListener(() => friends.SetActive(true));
+            var games = ButtonObject(home, "GameServices", "game services");
+            games.AddComponent<PlatformStatusEnabler>().platform = Platform.GameService;
+            games.GetComponent<PlatformStatusEnabler>().showIfSigned = false;
+            games.GetComponent<Button>().onClick.AddListener(() => GameserverManager.SignIn(Platform.GameService));
             ButtonObject(home, "Leaderboard", "leaderboard").GetComponent<Button>().onClick.AddListener(() => leaderboard.SetActive(true));
             Opens(home, "AchievementList", AchievementsWindow(), "achievements");
             Opens(home, "PromoCode", PromoWindow(), "promo code");

@@ -8,8 +8,6 @@ namespace Facebook.Unity
 {
     public delegate void InitDelegate();
 
-    public delegate void HideUnityDelegate(bool isUnityShown);
-
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
     public enum HttpMethod { GET, POST, DELETE }
@@ -17,26 +15,19 @@ namespace Facebook.Unity
     /// <summary>Every callback is answered directly, within the call.</summary>
     public static class FB
     {
-        static int postCount, requestCount;
+        static int postCount;
 
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn { get { return IsInitialized && AccessToken.CurrentAccessToken != null; } }
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
             if (onInitComplete != null) onInitComplete();
         }
 
-        public static void ActivateApp() { CheckInit(); }
-
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
-        {
-            LogIn(permissions, callback);
-        }
-
-        public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             LogIn(permissions, callback);
         }
@@ -63,19 +54,7 @@ namespace Facebook.Unity
             var postId = user + "_" + (++postCount);
             FacebookTestHooks.shares.Add(new FacebookTestHooks.Share(contentURL, contentTitle, contentDescription, photoURL, postId));
             var raw = new Dictionary<string, object> { { "postId", postId }, { "posted", true } };
-            if (callback != null) callback(new StandInResult(MiniJSON.Json.Serialize(raw)) { PostId = postId });
-        }
-
-        /// <summary>Sends the request at once; the answer names the request and the recipients given.</summary>
-        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
-            IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
-            FacebookDelegate<IAppRequestResult> callback = null)
-        {
-            CheckInit();
-            var recipients = to != null ? to.ToList() : new List<string>();
-            var requestId = (++requestCount).ToString();
-            var raw = new Dictionary<string, object> { { "request", requestId }, { "to", recipients.Cast<object>().ToList() } };
-            if (callback != null) callback(new StandInResult(MiniJSON.Json.Serialize(raw)) { RequestID = requestId, To = recipients });
+            if (callback != null) callback(new StandInResult(StandInJson.Serialize(raw)) { PostId = postId });
         }
 
         public static class Mobile
@@ -84,7 +63,7 @@ namespace Facebook.Unity
             {
                 CheckInit();
                 var raw = new Dictionary<string, object> { { "didComplete", true } };
-                if (callback != null) callback(new StandInResult(MiniJSON.Json.Serialize(raw)));
+                if (callback != null) callback(new StandInResult(StandInJson.Serialize(raw)));
             }
         }
 
@@ -96,12 +75,12 @@ namespace Facebook.Unity
             {
                 FacebookTestHooks.NextLoginFails = false;
                 const string message = "Facebook login failed.";
-                result = new StandInResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "error", message } })) { Error = message };
+                result = new StandInResult(StandInJson.Serialize(new Dictionary<string, object> { { "error", message } })) { Error = message };
             }
             else if (FacebookTestHooks.NextLoginCancelled)
             {
                 FacebookTestHooks.NextLoginCancelled = false;
-                result = new StandInResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "cancelled", true } })) { Cancelled = true };
+                result = new StandInResult(StandInJson.Serialize(new Dictionary<string, object> { { "cancelled", true } })) { Cancelled = true };
             }
             else
             {
@@ -119,7 +98,7 @@ namespace Facebook.Unity
                     { "granted_permissions", granted.Cast<object>().ToList() },
                     { "declined_permissions", new List<object>() }
                 };
-                result = new StandInResult(MiniJSON.Json.Serialize(raw)) { AccessToken = token };
+                result = new StandInResult(StandInJson.Serialize(raw)) { AccessToken = token };
             }
             if (callback != null) callback(result);
         }
@@ -134,7 +113,7 @@ namespace Facebook.Unity
         {
             IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
-            postCount = requestCount = 0;
+            postCount = 0;
         }
     }
 }

@@ -28,12 +28,6 @@ namespace Facebook.Unity
         string PostId { get; }
     }
 
-    public interface IAppRequestResult : IResult
-    {
-        string RequestID { get; }
-        IEnumerable<string> To { get; }
-    }
-
     public interface IAppInviteResult : IResult
     {
     }
@@ -66,12 +60,12 @@ namespace Facebook.Unity
     }
 
     /// <summary>One result type for every call; ResultDictionary is the raw JSON read back.</summary>
-    internal class StandInResult : ILoginResult, IGraphResult, IShareResult, IAppRequestResult, IAppInviteResult
+    internal class StandInResult : ILoginResult, IGraphResult, IShareResult, IAppInviteResult
     {
         public StandInResult(string raw)
         {
             RawResult = raw;
-            ResultDictionary = MiniJSON.Json.Deserialize(raw) as IDictionary<string, object>;
+            ResultDictionary = StandInJson.Deserialize(raw) as IDictionary<string, object>;
         }
 
         public string Error { get; set; }
@@ -81,8 +75,6 @@ namespace Facebook.Unity
         public AccessToken AccessToken { get; set; }
         public IList<object> ResultList { get; set; }
         public string PostId { get; set; }
-        public string RequestID { get; set; }
-        public IEnumerable<string> To { get; set; }
 
         public override string ToString()
         {

@@ -62,10 +62,10 @@ namespace Facebook.Unity
                 var user = me ? UserObject(token.UserId, StandInIdentity.NameOf(token.UserId), fields) : UserObject(friend.Id, friend.Name, fields);
                 if (me && fields.Any(f => f == "friends" || f.StartsWith("friends.", StringComparison.Ordinal) || f.StartsWith("friends{", StringComparison.Ordinal)))
                     user["friends"] = FriendList();
-                return new StandInResult(MiniJSON.Json.Serialize(user));
+                return new StandInResult(StandInJson.Serialize(user));
             }
             if (parts.Count == 2 && parts[1] == "friends")
-                return new StandInResult(MiniJSON.Json.Serialize(me ? FriendList() : new Dictionary<string, object> { { "data", new List<object>() } }));
+                return new StandInResult(StandInJson.Serialize(me ? FriendList() : new Dictionary<string, object> { { "data", new List<object>() } }));
             return Unsupported(method, string.Join("/", parts));
         }
 
@@ -96,7 +96,7 @@ namespace Facebook.Unity
         static StandInResult Error(string message, string type, long code)
         {
             var error = new Dictionary<string, object> { { "message", message }, { "type", type }, { "code", code } };
-            return new StandInResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "error", error } })) { Error = message };
+            return new StandInResult(StandInJson.Serialize(new Dictionary<string, object> { { "error", error } })) { Error = message };
         }
     }
 }

@@ -103,12 +103,6 @@ namespace ReportServer
             }
         }
 
-        /// <summary>Withdraws the device's access; its logins and session checks fail from now on.</summary>
-        public bool RemoveTester(string deviceId)
-        {
-            lock (sync) return deviceId != null && testers.Remove(deviceId);
-        }
-
         /// <summary>A copy of the registered tester, or null.</summary>
         public StoredTester GetTester(string deviceId)
         {
@@ -139,19 +133,6 @@ namespace ReportServer
         public StoredReport GetReport(int id)
         {
             lock (sync) { StoredReport report = Find(id); return report == null ? null : report.Copy(); }
-        }
-
-        /// <summary>Sets a report's status (e.g. "solving", "solved") and optionally its important flag, as a tester would.</summary>
-        public bool SetStatus(int reportId, string status, bool? important = null)
-        {
-            lock (sync)
-            {
-                StoredReport report = Find(reportId);
-                if (report == null) return false;
-                report.Status = status;
-                if (important.HasValue) report.Important = important.Value;
-                return true;
-            }
         }
 
         public StoredScreenshot GetScreenshot(int id)

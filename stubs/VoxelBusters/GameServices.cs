@@ -8,14 +8,10 @@ using System.Text;
 
 namespace VoxelBusters.NativePlugins
 {
-    public enum eLeaderboardTimeScope { TODAY, WEEK, ALL_TIME }
-
     /// <summary>Every callback is answered directly, within the call.</summary>
     public class GameServices
     {
         public delegate void LoadAchievementsCompletion(Achievement[] _achievements, string _error);
-
-        public delegate void GameServiceViewClosed(string _error);
 
         const string notAuthenticated = "The local user is not authenticated.";
 
@@ -32,30 +28,8 @@ namespace VoxelBusters.NativePlugins
             Report(_leaderboardGID, _score, _onCompletion);
         }
 
-        public void ReportScoreWithID(string _leaderboardID, long _score, Score.ReportScoreCompletion _onCompletion)
-        {
-            Report(_leaderboardID, _score, _onCompletion);
-        }
-
-        /// <summary>Same as ReportScoreWithGlobalID.</summary>
-        public void ReportScore(string _leaderboardGID, long _score, Score.ReportScoreCompletion _onCompletion = null)
-        {
-            Report(_leaderboardGID, _score, _onCompletion);
-        }
-
         /// <summary>_progressPercentage runs from 0 to 100.</summary>
         public void ReportProgressWithGlobalID(string _achievementGID, double _progressPercentage, Achievement.ReportProgressCompletion _onCompletion)
-        {
-            Report(_achievementGID, _progressPercentage, _onCompletion);
-        }
-
-        public void ReportProgressWithID(string _achievementID, double _progressPercentage, Achievement.ReportProgressCompletion _onCompletion)
-        {
-            Report(_achievementID, _progressPercentage, _onCompletion);
-        }
-
-        /// <summary>Same as ReportProgressWithGlobalID.</summary>
-        public void ReportProgressForAchievement(string _achievementGID, double _progressPercentage, Achievement.ReportProgressCompletion _onCompletion = null)
         {
             Report(_achievementGID, _progressPercentage, _onCompletion);
         }
@@ -67,17 +41,6 @@ namespace VoxelBusters.NativePlugins
             if (!localUser.IsAuthenticated) { _onCompletion(null, notAuthenticated); return; }
             var latest = reportedProgress.GroupBy(a => a.GlobalIdentifier).Select(g => g.Last()).ToArray();
             _onCompletion(latest, null);
-        }
-
-        /// <summary>Shows nothing: the view counts as closed at once.</summary>
-        public void ShowLeaderboardUIWithGlobalID(string _leaderboardGID, eLeaderboardTimeScope _timeScope, GameServiceViewClosed _onCompletion)
-        {
-            if (_onCompletion != null) _onCompletion(localUser.IsAuthenticated ? null : notAuthenticated);
-        }
-
-        public void ShowAchievementsUI(GameServiceViewClosed _onCompletion)
-        {
-            if (_onCompletion != null) _onCompletion(localUser.IsAuthenticated ? null : notAuthenticated);
         }
 
         void Report(string leaderboard, long value, Score.ReportScoreCompletion onCompletion)
@@ -116,12 +79,6 @@ namespace VoxelBusters.NativePlugins
 
         public delegate void SignOutCompletion(bool _success, string _error);
 
-        public delegate void LoadFriendsCompletion(User[] _users, string _error);
-
-        public delegate void LoadExternalAuthenticationCredentialsCompletion(ExternalAuthenticationCredentials _credentials, string _error);
-
-        const string notAuthenticated = "The local user is not authenticated.";
-
         internal LocalUser() : base(null, null) { }
 
         public bool IsAuthenticated { get; private set; }
@@ -157,22 +114,6 @@ namespace VoxelBusters.NativePlugins
             IsAuthenticated = false;
             Identifier = Name = null;
             if (_onCompletion != null) _onCompletion(true, null);
-        }
-
-        /// <summary>The friends in GameServicesTestHooks.Friends; none unless a test adds them.</summary>
-        public void LoadFriends(LoadFriendsCompletion _onCompletion)
-        {
-            if (_onCompletion == null) return;
-            if (!IsAuthenticated) { _onCompletion(null, notAuthenticated); return; }
-            _onCompletion(GameServicesTestHooks.Friends.Where(f => f != null).Select(f => new User(f.Id, f.Name)).ToArray(), null);
-        }
-
-        /// <summary>A server auth code made from the player id, for the game's server to sign in with.</summary>
-        public void LoadExternalAuthenticationCredentials(LoadExternalAuthenticationCredentialsCompletion _onCompletion)
-        {
-            if (_onCompletion == null) return;
-            if (!IsAuthenticated) { _onCompletion(null, notAuthenticated); return; }
-            _onCompletion(new ExternalAuthenticationCredentials(new AndroidExternalAuthenticationCredentials("4/StandIn" + Identifier)), null);
         }
 
         static string PlayerId()
@@ -227,38 +168,19 @@ namespace VoxelBusters.NativePlugins
         public override string ToString() { return string.Format("Achievement({0}: {1}%)", GlobalIdentifier, PercentageCompleted); }
     }
 
+    /// <summary>Only declared by the game (as a field it never fills); nothing here hands one out.</summary>
     public class ExternalAuthenticationCredentials
     {
-        internal ExternalAuthenticationCredentials(AndroidExternalAuthenticationCredentials android) { AndroidCredentials = android; }
-
-        public AndroidExternalAuthenticationCredentials AndroidCredentials { get; private set; }
     }
 
-    public class AndroidExternalAuthenticationCredentials
-    {
-        internal AndroidExternalAuthenticationCredentials(string serverAuthCode) { ServerAuthCode = serverAuthCode; }
-
-        public string ServerAuthCode { get; private set; }
-    }
-
-    /// <summary>The switches only a test sets (a failing or cancelled next sign-in, the player's friends) and what was reported.</summary>
+    /// <summary>The switches only a test sets (a failing or cancelled next sign-in) and what was reported.</summary>
     public static class GameServicesTestHooks
     {
-        public class Friend
-        {
-            public Friend(string id, string name) { Id = id; Name = name; }
-            public string Id { get; private set; }
-            public string Name { get; private set; }
-        }
-
         /// <summary>The next Authenticate answers (false, error) and signs nobody in; cleared by that attempt.</summary>
         public static bool NextAuthenticationFails;
 
         /// <summary>The next Authenticate answers (false, "...cancelled...") and signs nobody in; cleared by that attempt.</summary>
         public static bool NextAuthenticationCancelled;
-
-        /// <summary>What LocalUser.LoadFriends answers; empty unless a test fills it.</summary>
-        public static readonly List<Friend> Friends = new List<Friend>();
 
         /// <summary>Every score reported while signed in, in order.</summary>
         public static IReadOnlyList<Score> ReportedScores { get { return NPBinding.GameServices.reportedScores.AsReadOnly(); } }
@@ -270,7 +192,6 @@ namespace VoxelBusters.NativePlugins
         public static void Reset()
         {
             NextAuthenticationFails = NextAuthenticationCancelled = false;
-            Friends.Clear();
             NPBinding.ResetGameServices();
         }
     }

@@ -60,9 +60,11 @@ namespace VoxelBusters.NativePlugins
 
         public static event RegisterForRemoteNotificationCompletion DidFinishRegisterForRemoteNotificationEvent;
         public static event ReceivedNotificationResponse DidLaunchWithLocalNotificationEvent;
+#pragma warning disable CS0414 // subscribed to by the game, but nothing here raises them
         public static event ReceivedNotificationResponse DidLaunchWithRemoteNotificationEvent;
         public static event ReceivedNotificationResponse DidReceiveLocalNotificationEvent;
         public static event ReceivedNotificationResponse DidReceiveRemoteNotificationEvent;
+#pragma warning restore CS0414
 
         internal readonly List<CrossPlatformNotification> scheduled = new List<CrossPlatformNotification>();
         internal NotificationType registeredTypes;
@@ -99,9 +101,6 @@ namespace VoxelBusters.NativePlugins
 
         internal static void RaiseDidFinishRegister(string token, string error) { var h = DidFinishRegisterForRemoteNotificationEvent; if (h != null) h(token, error); }
         internal static void RaiseDidLaunchWithLocal(CrossPlatformNotification n) { var h = DidLaunchWithLocalNotificationEvent; if (h != null) h(n); }
-        internal static void RaiseDidLaunchWithRemote(CrossPlatformNotification n) { var h = DidLaunchWithRemoteNotificationEvent; if (h != null) h(n); }
-        internal static void RaiseDidReceiveLocal(CrossPlatformNotification n) { var h = DidReceiveLocalNotificationEvent; if (h != null) h(n); }
-        internal static void RaiseDidReceiveRemote(CrossPlatformNotification n) { var h = DidReceiveRemoteNotificationEvent; if (h != null) h(n); }
 
         internal static void ClearEvents()
         {
@@ -126,9 +125,6 @@ namespace VoxelBusters.NativePlugins
 
         public static void RaiseDidFinishRegisterForRemoteNotification(string deviceToken, string error) { NotificationService.RaiseDidFinishRegister(deviceToken, error); }
         public static void RaiseDidLaunchWithLocalNotification(CrossPlatformNotification n) { NotificationService.RaiseDidLaunchWithLocal(n); }
-        public static void RaiseDidLaunchWithRemoteNotification(CrossPlatformNotification n) { NotificationService.RaiseDidLaunchWithRemote(n); }
-        public static void RaiseDidReceiveLocalNotification(CrossPlatformNotification n) { NotificationService.RaiseDidReceiveLocal(n); }
-        public static void RaiseDidReceiveRemoteNotification(CrossPlatformNotification n) { NotificationService.RaiseDidReceiveRemote(n); }
 
         /// <summary>Back to the start: nothing scheduled or registered, no event handlers.</summary>
         public static void Reset()

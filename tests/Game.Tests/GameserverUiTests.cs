@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Beldera.Gameserver;
+using PlayFab;
 using Beldera.Persist;
 using Beldera.UI;
 using Facebook.Unity;
@@ -141,6 +142,27 @@ namespace Game.Tests
             Assert.True(Host.Program.Click("FacebookSignOut"));
             Assert.Equal(new[] { Platform.Facebook }, signedOut.ToArray());
             Assert.NotNull(GameObject.Find("Facebook"));
+        }
+
+        [Fact]
+        public void FriendsAreListedAndGameServicesReportScores()
+        {
+            SignIn("menu");
+            var rival = OtherPlayer("rival-device", "Rival", 100);
+            Assert.True(Host.Program.Click("Friends"));
+            RunFor(0.5f);
+            Assert.True(GameObject.Find("NoFriends") != null);
+            PlayFabServer.AddFriend(GameserverManager.LocalUser.id, rival);
+            Object.FindObjectOfType<FriendlistViewer>().Reload();
+            RunFor(0.5f);
+            Assert.Equal("Rival", Object.FindObjectsOfType<UIListItem>().Single().texts[0].text);
+
+            Assert.True(Host.Program.Click("GameServices"));
+            RunFor(0.5f);
+            Assert.True(GameserverManager.platform[Platform.GameService].IsSigned);
+            Assert.Null(GameObject.Find("GameServices"));
+            GameserverManager.LocalUser.UpdateAchievement("level_5", 1f);
+            Assert.Equal("achievement_mountaineer", GameServicesTestHooks.ReportedAchievementProgress.Single().GlobalIdentifier);
         }
 
         [Fact]
