@@ -16,11 +16,13 @@ public class ActivateFlash : BonusHandler
 	{
 		playerField = FindObjectOfType<ShieldField>();
 		flashMode = FindObjectOfType<FlashMode>();
+		connector = FindObjectOfType<BonusButtonConnector>();
 		appearCount = 0;
 	}
 
 	public override void action(Bonus info, bool consume = true)
 	{
+		this.info = info;
 		if (flashMode != null) {
 			flashMode.shieldStrength = 1;
 			flashMode.bonusDuration = info.bonus.GetLimit();

@@ -15,11 +15,13 @@ public class ActivateShield : BonusHandler {
 	{
 		playerField = FindObjectOfType<ShieldField>();
 		flashMode = FindObjectOfType<FlashMode>();
+		connector = FindObjectOfType<BonusButtonConnector>();
 		appearCount = 0;
 	}
 
 	public override void action(Bonus info, bool consume = true)
 	{
+		this.info = info;
 		if (playerField != null) {
 			lives = info.bonus.GetLimit();
 			playerField.Enable();

@@ -45,7 +45,7 @@ public class ContinueController : MonoBehaviour
     {
         get
         {
-            return Singleton<SceneSet, DestroyOnLoad>.Instance.ActualLevel.resurrectPrice;
+            return Singleton<SceneSet, DestroyOnLoad>.Instance.actualScene.resurrectPrice;
         }
     }
 

@@ -100,7 +100,10 @@ public class EndGameController : MonoBehaviour
 
     public void DoubleAdEnd()
     {
+        // The run's coins were already credited by SaveStats in End, so the doubled part is added.
+        int credited = Singleton<LevelStats, DestroyOnLoad>.Instance.CountTotalMoney();
         Singleton<LevelStats, DestroyOnLoad>.Instance.moneyBonusMultiplier = 2f;
+        Beldera.Money.MoneyManager.addCoins(Singleton<LevelStats, DestroyOnLoad>.Instance.CountTotalMoney() - credited);
         this.doubleCoins.gameObject.SetActive(false);
         var eventParams = new Dictionary<string, object> { { "placement", this.doubleCoinsPlacement } };
         Beldera.Gameserver.API.CustomEvent("advertisement_finished", eventParams);
@@ -148,7 +151,7 @@ public class EndGameController : MonoBehaviour
 		Debug.Log("trace--EndGameController--End");
 		var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		string ret_str = currentActivity.Call<string>("fullVideo", 0);
+		string ret_str = currentActivity?.Call<string>("fullVideo", 0);
 		
         ended = true;
         // The doubling offer needs an earlier permission, a ready ad and at least one coin won.

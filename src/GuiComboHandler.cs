@@ -137,7 +137,7 @@ public class GuiComboHandler : Singleton<GuiComboHandler>
 
             anim.Play(animationHideName);
         }
-        universalText.hideText();
+        universalText.hideText(true);
         showed = false;
     }
 

@@ -101,7 +101,7 @@ public class InGameLeaderboard : MonoBehaviour
     {
         // Shows entries while markers are available; stops at the first entry still beyond the
         // load range.
-        while (activeLabelCount <= pool.count)
+        while (activeLabelCount < pool.count)
         {
             if (entries.Count == 0) return;
 

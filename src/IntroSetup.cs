@@ -70,7 +70,7 @@ public class IntroSetup
         visualMessage = GuiUpdatableText.getById("universal");
         Invoker.InvokeDelayed(InitGestureShow, showHintDelay);
         Invoker.InvokeDelayed(BlendCameraBack, cameraBlendDuration1 + cameraBlendStart);
-        Invoker.InvokeDelayed(ResetCameraSetup, cameraBlendDuration1 + 1 + cameraBlendDuration2);
+        Invoker.InvokeDelayed(ResetCameraSetup, cameraBlendDuration1 + cameraBlendStart + cameraBlendDuration2);
 
         // Until the expected gesture arrives, only the scripted intro blocks are generated.
         strategyCombinator = PrescriptedStrategyCombinator.CreateInstance<PrescriptedStrategyCombinator>();

@@ -58,7 +58,8 @@ public class JumpResolver : MonoBehaviour {
 		noJump = 0,
 		waiting = 1,
 		inJump = 2,
-		disabled = 3
+		disabled = 3,
+		climb = 4
 	}
 
 	[System.Serializable]

@@ -104,7 +104,7 @@ public class Level : Singleton<Level, DestroyOnLoad>
     {
         if (!hasFocus && !Application.isEditor)
         {
-            if (LevelStats.Instance.gamePhase == LevelStats.GamePhase.RUNNING) pauseButton.onClick.Invoke();
+            if (LevelStats.Instance.gamePhase == GamePhases.Playing) pauseButton.onClick.Invoke();
         }
     }
 
@@ -112,7 +112,7 @@ public class Level : Singleton<Level, DestroyOnLoad>
     {
         if (pauseStatus && !Application.isEditor)
         {
-            if (LevelStats.Instance.gamePhase == LevelStats.GamePhase.RUNNING) pauseButton.onClick.Invoke();
+            if (LevelStats.Instance.gamePhase == GamePhases.Playing) pauseButton.onClick.Invoke();
         }
     }
 }

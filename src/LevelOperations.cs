@@ -369,7 +369,7 @@ public class LevelOperations : UnityEngine.Singleton<LevelOperations, UnityEngin
 
     /// <summary>
     /// Runs handlers whose context matches, plus all handlers when context is null and handlers
-    /// subscribed without a context. Deferred unsubscribes are not drained here.
+    /// subscribed without a context.
     /// </summary>
     public void call<T>(T type, GameObject context) where T : class, IBelderaEvent
     {
@@ -402,6 +402,14 @@ public class LevelOperations : UnityEngine.Singleton<LevelOperations, UnityEngin
         }
 
         processingCalls.Remove(typeof(T));
+        if (waitingActions.ContainsKey(eType))
+        {
+            var queue = waitingActions[eType];
+            while (queue.Count > 0)
+            {
+                queue.Dequeue()();
+            }
+        }
         if (Debug.isDebugBuild) { }
          }
 

@@ -18,17 +18,6 @@ public class LevelOperationsListener : MonoBehaviour
     }
     public UnityEvent action=new UnityEvent();
 
-    /// <summary>
-    /// OnEnable also subscribes, so on the first activation Invoke is registered twice and runs
-    /// twice per event, and one OnDisable removes only one of the two.
-    /// </summary>
-    public void Start()
-    {
-        // No null check here, unlike OnEnable, so an unselected event type is passed through as
-        // is.
-        UnityEngine.Singleton<LevelOperations, UnityEngine.DestroyOnLoad>.Instance.subscribe(eventName.SystemType, Invoke);
-    }
-
     public void OnEnable()
     {
         if (eventName.SystemType == null)

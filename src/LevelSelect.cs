@@ -89,10 +89,10 @@ public class LevelSelect : MonoBehaviour {
 			}
 			
 			if (dragging) {
-				// horizontalNormalizedPosition 0..1 times the level count gives a fractional page;
-				// e.g. 0.5 with 4 levels gives 2.0, and the fraction blends the colours of the two
+				// horizontalNormalizedPosition 0..1 times the last page index gives a fractional page;
+				// e.g. 0.5 with 4 levels gives 1.5, and the fraction blends the colours of the two
 				// nearest levels.
-				float tsel = levelScroll.horizontalNormalizedPosition * levels.Length;
+				float tsel = levelScroll.horizontalNormalizedPosition * (levels.Length - 1);
 				int min = Mathf.Clamp((int)tsel, 0, levels.Length - 1);
 				int max = Mathf.Clamp(Mathf.CeilToInt(tsel), 0, levels.Length - 1);
 				mb.setColor1(Color.Lerp(levels[min].background1, levels[max].background1, tsel % 1f));

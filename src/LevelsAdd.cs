@@ -20,6 +20,7 @@ public class LevelsAdd : BonusHandler
 	/// </summary>
 	public override void action(Bonus info, bool consume)
 	{
+		this.info = info;
 		debugCount = info.bonus.GetLimit();
 		for (int i = 0; i < debugCount; i++) {
 			Singleton<Level, DestroyOnLoad>.Instance.terrain.moveTerrainUp();

@@ -17,11 +17,10 @@ public class LifeListener : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Compares the layer index with the mask cast to int, so it matches only when the mask value
-	/// equals that index.
+	/// Reacts to objects on a layer of the layer mask.
 	/// </summary>
 	void OnCollisionEnter(Collision collider){
-		if(collider.gameObject.layer== (int)lc.layerToDetect)
+		if(((1 << collider.gameObject.layer) & lc.layerToDetect) != 0)
 		{
 			SetDie(collider.gameObject);
 		}
@@ -30,7 +29,7 @@ public class LifeListener : MonoBehaviour {
 		mycol.isTrigger = true;
 	}
 	void OnTriggerEnter(Collider collider) {
-		if(collider.gameObject.layer == (int)lc.layerToDetect) {
+		if(((1 << collider.gameObject.layer) & lc.layerToDetect) != 0) {
 			// Turning the trigger off makes later contact arrive as collisions instead.
 			mycol.isTrigger = false;
 			SetDie(collider.gameObject);

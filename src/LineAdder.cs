@@ -94,7 +94,7 @@ using UnityEngine;
                     TransformData.Zero,
                     front,
                     rear,
-                    top, "lineAdder" + i);
+                    top, "lineAdder" + i, true);
                 part.transform.eulerAngles = new Vector3 (0, i * 360f / Level.Instance.circleSteps);
                 var comp = part.transform.gameObject.AddComponent<TripleSideComponent>();
                 comp.front = part.transform;
@@ -190,9 +190,9 @@ using UnityEngine;
 
         void addBlock () {
 
-            // The build ends once the two sides meet, e.g. with 64 steps at counter 32, since
-            // 32*2+1 is 65.
-            if (counter * 2 + 1 >= Level.Instance.circleSteps)
+            // The build ends once the two sides have met, e.g. with 64 steps at counter 33, after
+            // counter 32 has shown the middle block.
+            if (counter * 2 > Level.Instance.circleSteps)
             {
                 CancelInvoke("addBlock");
                 inProgress = false;

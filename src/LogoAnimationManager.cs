@@ -47,7 +47,7 @@ public class LogoAnimationManager : MonoBehaviour {
 			}
 			if (initState == State.fadeIn) {
 				fadeIn();
-				// Returns early so the object stays active for fadeIn; the other states deactivate
+				// Returns early so the object stays active for fadeIn; hidden and showed deactivate
 				// it.
 				return;
 			}
@@ -58,6 +58,7 @@ public class LogoAnimationManager : MonoBehaviour {
 			}
 			if (initState == State.fadeOut) {
 				fadeOut();
+				return;
 			}
 		}
 		gameObject.SetActive(false);
@@ -70,6 +71,11 @@ public class LogoAnimationManager : MonoBehaviour {
         GameObject.Find("Menu canvas").transform.Find("Home").Find("no backup message").gameObject.SetActive(false);
         if (!enabled)
 			return;
+		Invoke("startFadeWhite", tetColorDelay);
+		Invoke("startRunAnimationShow", runAnimDelay);
+		foreach (LogoAnimation item in la) {
+			item.fadeIn();
+		}
 	}
 
 	void startFadeWhite() {

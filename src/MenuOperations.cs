@@ -92,6 +92,7 @@ public class MenuOperations : MonoBehaviour
 		Time.fixedDeltaTime = 0.066f;
 
 		cameraPositioner = FindObjectOfType<MenuCameraPositioner>();
+		Beldera.InApp.IAPStoreManager.Instance.Initialize();
 		onGameStart.Invoke();
 
 		foreach (Transform child in GameObject.Find("Menu canvas").transform.Find("Home").transform)

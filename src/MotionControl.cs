@@ -317,6 +317,7 @@ public class MotionControl : MonoBehaviour {
 		if (deltaPosition.magnitude > 1)
 		{
 			CLogger.Log<Matcher>("Too big step, ignoring move at this frame.");
+			worldMove = Vector3.zero;
 			return;
 		}
 

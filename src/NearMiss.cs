@@ -2,10 +2,10 @@ using UnityEngine;
 using PridaVia;
 
 public class NearMissEnd : BelderaEvent<NearMissEnd> { }
-public class NearMissStart : BelderaEvent<NearMissEnd> { }
+public class NearMissStart : BelderaEvent<NearMissStart> { }
 
 /// <summary>
-/// Tracks a possible near miss while a falling part stays in this trigger during the Running phase.
+/// Tracks a possible near miss while a falling part stays in this trigger during the Playing phase.
 /// With detectOnly off, it also slows time and blends the camera.
 /// </summary>
 public class NearMiss : MonoBehaviour
@@ -38,7 +38,7 @@ public class NearMiss : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		if (LevelStats.Instance.gamePhase == GamePhases.Running)
+		if (LevelStats.Instance.gamePhase == GamePhases.Playing)
 		{
 			if (!detectOnly)
 			{
@@ -53,7 +53,7 @@ public class NearMiss : MonoBehaviour
 				handler = other.GetComponent<PartHandler>();
 				ragdoll.enabled = true;
 				lastDisance = 100;
-				LevelOperations.Instance.call<NearMissEnd>(NearMissEnd.Default);
+				LevelOperations.Instance.call<NearMissStart>(NearMissStart.Default);
 			}
 		}
 	}
@@ -75,9 +75,9 @@ public class NearMiss : MonoBehaviour
 			Vector3 thisPos = transform.position;
 			thisPos = new Vector3(thisPos.x, 0, transform.position.z);
 			float thisDistance = Vector3.Distance(otherPos, thisPos);
-			// Ends when the game leaves Running, when the part moves away and is no longer first
+			// Ends when the game leaves Playing, when the part moves away and is no longer first
 			// in the player's column queue, or when it reports passed.
-			if (LevelStats.Instance.gamePhase != GamePhases.Running || (handler != null && columns != null && 
+			if (LevelStats.Instance.gamePhase != GamePhases.Playing || (handler != null && columns != null && 
 				((thisDistance > lastDisance && columns.activeFallings[mc.stepCorrected].Peek() != handler) || handler.isPassed())))
 			{
 				nearMissCheck();
@@ -89,7 +89,7 @@ public class NearMiss : MonoBehaviour
 	void nearMissCheck()
 	{
 		// Acts only on the first call after a start; later calls are ignored.
-		if (possibleNearMiss && LevelStats.Instance.gamePhase == GamePhases.Running)
+		if (possibleNearMiss && LevelStats.Instance.gamePhase == GamePhases.Playing)
 		{
 			ragdoll.enabled = false;
 			if (!detectOnly)

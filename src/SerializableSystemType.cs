@@ -31,6 +31,11 @@ public class SerializableSystemType
 		}
 	}
 
+	public string Name
+	{
+		get { return SystemType != null ? SystemType.Name : assemblyQualifiedName; }
+	}
+
 	public override string ToString()
 	{
 		return SystemType != null ? SystemType.FullName : assemblyQualifiedName;

@@ -114,7 +114,7 @@ public class TrickManager : BonusReceiver {
 				multiTrickCount++;
 				Debug.Log("setting multi trick to " + multiTrickCount);
 				this.trick = null;
-			} else if (jumpResolver.info.state == JumpResolver.JumpState.landing || trick != null) {
+			} else if (jumpResolver.info.state == JumpResolver.state.end || trick != null) {
 				addScore(this.trick.name, this.trick.score, this.trick.jumpScoreMultiplier);
 				Singleton<LevelOperations>.Instance.call(new TrickDone(this.trick));
 				multiTrickCount = 0;
@@ -124,7 +124,7 @@ public class TrickManager : BonusReceiver {
 
 		// A state that is not a trick replaces the pending trick only while landing, so non-trick
 		// states mid-air keep the pending trick alive.
-		if (jumpResolver.info.state == JumpResolver.JumpState.landing || trick != null) {
+		if (jumpResolver.info.state == JumpResolver.state.end || trick != null) {
 			this.trick = trick;
 		}
 	}
@@ -139,7 +139,7 @@ public class TrickManager : BonusReceiver {
 			}
 
             // landing after 50% of the animation.
-            if (mc.animator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.5f && !trick.multiCountable&& jumpResolver.info.state == JumpResolver.JumpState.landing) {
+            if (mc.animator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.5f && !trick.multiCountable&& jumpResolver.info.state == JumpResolver.state.end) {
 				if(trick.name != string.Empty) {
 					CLogger.Log<TrickManager>("Update");
 					addScore(trick.name, trick.score, trick.jumpScoreMultiplier);

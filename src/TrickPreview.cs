@@ -320,9 +320,9 @@ public class TrickPreview : MonoBehaviour
 		for (int j = 0; j < heights.Count; j ++) {
 			for (i = 0; i < heights[j] + mul; i ++) {
 				list.Add (new Vector2 (j - hook, i));
-				// The first column gets 4 more copies at k = 0..3 to the left, giving a run-up.
+				// The first column gets 4 more copies at k = 1..4 to the left, giving a run-up.
 				if(j == 0) {
-					for(int k = 0; k < 4; k++) {
+					for(int k = 1; k <= 4; k++) {
 						list.Add (new Vector2 (j - hook - k, i));
 					}
 				}

@@ -249,7 +249,7 @@ public class TutorialManager : MonoBehaviour
 											// items.
 											for (int c = 0; c < tested.terrain.Length+2; c++)
 											{
-												if (columns[CollisionResolver.normalizeStep(mc.stepCorrected + j * dir + c)].Peek() != null)
+												if (columns[CollisionResolver.normalizeStep(mc.stepCorrected + j * dir + c * dir)].Peek() != null)
 												{
 													return;
 												}

@@ -8,5 +8,10 @@ namespace Beldera
 		{
 			return Array.IndexOf(array, value) >= 0;
 		}
+
+		public static string Join<T>(string separator, T[] array)
+		{
+			return string.Join(separator, array);
+		}
 	}
 }

@@ -60,7 +60,7 @@ namespace Gesturator
                 int pos = CollisionResolver.normalizeStep(checkPosition.step + (i * direction));
                 if (
                     context.tm.testTerrain(pos, checkPosition.height,
-                        macro.parsedTerrain, direction, useRangeData: true))
+                        macro.parsedTerrain, direction, absoluteReference: true))
                 {
                     // How far ahead the terrain matched; added to the destination step by the
                     // condition.

@@ -120,7 +120,7 @@ namespace Gesturator
             // The landing step is only recomputed when there is no jump, the jump is a climb, or
             // the resolver does not modify the resolve point. Otherwise the previous value of
             // entry 1 is kept.
-            if (mc.jumpResolver.jump == null || mc.jumpResolver.jump.jumpType == JumpType.climb || !mc.jumpResolver.modifyResolvePoint)
+            if (mc.jumpResolver.jump == null || mc.jumpResolver.jump.jumpType == JumpResolver.JumpType.climb || !mc.jumpResolver.modifyResolvePoint)
             {
                 int pomVal = mc.terrain.localPredictedTerrain[0];
                 int index2direction = 0;
@@ -145,7 +145,7 @@ namespace Gesturator
 
                 // A non-climb jump that does not modify the resolve point lands on the current
                 // step.
-                if (!mc.jumpResolver.modifyResolvePoint && mc.jumpResolver.jump != null && mc.jumpResolver.jump.jumpType != JumpType.climb)
+                if (!mc.jumpResolver.modifyResolvePoint && mc.jumpResolver.jump != null && mc.jumpResolver.jump.jumpType != JumpResolver.JumpType.climb)
                 {
                     checkPositions[1].step = checkPositions[0].step;
                 }
@@ -199,7 +199,7 @@ namespace Gesturator
                 {
                     // The recursion ends because each call starts lower than the one before, and
                     // the terrain heights are finite.
-                    return resolveFallEndPosition(farEdgeStep, farEdgeHeight);
+                    return resolveFallEndPosition(farEdgeStep, lowEdgeHeight);
                 }
                 else if (lowEdgeHeight < farEdgeHeight)
                 {
@@ -284,6 +284,8 @@ namespace Gesturator
             // horizontal offset.
             direction = mc == null ? 0 : (int)mc.direction;
             updateGestureAllow(gestureCheckPerFrame);
+            // The player's menu is open while the pointer is held and closes on release.
+            if (this == userGesturator && Input.GetMouseButton(0) != gestEnabled) setGestEnable(Input.GetMouseButton(0));
             if (gestEnabled && !gestBlockedByTutorial)
             {
                 // move() runs when the touch moves, to begin a new gesture from END, or for 0.1 s
@@ -630,7 +632,7 @@ namespace Gesturator
                 gAnimator.addAnimation(gestureLeafs[i].hoverImage.transform, new ValueAnimator.GraphicColor(new Color(1, 1, 1, 0.3f)), 1, null, 0, null, TimeType.RealTime);
             }
 
-            actualGesture.resolveIfAllowed(false);
+            if (actualGesture != null) actualGesture.resolveIfAllowed(false);
 
             gAnimator.addAnimation(hoverImage.transform, new ValueAnimator.GraphicColor(new Color(1, 1, 1, 0.3f)), 1, null, 0, null, TimeType.RealTime);
 
@@ -644,7 +646,7 @@ namespace Gesturator
                 // An alias, when non-zero, is issued instead of the gesture's own code.
                 gestureInt = actualGesture.alias != 0 ? actualGesture.alias : actualGesture.gesture;
             }
-            CLogger.LogFormat<GesturatorRoot>("Ending gesture {0} (alias {2}), step after {3} allowed by {1}", actualGesture.gesture, actualGesture.allowedByCondition, gestureInt, actualGesture.stepAfterState);
+            if (actualGesture != null) CLogger.LogFormat<GesturatorRoot>("Ending gesture {0} (alias {2}), step after {3} allowed by {1}", actualGesture.gesture, actualGesture.allowedByCondition, gestureInt, actualGesture.stepAfterState);
 
             bool gestureUsed = false;
 
@@ -690,7 +692,7 @@ namespace Gesturator
 
                         // A gesture with stepAfterState adds a third check position for the state
                         // it leads to.
-                        if (actualGesture.stepAfterState != 0)
+                        if (actualGesture != null && actualGesture.stepAfterState != 0)
                             checkPositions = new CheckPosition[] { checkPositions[0], checkPositions[1], new CheckPosition(actualGesture.stepAfterState, actualGesture.destinationState, this) };
                         else
                             checkPositions = new CheckPosition[] { checkPositions[0], checkPositions[1] };
@@ -732,7 +734,7 @@ namespace Gesturator
         {
             actualGesture = waitingGesture;
             isnew = true;
-            gestureInt = actualGesture.gesture;
+            gestureInt = actualGesture.alias != 0 ? actualGesture.alias : actualGesture.gesture;
             if (waitingGesture.stepAfterState != 0)
                 checkPositions = new CheckPosition[] { checkPositions[0], checkPositions[1], new CheckPosition(waitingGesture.stepAfterState, waitingGesture.destinationState, this) };
             else

@@ -73,10 +73,10 @@ namespace Gesturator
                     actualGesture = gestureLeafs[i].gesture;
 
                     gAnimator.addAnimation(gestureLeafs[i].transform, new ValueAnimator.SvgColor(new Color(1, 1, 1, 0.3f)),
-                        1f, realtime: TimeType.RealTime);
+                        1f, timeType: TimeType.RealTime);
                 }
 
-                gAnimator.addAnimation(transform, new ValueAnimator.SvgColor(new Color(1, 1, 1, 0.3f)), 1f, realtime: TimeType.RealTime);
+                gAnimator.addAnimation(transform, new ValueAnimator.SvgColor(new Color(1, 1, 1, 0.3f)), 1f, timeType: TimeType.RealTime);
                 setInPath();
             }
         }

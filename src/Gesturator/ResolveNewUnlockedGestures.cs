@@ -39,22 +39,23 @@ namespace Gesturator
 
         private IEnumerator ResolveNewGesturesAsync()
         {
+            yield return Ninja.JumpToUnity;
             Database<GestureJSON.IAPJson> jsonDb = JSONBaseManager.getDatabase<GestureJSON.IAPJson>();
             if (jsonDb != null)
             {
                 Dictionary<string, SKU> inappData = IAPStoreManager.Instance.products;
-                foreach (KeyValuePair<string, GestureJSON.IAPJson> gsJson in jsonDb.data)
+                foreach (KeyValuePair<int, GestureJSON.IAPJson> gsJson in jsonDb.data)
                 {
                     // Entries with gestureUnlock 0 do not unlock a gesture.
                     if (gsJson.Value.gestureUnlock != 0)
                     {
-                        if (IAPStoreManager.Instance.IsPurchased(gsJson.Key))
+                        if (IAPStoreManager.Instance.IsPurchased(gsJson.Value.productId))
                         {
                             // isRead marks the purchase as announced, so each unlock popup shows
                             // once.
-                            if (!inappData[gsJson.Key].isRead)
+                            if (!inappData[gsJson.Value.productId].isRead)
                             {
-                                inappData[gsJson.Key].isRead = true;
+                                inappData[gsJson.Value.productId].isRead = true;
                                 InAppJson json = new InAppJson();
                                 var gs = Gesture.GetByCode(gsJson.Value.gestureUnlock);
                                 // Throws if no gesture has that code, since GetByCode returns

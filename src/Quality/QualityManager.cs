@@ -98,9 +98,8 @@ namespace Quality
             // dead band leaves the level unchanged.
             actualFramerate = frameCounter / time;
 
-            // This reads the backing field directly. If Quality has never been read, q is -1, and
-            // a good frame rate would raise it to 0.
-            int q = quality;
+            // Reading Quality loads the saved level first if it has not been read yet.
+            int q = Quality;
             if (actualFramerate < (targetFrameRate - 4))
             {
                 if (q > 0)

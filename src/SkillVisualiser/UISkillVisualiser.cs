@@ -24,6 +24,7 @@ using Beldera.Money;
 using Beldera.Gameserver.Win;
 using Beldera.Challenges;
 using TMPro;
+using Info = Beldera.Tetrun.Info;
 
 namespace SkillVisualiser
 {
@@ -199,7 +200,7 @@ namespace SkillVisualiser
         {
             if (hovered != null && state == TricksLayoutState.trickList)
             {
-                hoverTrick(hovered.name);
+                hoverTrick(hovered.texts[0].text);
             }
             repaintAll();
         }
@@ -539,7 +540,7 @@ namespace SkillVisualiser
                     // The first svg image of an item marks the trick that the current challenge
                     // asks for.
                     if (trick.name.Equals(trickNameInChallenge))
-                        litem.svgImages[0].gameObject.SetActive(true);
+                        litem.vectorImages[0].gameObject.SetActive(true);
                 }
                 valAnimation.Invoke("headerHide");
                 valAnimation.Invoke("listShow");
@@ -854,8 +855,8 @@ namespace SkillVisualiser
                             if (hovered != null)
                             {
 
-                                hovered.colors[0].color = purchasedTrickColor;
-                                hovered.colors[1].color = purchasedTrickTextColor;
+                                hovered.background.color = purchasedTrickColor;
+                                foreach (TMP_Text text in hovered.texts) text.color = purchasedTrickTextColor;
                                 hovered.texts[1].SetTranslatedText(actualTrick.userData >= 1 ? purchasedText : "^ {0}|" + actualTrick.price);
                                 hoverTrick(actualTrick.name);
                             }

@@ -10,10 +10,15 @@ namespace TMPro
 
         public float fontSize { get; set; } = 36f;
 
+        public FontStyles fontStyle { get; set; }
+
         public TMP_FontAsset font { get; set; }
 
         public void SetText(string value) { text = value; }
     }
+
+    [System.Flags]
+    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
 
     public class TextMeshProUGUI : TMP_Text { }
 

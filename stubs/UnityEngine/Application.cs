@@ -23,6 +23,9 @@ namespace UnityEngine
 
         public static string version { get { return "1.0"; } }
 
+        /// <summary>The app's package name on the phone.</summary>
+        public static string identifier { get { return "com.beldera.tetrun"; } }
+
         /// <summary>Calls a function of the web page around a web build; a phone has none.</summary>
         public static void ExternalCall(string functionName, params object[] args) { }
 

@@ -5,15 +5,15 @@ namespace UnityEngine
 {
     public sealed class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
     /// <summary>AddComponent adds the required component first when the object lacks it.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public readonly Type type;
+        public readonly Type type, type2;
         public RequireComponent(Type requiredComponent) { type = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { type = requiredComponent; type2 = requiredComponent2; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

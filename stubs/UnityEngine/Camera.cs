@@ -24,6 +24,23 @@ namespace UnityEngine
             return new Vector3((x + 1f) * 0.5f * pixelWidth, (y + 1f) * 0.5f * pixelHeight, p.z);
         }
 
+        public float nearClipPlane { get; set; } = 0.3f;
+
+        /// <summary>The ray from the near plane through the pixel (x and y from the bottom left).</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            float x = position.x / pixelWidth * 2f - 1f, y = position.y / pixelHeight * 2f - 1f;
+            if (orthographic)
+            {
+                var origin = transform.position + transform.right * (x * orthographicSize * aspect) + transform.up * (y * orthographicSize)
+                    + transform.forward * nearClipPlane;
+                return new Ray(origin, transform.forward);
+            }
+            float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            var direction = transform.rotation * new Vector3(x * halfHeight * aspect, y * halfHeight, 1f);
+            return new Ray(transform.position + direction * nearClipPlane, direction);
+        }
+
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
         public float aspect { get { return (float)Screen.width / Screen.height; } }

@@ -21,6 +21,8 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 
+        public Component[] GetComponentsInChildren(System.Type type, bool includeInactive = false) { return gameObject.GetComponentsInChildren(type, includeInactive); }
+
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
     }
 }

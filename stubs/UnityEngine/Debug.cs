@@ -63,5 +63,9 @@ namespace UnityEngine
 
         /// <summary>Pauses the editor; a player has no editor, so it does nothing.</summary>
         public static void Break() { }
+
+        /// <summary>A line seen only in the editor's scene view: nothing is drawn.</summary>
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
     }
 }

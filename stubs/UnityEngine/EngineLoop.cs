@@ -1,5 +1,5 @@
 // Part of the engine stand-in (not a Unity API): the player loop that the host and the tests drive.
-// Each frame: scene loads, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame,
+// Each frame: scene loads, Start, FixedUpdate, Update, Invoke, coroutines, the animators, LateUpdate, end of frame,
 // then the destruction of objects passed to Destroy.
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,8 @@ namespace UnityEngine
 
         static EngineLoop() { Time.Reset(); }
 
-        /// <summary>Forgets every object, scene, coroutine and stored preference and sets the time to zero.</summary>
+        /// <summary>Forgets every object, scene, coroutine and stored preference, sets the time to zero, and starts the
+        /// ad and billing stand-ins afresh (not initialized, nothing bought).</summary>
         public static void Reset()
         {
             foreach (var go in GameObject.all)
@@ -35,6 +36,7 @@ namespace UnityEngine
             GameObject.all.Clear();
             assets.Clear();
             behaviours.Clear();
+            Animator.all.Clear();
             pendingDestroy.Clear();
             Coroutines.Clear();
             SceneManager.Reset();
@@ -42,6 +44,8 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Reload();
             Resources.Clear();
+            Advertisements.Advertisement.Reset();
+            Purchasing.BillingTestHooks.Reset();
             fixedTime = 0f;
             QuitRequested = false;
         }
@@ -63,6 +67,7 @@ namespace UnityEngine
             SendToRunning("Update");
             RunInvocations();
             Coroutines.Process(false);
+            Animator.Animate();
             SendToRunning("LateUpdate");
             Coroutines.Process(true);
             foreach (var pending in pendingDestroy.ToArray())

@@ -6,5 +6,7 @@ namespace UnityEngine
         public static void Label(Rect position, string text) { }
 
         public static bool Button(Rect position, string text) { return false; }
+
+        public static string TextArea(Rect position, string text) { return text; }
     }
 }

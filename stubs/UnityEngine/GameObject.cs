@@ -79,7 +79,8 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return type.IsInstanceOfType(transform) ? transform : ReplaceTransform(type);
             if (addRequired)
                 foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    if (!required.type.IsAbstract && GetComponent(required.type) == null) AddComponent(required.type);
+                    foreach (var t in new[] { required.type, required.type2 })
+                        if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
             var component = (Component)Activator.CreateInstance(type, true);
             Attach(component);
             EngineLoop.ComponentAdded(component);
@@ -121,6 +122,11 @@ namespace UnityEngine
             var found = new List<T>();
             Collect(this, includeInactive, found);
             return found.ToArray();
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            return GetComponentsInChildren<Component>(includeInactive).Where(type.IsInstanceOfType).ToArray();
         }
 
         static void Collect<T>(GameObject go, bool includeInactive, List<T> found)

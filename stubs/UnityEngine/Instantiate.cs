@@ -58,7 +58,8 @@ namespace UnityEngine
             {
                 root = CopyTree(go, map);
                 root.name = go.name + "(Clone)";
-                foreach (var pair in map) CopyFields(pair.Key, pair.Value, map);
+                foreach (var pair in map)
+                    if (!(pair.Key is GameObject)) CopyFields(pair.Key, pair.Value, map);
                 if (parent != null) root.transform.SetParent(parent, false);
             }
             finally
@@ -101,8 +102,12 @@ namespace UnityEngine
             return engineType || f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
 
+        /// <summary>Copies the serialized fields, calling ISerializationCallbackReceiver around it as the engine's
+        /// serialization does.</summary>
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
+            var receiver = from as ISerializationCallbackReceiver;
+            if (receiver != null) receiver.OnBeforeSerialize();
             for (var t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component)
                  && t != typeof(Object) && t != typeof(Transform) && t != typeof(object); t = t.BaseType)
             {
@@ -110,6 +115,8 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(Fields))
                     if (Serialized(f, engineType)) f.SetValue(to, Copy(f.GetValue(from), map, engineType));
             }
+            receiver = to as ISerializationCallbackReceiver;
+            if (receiver != null) receiver.OnAfterDeserialize();
         }
 
         static object Copy(object value, Dictionary<Object, Object> map, bool engineType)
@@ -136,6 +143,13 @@ namespace UnityEngine
                 return copy;
             }
             var type = value.GetType();
+            var dictionary = value as IDictionary;
+            if (dictionary != null && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                var copy = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry entry in dictionary) copy[Copy(entry.Key, map, engineType)] = Copy(entry.Value, map, engineType);
+                return copy;
+            }
             if (value is IList && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type);

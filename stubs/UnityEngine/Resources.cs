@@ -29,20 +29,15 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
-            var key = type.FullName + ":" + path;
+            // An asset is one object, whatever type it is asked for as; text is the file's other face.
+            var key = (typeof(ScriptableObject).IsAssignableFrom(type) ? "asset:" : "text:") + path;
             Object asset;
-            if (loaded.TryGetValue(key, out asset) && asset != null) return asset;
+            if (loaded.TryGetValue(key, out asset) && asset != null) return type.IsInstanceOfType(asset) ? asset : null;
             var dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? string.Empty);
             if (!Directory.Exists(dir)) return null;
             var file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault();
             if (file == null) return null;
-            asset = Make(file, type);
-            if (asset != null)
-            {
-                asset.name = Path.GetFileName(path);
-                loaded[key] = asset;
-            }
-            return asset;
+            return Make(file, type, path, key);
         }
 
         public static Object[] LoadAll(string path, Type type)
@@ -53,7 +48,7 @@ namespace UnityEngine
                 .Where(o => o != null).Distinct().ToArray();
         }
 
-        static Object Make(string file, Type type)
+        static Object Make(string file, Type type, string path, string key)
         {
             var text = File.ReadAllText(file);
             if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -62,11 +57,17 @@ namespace UnityEngine
                 var named = Newtonsoft.Json.Linq.JObject.Parse(text)["$type"];
                 if (named != null) type = Type.GetType((string)named, true);
                 var instance = ScriptableObject.Create(type);
+                instance.name = Path.GetFileName(path);
+                // Registered before its fields are read, so a reference inside the asset to itself finds it.
+                loaded[key] = instance;
                 Serialization.Populate(text, instance);
                 ScriptableObject.Wake(instance);
                 return instance;
             }
-            return type.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(text) : null;
+            if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
+            var textAsset = new TextAsset(text) { name = Path.GetFileName(path) };
+            loaded[key] = textAsset;
+            return textAsset;
         }
     }
 }

@@ -35,6 +35,17 @@ namespace UnityEngine
                 return property;
             }
 
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                var contract = base.CreateContract(objectType);
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+                {
+                    contract.OnSerializingCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+                    contract.OnDeserializedCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+                }
+                return contract;
+            }
+
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 var contract = base.CreateObjectContract(objectType);
@@ -59,11 +70,32 @@ namespace UnityEngine
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
         }
 
+        /// <summary>A layer mask is read from its number or from its field ({"m_Mask": number}).</summary>
+        class LayerMaskConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) { return objectType == typeof(LayerMask); }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Integer) return (LayerMask)Convert.ToInt32(reader.Value);
+                var mask = Newtonsoft.Json.Linq.JObject.Load(reader)["m_Mask"];
+                return (LayerMask)(mask == null ? 0 : (int)mask);
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                writer.WriteStartObject();
+                writer.WritePropertyName("m_Mask");
+                writer.WriteValue(((LayerMask)value).value);
+                writer.WriteEndObject();
+            }
+        }
+
         internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new EngineContractResolver(),
             ObjectCreationHandling = ObjectCreationHandling.Replace,
-            Converters = { new AssetReferenceConverter() },
+            Converters = { new AssetReferenceConverter(), new LayerMaskConverter() },
         };
 
         internal static void Populate(string json, object target) { JsonConvert.PopulateObject(json, target, Settings); }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's textures: a texture holds its size and its pixels stay blank;
-// EncodeToPNG writes a real PNG of that size, so a screenshot is a blank image.
+// Stand-in for the Unity engine's textures: a texture holds its size and the pixels set on it (blank until
+// then); EncodeToPNG writes a real blank PNG of that size, so a screenshot is a blank image.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
-    public class Texture2D : Object
+    public class Texture2D : Texture
     {
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 
@@ -19,8 +19,21 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public int width { get; private set; }
-        public int height { get; private set; }
+        Color[] pixels;
+
+        /// <summary>The pixel's colour: blank (clear) until SetPixel writes it; coordinates are clamped.</summary>
+        public Color GetPixel(int x, int y)
+        {
+            if (pixels == null || width <= 0 || height <= 0) return new Color(0f, 0f, 0f, 0f);
+            return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x < 0 || y < 0 || x >= width || y >= height) return;
+            if (pixels == null) pixels = new Color[width * height];
+            pixels[y * width + x] = color;
+        }
 
         public void ReadPixels(Rect source, int destX, int destY) { }
 

@@ -60,7 +60,12 @@ namespace UnityEngine
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
+        public Vector3 InverseTransformDirection(Vector3 direction) { return Inverse(rotation) * direction; }
+
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
+
+        /// <summary>Turns by the angle (degrees) around the axis given in the object's own space.</summary>
+        public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
         public void LookAt(Transform target) { LookAt(target.position); }
 
@@ -73,14 +78,14 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             if (parentTransform == null) return;
-            parentTransform.children.Remove(this);
+            parentTransform.children.RemoveAll(c => ReferenceEquals(c, this));
             parentTransform.children.Add(this);
         }
 
         public void SetAsFirstSibling()
         {
             if (parentTransform == null) return;
-            parentTransform.children.Remove(this);
+            parentTransform.children.RemoveAll(c => ReferenceEquals(c, this));
             parentTransform.children.Insert(0, this);
         }
 
@@ -112,7 +117,7 @@ namespace UnityEngine
             bool was = gameObject.activeInHierarchy;
             Vector3 worldPosition = position, worldScale = lossyScale;
             Quaternion worldRotation = rotation;
-            if (parentTransform != null) parentTransform.children.Remove(this);
+            if (parentTransform != null) parentTransform.children.RemoveAll(c => ReferenceEquals(c, this));
             parentTransform = newParent;
             if (newParent != null)
             {
@@ -131,14 +136,14 @@ namespace UnityEngine
         internal void TakeOver(Transform replacement)
         {
             replacement.parentTransform = parentTransform;
-            if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(this)] = replacement;
+            if (parentTransform != null) parentTransform.children[parentTransform.children.FindIndex(c => ReferenceEquals(c, this))] = replacement;
             replacement.children.AddRange(children);
             foreach (var child in children) child.parentTransform = replacement;
         }
 
         internal void Detach()
         {
-            if (parentTransform != null) parentTransform.children.Remove(this);
+            if (parentTransform != null) parentTransform.children.RemoveAll(c => ReferenceEquals(c, this));
             parentTransform = null;
         }
 

@@ -8,7 +8,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// The game's static fields as a new process starts with them, so one test process can play several runs:
-    /// values are put back, and objects the fields were made with are made again.
+    /// values are put back, and the empty collections and the game's own objects they were made with are made again.
     /// </summary>
     static class StaticState
     {
@@ -30,8 +30,10 @@ namespace Game.Tests
             {
                 var value = pair.Value;
                 var type = value == null ? null : value.GetType();
-                if (type != null && !type.IsValueType && !(value is string) && !(value is Delegate) && !(value is Array)
-                    && type.GetConstructor(Type.EmptyTypes) != null)
+                bool emptyCollection = value is System.Collections.IEnumerable && !(value is string) && !(value is Array)
+                    && !((System.Collections.IEnumerable)value).GetEnumerator().MoveNext();
+                bool gameObject = type != null && type.Assembly == typeof(Levels.GameInitializer).Assembly && !type.IsValueType;
+                if ((emptyCollection || gameObject) && type.GetConstructor(Type.EmptyTypes) != null)
                     value = Activator.CreateInstance(type);
                 pair.Key.SetValue(null, value);
             }

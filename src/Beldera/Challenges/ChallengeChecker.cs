@@ -368,4 +368,12 @@ namespace Beldera.Challenges {
             return tempCustom;
         }
     }
+
+    /// <summary>
+    /// Watches the player for one kind of challenge; Check arms it with the current challenge, or
+    /// disables it when the challenge is of another kind.
+    /// </summary>
+    public abstract class ChallengeChecker : MonoBehaviour {
+        public abstract void Check(Challenge challenge);
+    }
 }

@@ -44,7 +44,8 @@ namespace Beldera.Guide
 
 		public void OnDestroy()
 		{
-
+			instances.Remove(this);
+			PersistData.Unsubscribe(guidePrefix + "step", DisableIfLogged);
 		}
 
 		int Step

@@ -29,6 +29,7 @@ namespace Beldera.InApp
 		protected IExtensionProvider extensions;
 
 		public Dictionary<string, bool> nonConsumable = new Dictionary<string, bool>();
+		public Dictionary<string, SKU> products = new Dictionary<string, SKU>();
 
 		public NonConsumableStatusChanged nonConsumableStatusChanged;
 		static bool callbackInitialized = false;
@@ -52,6 +53,19 @@ namespace Beldera.InApp
 		{
 			catalog = ProductCatalog.LoadDefaultCatalog();
 			nonConsumable = new Dictionary<string, bool>();
+			foreach (var item in catalog.allProducts)
+				products[item.id] = new SKU(item.id);
+		}
+
+		/// <summary>
+		/// Starts Unity IAP with every product of the catalog; the store answers to this manager.
+		/// </summary>
+		public void Initialize()
+		{
+			var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+			foreach (var item in catalog.allProducts)
+				builder.AddProduct(item.id, item.type);
+			UnityPurchasing.Initialize(this, builder);
 		}
 
 		public static IAPStoreManager Instance
@@ -108,8 +122,8 @@ namespace Beldera.InApp
 		/// <param name="product">Product.</param>
 		public bool IsPurchased(string product)
 		{
-			// Ownership comes from UE.ASDK, not from nonConsumable.
-			return UE.ASDK.instance.check_isPurchased(product);
+			// Owned when a purchase through the store saved its flag, or when UE.ASDK recorded it.
+			return Singleton<PersistData, DontDestroyOnLoad>.Instance.Get<int>(ToStoredKey(product)) == 1 || UE.ASDK.instance.check_isPurchased(product);
 		}
 
 		public void AddObject(IIAPStoreObject obj)

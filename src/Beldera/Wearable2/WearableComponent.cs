@@ -69,7 +69,7 @@ namespace Beldera.Wearable2
             RenderTexture result = new RenderTexture(TEXTURE_SIZE, TEXTURE_SIZE, 0);
             // Union of the categories of all worn items, built before any part is spawned so a
             // part's category condition sees the whole outfit, not only earlier items.
-            Category c = Category.All;
+            Category c = Category.None;
 
             for (int i = 0; i < toLoad.Length; i++) {
                 if (toLoad[i] != null)
@@ -214,7 +214,7 @@ namespace Beldera.Wearable2
             Item item = cloth.GetItem(id);
 
             List<int> ids = new List<int>(wearedIds);
-            if (item.layer.mode == LayerSetMode.RemoveOthers) {
+            if (item.layer.mode == LayerMode.RemoveOthers) {
                 for (int i = 0; i < wearedIds.Length; i++) {
                     if (cloth.GetItem(wearedIds[i]).layer == item.layer) {
                         ids.Remove(wearedIds[i]);

@@ -1,0 +1,6 @@
+namespace Beldera.Difficulty
+{
+    internal static class Placeholder
+    {
+    }
+}

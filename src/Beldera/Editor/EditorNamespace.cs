@@ -1,0 +1,6 @@
+namespace Beldera.Editor
+{
+    internal static class EditorNamespace
+    {
+    }
+}

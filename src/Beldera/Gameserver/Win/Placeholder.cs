@@ -1,0 +1,6 @@
+namespace Beldera.Gameserver.Win
+{
+	internal static class Placeholder
+	{
+	}
+}

@@ -1,0 +1,4 @@
+namespace Beldera.InApp
+{
+	public delegate void NonConsumableStatusChanged(string productId, bool purchased);
+}

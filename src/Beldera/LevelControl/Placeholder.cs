@@ -1,0 +1,6 @@
+namespace Beldera.LevelControl
+{
+    internal static class Placeholder
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Invo
+{
+    internal static class Placeholder
+    {
+    }
+}

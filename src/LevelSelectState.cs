@@ -1,0 +1,7 @@
+/// <summary>
+/// The page the level select shows: the level carousel or the bonus picker.
+/// </summary>
+public enum LevelSelectState {
+	level,
+	bonuses
+}

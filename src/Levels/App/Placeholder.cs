@@ -1,0 +1,6 @@
+namespace Levels.App
+{
+	internal static class Placeholder
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Services
+{
+	internal static class Placeholder
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Tetrun
+{
+    internal static class Placeholder
+    {
+    }
+}
