@@ -19,7 +19,7 @@ using ValueAnimator;
 
 namespace Host
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         /// <summary>A tester's build: the boot scene holds the bug reporter, and the menu its windows.</summary>
         public static bool Tester;
@@ -29,6 +29,7 @@ namespace Host
             SceneManager.RegisterBuilder("boot", Boot);
             SceneManager.RegisterBuilder("menu", Menu);
             SceneManager.RegisterBuilder("game", Game);
+            SceneManager.RegisterBuilder("permanent", Permanent);
         }
 
         static GameObject Child(GameObject parent, string name)
@@ -44,6 +45,7 @@ namespace Host
             var local = persist.AddComponent<Beldera.Persist.DataStoreConnector>();
             var cloud = persist.AddComponent<PlayFabConnector>();
             persist.AddComponent<PersistData>().connectors = new Connector[] { local, cloud };
+            persist.AddComponent<Quality.QualityManager>();
 
             var loaderObject = new GameObject("LevelLoader");
             var loader = loaderObject.AddComponent<LevelLoader>();
@@ -66,6 +68,7 @@ namespace Host
                 debugger.settings = SingletonScriptable<DebuggerSettings>.Instance;
                 debugger.lastError = Label(Ui(null, "Debug canvas"), "LastError");
             }
+            PlayBoot();
         }
 
         public static void Menu()
@@ -79,13 +82,14 @@ namespace Host
             var home = Ui(canvas, "Home");
             Ui(home, "menu canvas");
             Ui(home, "no backup message");
+            var logo = Logo(home, animator);
             var coins = Ui(home, "Coins").AddComponent<GuiStoredIntViewer>();
             coins.text = coins.gameObject.AddComponent<TextMeshProUGUI>();
             coins.intToView = Beldera.Money.MoneyManager.moneyKey;
             coins.postfix = " coins";
             var store = StoreWindow(canvas);
-            ButtonObject(home, "Store", "store").GetComponent<Button>().onClick.AddListener(store.showStore);
             var operations = new GameObject("MenuOperations").AddComponent<MenuOperations>();
+            ButtonObject(home, "Store", "store").GetComponent<Button>().onClick.AddListener(() => operations.InvokeOperation(MenuOperation.StoreShow));
             operations.operations = new[]
             {
                 new MenuOperations.Operation { name = MenuOperation.HomeShow, actions = new UnityEvent() },
@@ -97,24 +101,14 @@ namespace Host
             var invoker = settings.AddComponent<PopupWindowInvoker>();
             invoker.content = LanguagePopup();
             invoker.header = "language";
-            settings.GetComponent<Button>().onClick.AddListener(invoker.Invoke);
+            settings.GetComponent<Button>().onClick.AddListener(() => operations.InvokeOperation(MenuOperation.SettingsShow));
             Overlays(canvas, animator);
             new GameObject("Exit").AddComponent<ExitOnDoubleBack>();
-            Gameserver(home);
+            Gameserver(home, operations);
+            MenuGestures(canvas, home);
+            MenuFlow(canvas, home);
             if (Tester) Reports(home);
-        }
-
-        public static void Game()
-        {
-            new GameObject("LevelMessages").AddComponent<LevelMessageProccessor>().proccesses = new MessageProccess[0];
-            ValAnimator animator;
-            var canvas = Canvas("Game canvas", out animator);
-            var message = Ui(canvas, "Message");
-            message.AddComponent<TextMeshProUGUI>();
-            message.AddComponent<GuiUpdatableTextAnimated>().id = "universal";
-            Overlays(canvas, animator);
-            new GameObject("Nicknames").AddComponent<NicknameGenerator>().defaultNames = Nicknames;
-            new GameObject("Analytics").AddComponent<UserAnalytics>();
+            MenuViews(new MenuScene { canvas = canvas, home = home, animator = animator, operations = operations, store = store, languages = invoker, logo = logo });
         }
 
         const string Nicknames = "Runner;Jumper;Climber;Dasher;Sprinter";
@@ -127,7 +121,7 @@ namespace Host
         }
 
         /// <summary>The player's profile, leaderboard, achievements, sign-in and promo code in the menu.</summary>
-        static void Gameserver(GameObject home)
+        static void Gameserver(GameObject home, MenuOperations operations)
         {
             new GameObject("Nicknames").AddComponent<NicknameGenerator>().defaultNames = Nicknames;
             new GameObject("Analytics").AddComponent<UserAnalytics>();
@@ -141,12 +135,12 @@ namespace Host
             };
             var byData = achievements.AddComponent<AchievementsByUserData>();
             byData.checkOnStart = true;
-            byData.userDataKey = "tricks";
-            byData.achievements = new[] { new AchievementsByUserData.AchievementSetup { key = "tricks_10", value = 10, asProgress = true } };
+            byData.userDataKey = "skill";
+            byData.achievements = new[] { new AchievementsByUserData.AchievementSetup { key = "skill_100", value = 100, asProgress = true } };
 
             var stats = StatsWindow();
             Opens(home, "Profile", stats.gameObject, "profile");
-            var leaderboard = LeaderboardPage(home, stats);
+            LeaderboardPage(home.transform.parent.gameObject, stats, operations);
             var friends = Ui(home, "FriendsPage", false);
             ButtonObject(friends, "CloseFriends", "close").GetComponent<Button>().onClick.AddListener(() => friends.SetActive(false));
             var friendList = Ui(friends, "FriendList").AddComponent<FriendlistViewer>();
@@ -159,7 +153,7 @@ namespace Host
             games.AddComponent<PlatformStatusEnabler>().platform = Platform.GameService;
             games.GetComponent<PlatformStatusEnabler>().showIfSigned = false;
             games.GetComponent<Button>().onClick.AddListener(() => GameserverManager.SignIn(Platform.GameService));
-            ButtonObject(home, "Leaderboard", "leaderboard").GetComponent<Button>().onClick.AddListener(() => leaderboard.SetActive(true));
+            ButtonObject(home, "Leaderboard", "leaderboard").GetComponent<Button>().onClick.AddListener(() => operations.InvokeOperation(MenuOperation.LeaderboardShow));
             Opens(home, "AchievementList", AchievementsWindow(), "achievements");
             Opens(home, "PromoCode", PromoWindow(), "promo code");
             var facebook = ButtonObject(home, "Facebook", "facebook");
@@ -219,8 +213,11 @@ namespace Host
                 new UIStatsWindow.Stat { value = Label(window, "BestCombo"), key = "BEST_COMBO" },
                 new UIStatsWindow.Stat { value = Label(window, "PlayTime"), key = "TOTAL_PLAYTIME", isTime = true },
             };
-            stats.userData = new[] { new UIStatsWindow.UserData { value = Label(window, "Tricks"), key = "tricks", defaultValue = "0" } };
-            stats.wheelData = new UIStatsWindow.WheelData[0];
+            stats.userData = new UIStatsWindow.UserData[0];
+            stats.wheelData = new[]
+            {
+                new UIStatsWindow.WheelData { value = Label(window, "SkillShare"), key = "skill", postfix = "%", mask = Ui(window, "SkillWheel").AddComponent<Image>(), max = 100f },
+            };
             stats.achievementsCountText = Label(window, "AchievementCount");
             stats.achievementsMask = Ui(window, "AchievementBar").AddComponent<Image>();
             stats.progressCounter = Label(window, "Progress");
@@ -233,11 +230,11 @@ namespace Host
             return stats;
         }
 
-        /// <summary>The leaderboard page of the menu, hidden until it is opened; a row opens that player's stats.</summary>
-        static GameObject LeaderboardPage(GameObject home, UIStatsWindow stats)
+        /// <summary>The leaderboard view of the menu, hidden until it is opened; a row opens that player's stats.</summary>
+        static GameObject LeaderboardPage(GameObject canvas, UIStatsWindow stats, MenuOperations operations)
         {
-            var page = Ui(home, "LeaderboardPage", false);
-            ButtonObject(page, "CloseLeaderboard", "close").GetComponent<Button>().onClick.AddListener(() => page.SetActive(false));
+            var page = Ui(canvas, "LeaderboardPage", false);
+            ButtonObject(page, "CloseLeaderboard", "close").GetComponent<Button>().onClick.AddListener(() => operations.InvokeOperation(MenuOperation.HomeShow));
             var board = Ui(page, "Board").AddComponent<LeaderboardViewer>();
             board.leaderboardKey = "TOTAL_SCORE";
             board.global = true;

@@ -12,7 +12,7 @@ public class CollisionResolver : MonoBehaviour
 {
     /// <summary>
     /// How a body point touches the terrain: from above (vertical), against a column's side
-    /// (horizontal) or on its edge (diagonal); all stands for any contact.
+    /// (horizontal) or on its edge (diagonal); all when it touches none of them.
     /// </summary>
     public enum mode
     {

@@ -124,7 +124,8 @@ public class ContinueController : MonoBehaviour
 		Debug.Log("trace-------ContinueController");
 
         timeToEnd = time;
-        waitState = State.WaitForAction;
+        // Each offer is a new copy that starts waiting; an earlier copy enabled again on its way out
+        // keeps its outcome, so its OnDisable does not end the game.
         // An ad promised at game end counts as the ad for this run, so the ad button stays off.
         if (PlayerPrefs.GetInt("resurrectAdOnEnd") == 1)
         {

@@ -449,10 +449,10 @@ public class JumpResolver : MonoBehaviour {
 				info.maxLocalHeight = Mathf.Min(info.maxLocalHeight, terrain.localPredictedTerrain[0]);
 			} else {
 				// size grows by the lowest height seen on the step just left, e.g. heights -2 then
-				// -1 give 2.
+				// -1 give 3.
 				info.size -= info.maxLocalHeight;
 				info.length += 1;
-				info.maxLocalHeight = 0;
+				info.maxLocalHeight = terrain.localPredictedTerrain[0];
 				info.lastPlayerPos = terrain.playerPos;
 			}
 			if(terrain.localPredictedTerrain[0] >= 0) {

@@ -96,6 +96,7 @@ public class LeaderboardMark : MonoBehaviour
         Init();
         
         this.entry = entry;
+        nameLabel.text = entry.DisplayName;
 
         if (followedPoint == null)
         {

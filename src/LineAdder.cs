@@ -252,8 +252,8 @@ using UnityEngine;
             // Height is rounded to a whole number so the floor index below is an integer.
             line.localPosition = new Vector3(0, Mathf.Round(line.localPosition.y), 0);
 
-            // Floor index is the negated height plus one, e.g. a height of -4 gives floor 5.
-            LevelOperations.Instance.call(new TerrainFloorCompleted(-Mathf.RoundToInt(line.localPosition.y) +1 , Level.Instance.terrain.maxFloorPhysic, false));
+            // The line's height counts the floors completed so far, e.g. the first line gives floor 1.
+            LevelOperations.Instance.call(new TerrainFloorCompleted(Mathf.RoundToInt(line.localPosition.y), Level.Instance.terrain.maxFloorPhysic, false));
 
 
             // The previous line keeps only its front side visible once a newer line sits above it.

@@ -4,5 +4,11 @@
 public enum MenuOperation
 {
 	HomeShow,
-	GetMoreCoinsPopup
+	GetMoreCoinsPopup,
+	PlayShow,
+	StoreShow,
+	TricksShow,
+	ClothesShow,
+	SettingsShow,
+	LeaderboardShow
 }

@@ -36,7 +36,19 @@ public class WarningControl : MonoBehaviour
         warnings[position].play();
     }
 
+    private PartHandler warned;
+
+    /// <summary>
+    /// Each piece falling onto the runner's column is announced once.
+    /// </summary>
     private void Update()
     {
+        int step = Level.Instance.Mc.stepCorrected;
+        PartHandler next = Level.Instance.terrain.activeColumns.get(step);
+        if (next != null && next != warned)
+        {
+            warned = next;
+            setWarning(step);
+        }
     }
 }

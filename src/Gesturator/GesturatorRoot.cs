@@ -643,8 +643,9 @@ namespace Gesturator
             }
             else
             {
-                // An alias, when non-zero, is issued instead of the gesture's own code.
-                gestureInt = actualGesture.alias != 0 ? actualGesture.alias : actualGesture.gesture;
+                // An alias, when non-zero, is issued instead of the gesture's own code. A leaf
+                // chosen only because the tutorial waits for it has no gesture; its path gives the code.
+                gestureInt = actualGesture == null ? gestureLeafs[gestureLeafs.Length - 1].getGesture() : actualGesture.alias != 0 ? actualGesture.alias : actualGesture.gesture;
             }
             if (actualGesture != null) CLogger.LogFormat<GesturatorRoot>("Ending gesture {0} (alias {2}), step after {3} allowed by {1}", actualGesture.gesture, actualGesture.allowedByCondition, gestureInt, actualGesture.stepAfterState);
 

@@ -92,7 +92,6 @@ namespace Gesturator
             {
                 size = 1f;
             }
-            this.size = size;
             scale = size;
             SyleMex.DataStore.Instance.SetFloat(GesutatorSizeKey, size);
             UpdateScale();

@@ -61,8 +61,9 @@ namespace CielaSpike
                 while (routine.MoveNext())
                     if (routine.Current == Ninja.JumpToUnity) return;
             }
-            catch (Exception e)
+            catch (Exception e) when (!(e is System.Threading.ThreadAbortException))
             {
+                // A worker still running when the program ends is aborted; that is no error of the job.
                 Debug.LogException(e);
             }
             finished = true;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Animator (a store of parameters and of the state that Play/CrossFade set;
-// no clips are played, so root motion is zero) and the legacy Animation component.
+// no clips are played, so root motion is zero; a cross-fade is a timed transition; the behaviours on the
+// controller's states hear of the state's start and of each frame in it) and the legacy Animation component.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,6 +23,10 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public string defaultState = string.Empty;
+
+        /// <summary>The state machine behaviours on the controller's states, by state name; the animators that use the
+        /// controller share them.</summary>
+        public readonly Dictionary<string, StateMachineBehaviour[]> behaviours = new Dictionary<string, StateMachineBehaviour[]>();
     }
 
     public struct AnimatorStateInfo
@@ -65,6 +70,9 @@ namespace UnityEngine
         {
             public int fullPathHash, shortNameHash;
             public float time;
+            /// <summary>The state a cross-fade leads to (0 when none runs), its length and the time it has run.</summary>
+            public int next;
+            public float fade, faded, offset;
         }
 
         public Animator() { all.Add(this); }
@@ -158,6 +166,7 @@ namespace UnityEngine
         {
             var state = Layer(layer);
             bool same = state.fullPathHash == stateNameHash || state.shortNameHash == stateNameHash;
+            state.next = 0;
             string name;
             bool known;
             lock (names) known = names.TryGetValue(stateNameHash, out name);
@@ -170,9 +179,34 @@ namespace UnityEngine
             else state.fullPathHash = state.shortNameHash = stateNameHash;
             if (!float.IsNegativeInfinity(normalizedTime)) state.time = normalizedTime * StateLength;
             else if (!same) state.time = 0f;
+            if (!same) Tell(state, layer < 0 ? 0 : layer, true);
         }
 
-        /// <summary>There is nothing to blend, so a cross-fade goes to the state at once.</summary>
+        /// <summary>Calls OnStateEnter or OnStateUpdate on the behaviours of the layer's current state; an exception
+        /// is logged, as the engine does.</summary>
+        void Tell(State state, int layer, bool enter)
+        {
+            string name;
+            StateMachineBehaviour[] behaviours;
+            lock (names) if (!names.TryGetValue(state.shortNameHash, out name)) return;
+            if (controller == null || !controller.behaviours.TryGetValue(name, out behaviours)) return;
+            var info = new AnimatorStateInfo(state.fullPathHash, state.shortNameHash, state.time / StateLength, StateLength);
+            foreach (var behaviour in behaviours)
+            {
+                try
+                {
+                    if (enter) behaviour.OnStateEnter(this, info, layer);
+                    else behaviour.OnStateUpdate(this, info, layer);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+
+        /// <summary>A cross-fade is a transition of that share of a state's length: the layer is in transition
+        /// until it has run, then the state is the current one. With no length it goes to the state at once.</summary>
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
         {
             CrossFade(StringToHash(stateName), normalizedTransitionDuration, layer, normalizedTimeOffset);
@@ -180,7 +214,17 @@ namespace UnityEngine
 
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
         {
-            Play(stateHashName, layer, float.IsNegativeInfinity(normalizedTimeOffset) ? 0f : normalizedTimeOffset);
+            float offset = float.IsNegativeInfinity(normalizedTimeOffset) ? 0f : normalizedTimeOffset;
+            if (normalizedTransitionDuration <= 0f)
+            {
+                Play(stateHashName, layer, offset);
+                return;
+            }
+            var state = Layer(layer);
+            state.next = stateHashName;
+            state.fade = normalizedTransitionDuration * StateLength;
+            state.faded = 0f;
+            state.offset = offset;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -189,10 +233,20 @@ namespace UnityEngine
             return new AnimatorStateInfo(state.fullPathHash, state.shortNameHash, state.time / StateLength, StateLength);
         }
 
-        /// <summary>No transitions run, so there is no next state.</summary>
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+        /// <summary>The state the running transition leads to; none outside a transition.</summary>
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+        {
+            var state = Layer(layerIndex);
+            if (state.next == 0) return new AnimatorStateInfo();
+            string name;
+            lock (names) if (!names.TryGetValue(state.next, out name)) name = null;
+            int dot = name == null ? -1 : name.LastIndexOf('.');
+            int shortHash = dot >= 0 ? StringToHash(name.Substring(dot + 1)) : state.next;
+            int fullHash = dot >= 0 || name == null ? state.next : StringToHash("Base Layer." + name);
+            return new AnimatorStateInfo(fullHash, shortHash, state.offset + state.faded / StateLength, StateLength);
+        }
 
-        public bool IsInTransition(int layerIndex) { return false; }
+        public bool IsInTransition(int layerIndex) { return Layer(layerIndex).next != 0; }
 
         /// <summary>No clips are played.</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
@@ -235,7 +289,18 @@ namespace UnityEngine
             foreach (var animator in all.ToArray())
             {
                 if (animator.destroyed || !animator.isActiveAndEnabled || animator.controller == null) continue;
-                foreach (var state in animator.states.Values) state.time += Time.deltaTime * animator.speed;
+                foreach (var layer in new List<KeyValuePair<int, State>>(animator.states))
+                {
+                    var state = layer.Value;
+                    state.time += Time.deltaTime * animator.speed;
+                    if (state.next == 0) continue;
+                    state.faded += Time.deltaTime * animator.speed;
+                    if (state.faded < state.fade) continue;
+                    int next = state.next;
+                    state.next = 0;
+                    animator.Play(next, layer.Key, state.offset + state.faded / StateLength);
+                }
+                foreach (var layer in new List<KeyValuePair<int, State>>(animator.states)) animator.Tell(layer.Value, layer.Key, false);
                 foreach (var script in animator.gameObject.GetComponents<MonoBehaviour>())
                     if (!script.destroyed && script.isActiveAndEnabled) Messages.Send(script, "OnAnimatorMove");
                 foreach (var script in animator.gameObject.GetComponents<MonoBehaviour>())

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Resources: reads src/Resources as copied next to the program.
-// Text files load as TextAsset; a ScriptableObject type is made from a JSON file of its serialized fields.
+// Text files load as TextAsset; a ScriptableObject type is made from a JSON file of its serialized fields, and a
+// component type as a prefab that holds the component, its fields read the same way.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,7 +31,7 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             // An asset is one object, whatever type it is asked for as; text is the file's other face.
-            var key = (typeof(ScriptableObject).IsAssignableFrom(type) ? "asset:" : "text:") + path;
+            var key = (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) ? "asset:" : "text:") + path;
             Object asset;
             if (loaded.TryGetValue(key, out asset) && asset != null) return type.IsInstanceOfType(asset) ? asset : null;
             var dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? string.Empty);
@@ -63,6 +64,14 @@ namespace UnityEngine
                 Serialization.Populate(text, instance);
                 ScriptableObject.Wake(instance);
                 return instance;
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                // A prefab whose root holds the component, with its fields from the JSON.
+                var component = EngineLoop.NewPrefab(Path.GetFileName(path)).AddComponent(type);
+                loaded[key] = component;
+                Serialization.Populate(text, component);
+                return component;
             }
             if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             var textAsset = new TextAsset(text) { name = Path.GetFileName(path) };

@@ -19,7 +19,7 @@ namespace Game.Tests
         [Fact]
         public void AnimationsReachTheirTargetsAndCallBackOnce()
         {
-            GoTo("game");
+            PlayPastTutorial();
             var animator = ValAnimator.GetById("gui");
             var moved = Target();
             int calls = 0;
@@ -77,7 +77,7 @@ namespace Game.Tests
         [Fact]
         public void InspectorBuiltAnimationPlaysOnEnable()
         {
-            GoTo("game");
+            PlayPastTutorial();
             var target = Target();
             target.SetActive(false);
             var set = new GameObject("Set").AddComponent<ValAnimationSet>();

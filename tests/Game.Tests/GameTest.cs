@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Each test starts from a reset engine with its own data folder and the program's scenes.</summary>
+    /// <summary>Each test starts from a reset engine and servers with its own data folder and the program's scenes.</summary>
     public abstract class GameTest : IDisposable
     {
         protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -19,6 +19,11 @@ namespace Game.Tests
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
             Host.Scenes.Tester = false;
+            PlayFab.PlayFabServer.Reset();
+            Facebook.Unity.FacebookTestHooks.Reset();
+            VoxelBusters.NativePlugins.GameServicesTestHooks.Reset();
+            VoxelBusters.NativePlugins.NotificationTestHooks.Reset();
+            UnityEngine.Purchasing.BillingTestHooks.Reset();
             Restart(false);
         }
 
@@ -45,6 +50,31 @@ namespace Game.Tests
             EngineLoop.Run(3);
             Levels.LevelLoader.Instance.loadLevel(scene);
             EngineLoop.Run(3);
+        }
+
+        /// <summary>Starts the program as a player who has done the tutorial and goes on to a game.</summary>
+        protected static void PlayPastTutorial()
+        {
+            Boot();
+            EngineLoop.Run(3);
+            Beldera.Persist.PersistData.Instance.Set(TutorialManager.tutorialDoneKey, 1);
+            Levels.LevelLoader.Instance.loadLevel("game");
+            EngineLoop.Run(3);
+        }
+
+        /// <summary>The finger goes down at the centre of the screen, through the points (from the centre), and up.</summary>
+        protected static void Draw(params float[] points)
+        {
+            var centre = new Vector2(540f, 960f);
+            Input.PointerDown(centre);
+            EngineLoop.Frame();
+            for (int i = 0; i < points.Length; i += 2)
+            {
+                Input.PointerMove(centre + new Vector2(points[i], points[i + 1]));
+                EngineLoop.Run(0.05f);
+            }
+            Input.PointerUp();
+            EngineLoop.Frame();
         }
 
         /// <summary>The player leaves the game: it pauses, finishes its saves and the device writes the preferences.</summary>

@@ -20,10 +20,6 @@ namespace Game.Tests
 
         protected ServerTest()
         {
-            PlayFabServer.Reset();
-            Facebook.Unity.FacebookTestHooks.Reset();
-            VoxelBusters.NativePlugins.GameServicesTestHooks.Reset();
-            VoxelBusters.NativePlugins.NotificationTestHooks.Reset();
             StartServer();
         }
 

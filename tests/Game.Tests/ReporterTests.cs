@@ -19,14 +19,14 @@ namespace Game.Tests
         public void AnUnknownDeviceIsRefusedAndTheProgramQuits()
         {
             Boot();
-            RunUntil(() => EngineLoop.QuitRequested, 3);
+            RunUntil(() => EngineLoop.QuitRequested);
         }
 
         [Fact]
         public void ATesterLogsInAndKeepsTheSessionAlive()
         {
             Server.RegisterTester(SystemInfo.deviceUniqueIdentifier);
-            Boot();
+            GoTo("menu");
             RunUntil(() => Server.GetTester(SystemInfo.deviceUniqueIdentifier).LoggedIn);
             var seen = Server.GetTester(SystemInfo.deviceUniqueIdentifier).LastSeen;
             EngineLoop.Run(10.5f);

@@ -33,8 +33,8 @@ namespace Game.Tests
                 bool emptyCollection = value is System.Collections.IEnumerable && !(value is string) && !(value is Array)
                     && !((System.Collections.IEnumerable)value).GetEnumerator().MoveNext();
                 bool gameObject = type != null && type.Assembly == typeof(Levels.GameInitializer).Assembly && !type.IsValueType;
-                if ((emptyCollection || gameObject) && type.GetConstructor(Type.EmptyTypes) != null)
-                    value = Activator.CreateInstance(type);
+                if ((emptyCollection || gameObject) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    value = Activator.CreateInstance(type, true);
                 pair.Key.SetValue(null, value);
             }
         }

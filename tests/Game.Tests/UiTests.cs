@@ -97,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void MessageSlotShowsQueuesAndDropsByPriority()
         {
-            GoTo("game");
+            PlayPastTutorial();
             var slot = GuiUpdatableText.getById("universal");
             slot.showText("first", MessagePriority.Overwrite);
             slot.showText("second", MessagePriority.Wait);
@@ -116,7 +116,7 @@ namespace Game.Tests
         [Fact]
         public void TextWidgetsShowTheirValues()
         {
-            GoTo("game");
+            PlayPastTutorial();
             var counter = new GameObject("Counter").AddComponent<GuiTextNumberIncreasing>();
             counter.speed = 10;
             EngineLoop.Frame();
