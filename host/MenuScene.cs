@@ -509,14 +509,8 @@ namespace Host
         {
             var layer = Ui(canvas, "TutorialFinger");
             layer.AddComponent<ValAnimator>().id = "tutorial";
-            var gesture = Ui(layer, "FingerGesture");
-            gesture.AddComponent<Image>();
-            var root = gesture.AddComponent<GesturatorTutorialRoot>();
-            root.gAnimator = layer.GetComponent<ValAnimator>();
-            root.root = gesture.transform;
+            var root = GestureMenu<GesturatorTutorialRoot, GesturatorTutorialLeaf>(layer, "FingerGesture");
             root.mousePosition = (RectTransform)Ui(layer, "FingerPoint").transform;
-            root.leafs = new GesturatorLeaf[0];
-            root.gestureLeafs = new GesturatorLeaf[0];
             var finger = layer.AddComponent<GuiTutorialFinger>();
             finger.finger = Ui(layer, "Finger").AddComponent<SVGImporter.SVGImage>();
             finger.gesture = root;

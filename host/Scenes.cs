@@ -418,7 +418,7 @@ namespace Host
             var connector = dialog.AddComponent<ConfirmationConnector>();
             manager.animationSpeed = 10f;
             manager.overlay = Ui(dialog, "Overlay", false).AddComponent<CanvasGroup>();
-            var frame = Ui(dialog, "Dialog");
+            var frame = Ui(manager.overlay.gameObject, "Dialog");
             manager.window = (RectTransform)frame.transform;
             manager.header = Label(frame, "Header");
             manager.text = Label(frame, "Text");

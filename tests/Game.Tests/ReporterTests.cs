@@ -18,7 +18,7 @@ namespace Game.Tests
         [Fact]
         public void AnUnknownDeviceIsRefusedAndTheProgramQuits()
         {
-            Boot();
+            GoTo("menu");
             RunUntil(() => EngineLoop.QuitRequested);
         }
 
