@@ -6,6 +6,7 @@ using System.Reflection;
 using Beldera;
 using Beldera.Gameserver.Debugger;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -64,6 +65,8 @@ namespace Host
                     Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), Number(words[5]));
                     break;
                 case "release":
+                    foreach (var handler in dragged) if ((MonoBehaviour)handler) handler.OnEndDrag(new PointerEventData { position = Input.mousePosition });
+                    dragged = new IEndDragHandler[0];
                     Input.PointerUp();
                     EngineLoop.Frame();
                     break;
@@ -93,10 +96,20 @@ namespace Host
             }
         }
 
+        /// <summary>The UI's drag handlers that a drag began on; the release ends it on them.</summary>
+        static IEndDragHandler[] dragged = new IEndDragHandler[0];
+
+        /// <summary>
+        /// Drags the finger; as the UI has no layout to hit, the drag begins on every active drag handler, as the
+        /// event system would begin it on the one under the finger.
+        /// </summary>
         static void Drag(Vector2 from, Vector2 to, float seconds)
         {
             Input.PointerDown(from);
             EngineLoop.Frame();
+            var handlers = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.isActiveAndEnabled && b is IBeginDragHandler).ToArray();
+            foreach (IBeginDragHandler handler in handlers) handler.OnBeginDrag(new PointerEventData { position = from });
+            dragged = handlers.OfType<IEndDragHandler>().ToArray();
             int frames = Math.Max(1, Mathf.CeilToInt(seconds / EngineLoop.Step));
             for (int i = 1; i <= frames && !EngineLoop.QuitRequested; i++)
             {
