@@ -119,11 +119,6 @@ namespace ReportServer
             }
         }
 
-        public StoredCategory[] GetCategories()
-        {
-            lock (sync) return categories.Select(c => new StoredCategory { Id = c.Id, Name = c.Name }).ToArray();
-        }
-
         /// <summary>Copies of all stored reports and comments, in the order they came in.</summary>
         public StoredReport[] GetReports()
         {

@@ -8,8 +8,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-
-        public bool IsInteractable() { return interactable; }
     }
 
     public class Button : Selectable

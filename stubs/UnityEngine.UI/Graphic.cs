@@ -7,8 +7,6 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
 
-        public bool raycastTarget { get; set; } = true;
-
         public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
 
         public virtual void SetVerticesDirty() { }

@@ -33,22 +33,12 @@ namespace UnityEngine
 
         public AnimationCurve() { }
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        /// <summary>A copy of the keys in time order; setting it replaces them all.</summary>
-        public Keyframe[] keys
+        /// <summary>The curve through the keys, taken in time order.</summary>
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get { return m_Curve.ToArray(); }
-            set
-            {
-                m_Curve = new List<Keyframe>(value ?? new Keyframe[0]);
-                m_Curve.Sort((p, q) => p.time.CompareTo(q.time));
-            }
+            m_Curve = new List<Keyframe>(keys ?? new Keyframe[0]);
+            m_Curve.Sort((p, q) => p.time.CompareTo(q.time));
         }
-
-        public int length { get { return m_Curve.Count; } }
-
-        public Keyframe this[int index] { get { return m_Curve[index]; } }
 
         /// <summary>Adds a key in time order and returns its index, or -1 when a key already sits at that time.</summary>
         public int AddKey(Keyframe key)
@@ -89,17 +79,6 @@ namespace UnityEngine
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
             float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
     }
 }

@@ -344,15 +344,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The legacy animation component: it keeps its clips' states and plays nothing, so it never
-    /// reports playing.</summary>
+    /// <summary>The legacy animation component: it keeps its clips' states and plays nothing.</summary>
     public class Animation : Behaviour
     {
         Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
         public AnimationClip clip { get; set; }
-
-        public bool isPlaying { get { return false; } }
 
         /// <summary>Adds a clip under a name, as a scene's animation list does.</summary>
         public void AddClip(AnimationClip clip, string newName)

@@ -34,8 +34,6 @@ namespace UnityEngine
             foreach (var type in components) AddComponent(type);
         }
 
-        public Scene scene { get { return new Scene(sceneData); } }
-
         public bool activeSelf { get { return active; } }
 
         public bool activeInHierarchy

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine's Gradient, GradientColorKey and GradientAlphaKey: evaluated for real.
-using System;
-
 namespace UnityEngine
 {
     public struct GradientColorKey
@@ -19,37 +17,11 @@ namespace UnityEngine
         public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
     }
 
-    /// <summary>Colour keys and alpha keys blended linearly, each set on its own; a new gradient is opaque white.</summary>
+    /// <summary>Colour keys and alpha keys blended linearly; a new gradient is opaque white.</summary>
     public class Gradient
     {
         [SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         [SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        public GradientColorKey[] colorKeys
-        {
-            get { return (GradientColorKey[])m_ColorKeys.Clone(); }
-            set
-            {
-                m_ColorKeys = (GradientColorKey[])(value ?? new GradientColorKey[0]).Clone();
-                Array.Sort(m_ColorKeys, (p, q) => p.time.CompareTo(q.time));
-            }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
-            set
-            {
-                m_AlphaKeys = (GradientAlphaKey[])(value ?? new GradientAlphaKey[0]).Clone();
-                Array.Sort(m_AlphaKeys, (p, q) => p.time.CompareTo(q.time));
-            }
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
 
         /// <summary>The colour at time (0 to 1); before the first key and after the last the end keys hold.</summary>
         public Color Evaluate(float time)

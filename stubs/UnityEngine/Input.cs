@@ -10,7 +10,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
@@ -21,7 +20,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static bool pointerHeld, pointerWanted;
         static Vector2 pointer, wantedPointer;
         static Touch[] current = new Touch[0];
@@ -36,7 +34,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            pressed.Clear(); down.Clear(); held.Clear(); up.Clear();
+            pressed.Clear(); down.Clear(); held.Clear();
             pointerHeld = pointerWanted = false;
             current = new Touch[0];
         }
@@ -59,7 +57,6 @@ namespace UnityEngine
             {
                 current = new[] { new Touch { position = pointer, phase = TouchPhase.Ended } };
                 held.Remove(KeyCode.Mouse0);
-                up.Add(KeyCode.Mouse0);
             }
             else current = new Touch[0];
             pointerHeld = pointerWanted;
@@ -69,18 +66,12 @@ namespace UnityEngine
         /// <summary>A key press lasts one frame: it is released in the next one.</summary>
         internal static void EndFrame()
         {
-            up.Clear();
             foreach (var key in down)
-            {
-                if (key == KeyCode.Mouse0) continue;
-                held.Remove(key);
-                up.Add(key);
-            }
+                if (key != KeyCode.Mouse0) held.Remove(key);
         }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         public static int touchCount { get { return current.Length; } }
         public static Touch GetTouch(int index) { return current[index]; }
@@ -88,7 +79,5 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return new Vector3(pointer.x, pointer.y, 0f); } }
         public static bool GetMouseButton(int button) { return button == 0 && held.Contains(KeyCode.Mouse0); }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && down.Contains(KeyCode.Mouse0); }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && up.Contains(KeyCode.Mouse0); }
     }
 }

@@ -29,11 +29,6 @@ namespace UnityEngine
             }
             return copy;
         }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Instantiate<Object>(original, position, rotation, null);
-        }
     }
 
     internal static class Cloner

@@ -82,13 +82,6 @@ namespace UnityEngine
         /// <summary>Wraps t into 0..length.</summary>
         public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
 
-        /// <summary>Goes from 0 up to length and back down again as t grows.</summary>
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
-
         /// <summary>The shortest signed difference in degrees from current to target, in -180..180.</summary>
         public static float DeltaAngle(float current, float target)
         {

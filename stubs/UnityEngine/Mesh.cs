@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Mesh and CombineInstance: a mesh holds its arrays (handed out as copies,
-// as the engine does), computes its bounds, and combines meshes for real.
+// as the engine does) and combines meshes for real. It keeps no bounds, as nothing reads them.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,12 +19,10 @@ namespace UnityEngine
         Vector2[] m_UV = new Vector2[0];
         Color[] m_Colors = new Color[0];
         int[] m_Triangles = new int[0];
-        Bounds m_Bounds;
 
         static T[] Copy<T>(T[] array) { return array == null ? new T[0] : (T[])array.Clone(); }
 
-        /// <summary>Setting the vertices recomputes the bounds, as the engine does.</summary>
-        public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); RecalculateBounds(); } }
+        public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); } }
         public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
         public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
         public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
@@ -32,8 +30,6 @@ namespace UnityEngine
         public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); } }
 
         public int vertexCount { get { return m_Vertices.Length; } }
-
-        public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
         public void Clear()
         {
@@ -43,20 +39,10 @@ namespace UnityEngine
             m_UV = new Vector2[0];
             m_Colors = new Color[0];
             m_Triangles = new int[0];
-            m_Bounds = new Bounds();
         }
 
-        public void RecalculateBounds()
-        {
-            if (m_Vertices.Length == 0)
-            {
-                m_Bounds = new Bounds();
-                return;
-            }
-            var b = new Bounds(m_Vertices[0], Vector3.zero);
-            foreach (var v in m_Vertices) b.Encapsulate(v);
-            m_Bounds = b;
-        }
+        /// <summary>Does nothing: the stand-in keeps no bounds.</summary>
+        public void RecalculateBounds() { }
 
         /// <summary>Puts the meshes' vertices (through each instance's matrix) and triangles into this mesh.
         /// Normals, tangents, uvs and colours are kept when every mesh has them.</summary>
@@ -96,7 +82,6 @@ namespace UnityEngine
             m_UV = uvs.ToArray();
             m_Colors = c.ToArray();
             m_Triangles = tris.ToArray();
-            RecalculateBounds();
         }
     }
 }

@@ -35,12 +35,6 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)Messages.Send(this, methodName));
         }
 
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(routine); }
-
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
-
-        public void StopAllCoroutines() { Coroutines.StopAll(this); }
-
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
@@ -51,10 +45,6 @@ namespace UnityEngine
         public void CancelInvoke() { invocations.Clear(); }
 
         public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.method == methodName); }
-
-        public bool IsInvoking() { return invocations.Count > 0; }
-
-        public bool IsInvoking(string methodName) { return invocations.Exists(i => i.method == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

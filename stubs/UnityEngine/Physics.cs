@@ -156,8 +156,6 @@ namespace UnityEngine
         /// <summary>The layer's number, or -1 for a name that is no layer.</summary>
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : System.Array.IndexOf(names, layerName); }
 
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? string.Empty : string.Empty; }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -10,14 +10,10 @@ namespace UnityEngine
         /// <summary>OnTriggerEnter on both sides; nothing when a collider is disabled or inactive, or neither is a trigger.</summary>
         public static void TriggerEnter(Collider a, Collider b) { Trigger("OnTriggerEnter", a, b); }
 
-        public static void TriggerStay(Collider a, Collider b) { Trigger("OnTriggerStay", a, b); }
-
         public static void TriggerExit(Collider a, Collider b) { Trigger("OnTriggerExit", a, b); }
 
         /// <summary>OnCollisionEnter on both sides, each getting a Collision that names the other collider.</summary>
         public static void CollisionEnter(Collider a, Collider b) { Collide("OnCollisionEnter", a, b); }
-
-        public static void CollisionExit(Collider a, Collider b) { Collide("OnCollisionExit", a, b); }
 
         static bool Live(Collider c) { return c != null && c.enabled && c.gameObject.activeInHierarchy; }
 

@@ -56,8 +56,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { lock (sync) return Values.ContainsKey(key); }
 
-        public static void DeleteKey(string key) { lock (sync) Values.Remove(key); }
-
         public static void DeleteAll() { lock (sync) Values.Clear(); }
 
         public static void Save()

@@ -8,7 +8,6 @@ namespace UnityEngine.SceneManagement
         static int nextHandle;
         internal readonly int handle = ++nextHandle;
         internal string name;
-        internal bool isLoaded;
     }
 
     public struct Scene
@@ -19,11 +18,7 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return data == null ? null : data.name; } }
 
-        public bool isLoaded { get { return data != null && data.isLoaded; } }
-
         public int handle { get { return data == null ? 0 : data.handle; } }
-
-        public bool IsValid() { return data != null; }
 
         public GameObject[] GetRootGameObjects()
         {

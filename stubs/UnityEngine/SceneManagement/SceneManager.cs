@@ -24,7 +24,6 @@ namespace UnityEngine.SceneManagement
         internal static SceneData creationScene;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneManager() { Reset(); }
@@ -36,16 +35,13 @@ namespace UnityEngine.SceneManagement
         {
             loads.Clear();
             loaded.Clear();
-            active = new SceneData { name = string.Empty, isLoaded = true };
+            active = new SceneData { name = string.Empty };
             loaded.Add(active);
             creationScene = active;
-            dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", isLoaded = true };
+            dontDestroyScene = new SceneData { name = "DontDestroyOnLoad" };
             sceneLoaded = null;
-            sceneUnloaded = null;
             activeSceneChanged = null;
         }
-
-        public static int sceneCount { get { return loaded.Count; } }
 
         public static Scene GetActiveScene() { return new Scene(active); }
 
@@ -97,12 +93,10 @@ namespace UnityEngine.SceneManagement
                 foreach (var scene in loaded.ToArray())
                 {
                     foreach (var go in new Scene(scene).GetRootGameObjects()) Object.DestroyImmediate(go);
-                    scene.isLoaded = false;
                     loaded.Remove(scene);
-                    sceneUnloaded?.Invoke(new Scene(scene));
                 }
             }
-            var data = new SceneData { name = load.name, isLoaded = true };
+            var data = new SceneData { name = load.name };
             loaded.Add(data);
             creationScene = data;
             if (load.mode == LoadSceneMode.Single)
