@@ -8,11 +8,6 @@ public class ColumnQueue
 {
     private readonly List<PartHandler> parts = new List<PartHandler>();
 
-    public int Count
-    {
-        get { return parts.Count; }
-    }
-
     /// <summary>
     /// The next piece to land on the column, or null when none is falling onto it.
     /// </summary>
