@@ -415,7 +415,8 @@ namespace Host
             item.background = row.AddComponent<Image>();
             item.texts = new[] { Label(row, "TrickName"), Label(row, "TrickCost") };
             item.images = new[] { Ui(row, "TerrainIcon").AddComponent<Image>() };
-            item.vectorImages = new[] { Ui(row, "ChallengeMark", false).AddComponent<SVGImporter.SVGImage>() };
+            item.svgImages = new[] { Ui(row, "ChallengeMark", false).AddComponent<SVGImporter.SVGImage>() };
+            item.colors = new Graphic[] { item.background, item.texts[0] };
             item.buttons = new[] { row.AddComponent<Button>() };
             skills.tricksList.itemTemplate = item;
 

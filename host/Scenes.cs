@@ -194,7 +194,8 @@ namespace Host
             item.background = row.AddComponent<Image>();
             item.texts = new[] { Label(row, "Text1"), Label(row, "Text2"), Label(row, "Text3") };
             item.images = new[] { Ui(row, "Picture").AddComponent<Image>() };
-            item.vectorImages = new[] { Ui(row, "Icon").AddComponent<SVGImporter.SVGImage>() };
+            item.svgImages = new[] { Ui(row, "Icon").AddComponent<SVGImporter.SVGImage>() };
+            item.colors = new[] { item.background };
             item.buttons = new[] { Ui(row, "Open").AddComponent<Button>(), Ui(row, "Vote").AddComponent<Button>() };
             list.itemTemplate = item;
             return list;

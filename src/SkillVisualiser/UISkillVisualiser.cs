@@ -540,7 +540,7 @@ namespace SkillVisualiser
                     // The first svg image of an item marks the trick that the current challenge
                     // asks for.
                     if (trick.name.Equals(trickNameInChallenge))
-                        litem.vectorImages[0].gameObject.SetActive(true);
+                        litem.svgImages[0].gameObject.SetActive(true);
                 }
                 valAnimation.Invoke("headerHide");
                 valAnimation.Invoke("listShow");
@@ -855,8 +855,8 @@ namespace SkillVisualiser
                             if (hovered != null)
                             {
 
-                                hovered.background.color = purchasedTrickColor;
-                                foreach (TMP_Text text in hovered.texts) text.color = purchasedTrickTextColor;
+                                hovered.colors[0].color = purchasedTrickColor;
+                                hovered.colors[1].color = purchasedTrickTextColor;
                                 hovered.texts[1].SetTranslatedText(actualTrick.userData >= 1 ? purchasedText : "^ {0}|" + actualTrick.price);
                                 hoverTrick(actualTrick.name);
                             }

@@ -7,8 +7,8 @@ namespace Beldera.UI
 {
 	/// <summary>
 	/// A vertical list of rows made from a row template. Add fills a new row with its values in order:
-	/// strings go to the row's texts, sprites to its images, SVG assets to its vector images, the first
-	/// colour to its background and a second one to its texts, and actions to its buttons.
+	/// strings go to the row's texts, sprites to its images, SVG assets to its SVG images, colours to its
+	/// coloured graphics, and actions to its buttons.
 	/// </summary>
 	public class UIListViewer : MonoBehaviour
 	{
@@ -56,20 +56,13 @@ namespace Beldera.UI
 				{
 					item.images[image++].sprite = (Sprite)value;
 				}
-				else if (value is SVGAsset && vector < item.vectorImages.Length)
+				else if (value is SVGAsset && vector < item.svgImages.Length)
 				{
-					item.vectorImages[vector++].vectorGraphics = (SVGAsset)value;
+					item.svgImages[vector++].vectorGraphics = (SVGAsset)value;
 				}
-				else if (value is Color)
+				else if (value is Color && color < item.colors.Length)
 				{
-					if (color++ == 0)
-					{
-						if (item.background != null) item.background.color = (Color)value;
-					}
-					else
-					{
-						foreach (var t in item.texts) t.color = (Color)value;
-					}
+					item.colors[color++].color = (Color)value;
 				}
 				else if (value is Action && button < item.buttons.Length)
 				{
