@@ -151,7 +151,7 @@ public class EndGameController : MonoBehaviour
 		Debug.Log("trace--EndGameController--End");
 		var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		string ret_str = currentActivity?.Call<string>("fullVideo", 0);
+		string ret_str = currentActivity.Call<string>("fullVideo", 0);
 		
         ended = true;
         // The doubling offer needs an earlier permission, a ready ad and at least one coin won.

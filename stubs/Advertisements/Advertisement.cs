@@ -19,16 +19,10 @@ namespace UnityEngine.Advertisements
 
         public static bool isInitialized { get; private set; }
 
-        public static bool testMode { get; private set; }
-
-        public static string gameId { get; private set; }
-
         public static void Initialize(string gameId) { Initialize(gameId, false); }
 
         public static void Initialize(string gameId, bool testMode)
         {
-            Advertisement.gameId = gameId;
-            Advertisement.testMode = testMode;
             isInitialized = true;
         }
 
@@ -53,8 +47,7 @@ namespace UnityEngine.Advertisements
         /// <summary>Back to the start of a run: not initialized.</summary>
         internal static void Reset()
         {
-            isInitialized = testMode = false;
-            gameId = null;
+            isInitialized = false;
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK for Unity: FB.Init succeeds, a login succeeds as a user made from the device id,
-// the Graph API answers the user and the friends list that FacebookTestHooks holds, and sharing succeeds.
+// the Graph API answers about that user, and sharing succeeds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +38,7 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        /// <summary>Graph API: "me", "me/friends", a known user's id; anything else answers a Graph error.</summary>
+        /// <summary>Graph API: "me" or the user's own id; anything else answers a Graph error.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             CheckInit();
@@ -52,9 +52,9 @@ namespace Facebook.Unity
             CheckInit();
             var user = AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.UserId : "0";
             var postId = user + "_" + (++postCount);
-            FacebookTestHooks.shares.Add(new FacebookTestHooks.Share(contentURL, contentTitle, contentDescription, photoURL, postId));
+            FacebookTestHooks.shares.Add(contentURL);
             var raw = new Dictionary<string, object> { { "postId", postId }, { "posted", true } };
-            if (callback != null) callback(new StandInResult(StandInJson.Serialize(raw)) { PostId = postId });
+            if (callback != null) callback(new StandInResult(raw));
         }
 
         public static class Mobile
@@ -63,7 +63,7 @@ namespace Facebook.Unity
             {
                 CheckInit();
                 var raw = new Dictionary<string, object> { { "didComplete", true } };
-                if (callback != null) callback(new StandInResult(StandInJson.Serialize(raw)));
+                if (callback != null) callback(new StandInResult(raw));
             }
         }
 
@@ -75,19 +75,18 @@ namespace Facebook.Unity
             {
                 FacebookTestHooks.NextLoginFails = false;
                 const string message = "Facebook login failed.";
-                result = new StandInResult(StandInJson.Serialize(new Dictionary<string, object> { { "error", message } })) { Error = message };
+                result = new StandInResult(new Dictionary<string, object> { { "error", message } }) { Error = message };
             }
             else if (FacebookTestHooks.NextLoginCancelled)
             {
                 FacebookTestHooks.NextLoginCancelled = false;
-                result = new StandInResult(StandInJson.Serialize(new Dictionary<string, object> { { "cancelled", true } })) { Cancelled = true };
+                result = new StandInResult(new Dictionary<string, object> { { "cancelled", true } }) { Cancelled = true };
             }
             else
             {
                 var granted = permissions != null ? permissions.ToList() : new List<string>();
                 if (!granted.Contains("public_profile")) granted.Insert(0, "public_profile");
-                var token = new AccessToken(StandInIdentity.FacebookToken, StandInIdentity.FacebookUserId,
-                    DateTime.UtcNow.AddDays(60), granted, DateTime.UtcNow);
+                var token = new AccessToken(StandInIdentity.FacebookToken, StandInIdentity.FacebookUserId, DateTime.UtcNow.AddDays(60));
                 AccessToken.CurrentAccessToken = token;
                 var raw = new Dictionary<string, object>
                 {
@@ -98,7 +97,7 @@ namespace Facebook.Unity
                     { "granted_permissions", granted.Cast<object>().ToList() },
                     { "declined_permissions", new List<object>() }
                 };
-                result = new StandInResult(StandInJson.Serialize(raw)) { AccessToken = token };
+                result = new StandInResult(raw) { AccessToken = token };
             }
             if (callback != null) callback(result);
         }

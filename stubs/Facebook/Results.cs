@@ -1,6 +1,6 @@
 // Stand-in for the Facebook SDK for Unity: the result types its callbacks answer with, and the access token of a login.
 using System;
-using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace Facebook.Unity
 {
@@ -8,7 +8,6 @@ namespace Facebook.Unity
     {
         /// <summary>Null or empty when the call succeeded.</summary>
         string Error { get; }
-        IDictionary<string, object> ResultDictionary { get; }
         string RawResult { get; }
         bool Cancelled { get; }
     }
@@ -20,12 +19,10 @@ namespace Facebook.Unity
 
     public interface IGraphResult : IResult
     {
-        IList<object> ResultList { get; }
     }
 
     public interface IShareResult : IResult
     {
-        string PostId { get; }
     }
 
     public interface IAppInviteResult : IResult
@@ -34,13 +31,11 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        internal AccessToken(string tokenString, string userId, DateTime expirationTime, IEnumerable<string> permissions, DateTime? lastRefresh)
+        internal AccessToken(string tokenString, string userId, DateTime expirationTime)
         {
             TokenString = tokenString;
             UserId = userId;
             ExpirationTime = expirationTime;
-            Permissions = permissions;
-            LastRefresh = lastRefresh;
         }
 
         /// <summary>The token of the logged-in user; null when nobody is logged in.</summary>
@@ -49,32 +44,20 @@ namespace Facebook.Unity
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
         public DateTime ExpirationTime { get; private set; }
-        public IEnumerable<string> Permissions { get; private set; }
-        public DateTime? LastRefresh { get; private set; }
-
-        public override string ToString()
-        {
-            return string.Format("AccessToken(UserId: {0}, ExpirationTime: {1:u}, Permissions: {2})", UserId, ExpirationTime,
-                string.Join(",", Permissions ?? new string[0]));
-        }
     }
 
-    /// <summary>One result type for every call; ResultDictionary is the raw JSON read back.</summary>
+    /// <summary>One result type for every call; RawResult is the answer written as JSON.</summary>
     internal class StandInResult : ILoginResult, IGraphResult, IShareResult, IAppInviteResult
     {
-        public StandInResult(string raw)
+        public StandInResult(object raw)
         {
-            RawResult = raw;
-            ResultDictionary = StandInJson.Deserialize(raw) as IDictionary<string, object>;
+            RawResult = JsonConvert.SerializeObject(raw);
         }
 
         public string Error { get; set; }
-        public IDictionary<string, object> ResultDictionary { get; private set; }
         public string RawResult { get; private set; }
         public bool Cancelled { get; set; }
         public AccessToken AccessToken { get; set; }
-        public IList<object> ResultList { get; set; }
-        public string PostId { get; set; }
 
         public override string ToString()
         {

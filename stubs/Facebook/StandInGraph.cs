@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK for Unity: the logged-in user made from the device id, and the Graph API answers about
-// that user and the friends in FacebookTestHooks.Friends.
+// that user.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,39 +52,16 @@ namespace Facebook.Unity
             if (parts.Count == 0 || method != HttpMethod.GET)
                 return Unsupported(method, string.Join("/", parts));
 
-            var me = parts[0] == "me" || parts[0] == token.UserId;
-            FacebookTestHooks.Friend friend = me ? null : FacebookTestHooks.Friends.FirstOrDefault(f => f != null && f.Id == parts[0]);
-            if (!me && friend == null)
+            if (parts[0] != "me" && parts[0] != token.UserId)
                 return Error("(#803) Some of the aliases you requested do not exist: " + parts[0], "OAuthException", 803);
 
             if (parts.Count == 1)
             {
-                var user = me ? UserObject(token.UserId, StandInIdentity.NameOf(token.UserId), fields) : UserObject(friend.Id, friend.Name, fields);
-                if (me && fields.Any(f => f == "friends" || f.StartsWith("friends.", StringComparison.Ordinal) || f.StartsWith("friends{", StringComparison.Ordinal)))
-                    user["friends"] = FriendList();
-                return new StandInResult(StandInJson.Serialize(user));
+                var user = new Dictionary<string, object> { { "id", token.UserId } };
+                if (fields.Count == 0 || fields.Contains("name")) user["name"] = StandInIdentity.NameOf(token.UserId);
+                return new StandInResult(user);
             }
-            if (parts.Count == 2 && parts[1] == "friends")
-                return new StandInResult(StandInJson.Serialize(me ? FriendList() : new Dictionary<string, object> { { "data", new List<object>() } }));
             return Unsupported(method, string.Join("/", parts));
-        }
-
-        static Dictionary<string, object> UserObject(string id, string name, List<string> fields)
-        {
-            var user = new Dictionary<string, object> { { "id", id } };
-            if (fields.Count == 0 || fields.Contains("name")) user["name"] = name;
-            return user;
-        }
-
-        static Dictionary<string, object> FriendList()
-        {
-            var data = FacebookTestHooks.Friends.Where(f => f != null)
-                .Select(f => (object)new Dictionary<string, object> { { "id", f.Id }, { "name", f.Name } }).ToList();
-            return new Dictionary<string, object>
-            {
-                { "data", data },
-                { "summary", new Dictionary<string, object> { { "total_count", (long)data.Count } } }
-            };
         }
 
         static StandInResult Unsupported(HttpMethod method, string path)
@@ -96,7 +73,7 @@ namespace Facebook.Unity
         static StandInResult Error(string message, string type, long code)
         {
             var error = new Dictionary<string, object> { { "message", message }, { "type", type }, { "code", code } };
-            return new StandInResult(StandInJson.Serialize(new Dictionary<string, object> { { "error", error } })) { Error = message };
+            return new StandInResult(new Dictionary<string, object> { { "error", error } }) { Error = message };
         }
     }
 }

@@ -30,8 +30,6 @@ namespace PlayFab.ClientModels
     public class LoginResult : PlayFabResultCommon
     {
         public string PlayFabId;
-        public string SessionTicket;
-        public bool NewlyCreated;
     }
 
     // ---- Accounts and profiles ----
@@ -59,8 +57,8 @@ namespace PlayFab.ClientModels
     }
 
     /// <summary>
-    /// A player's profile. PlayerId and DisplayName are always filled; AvatarUrl, LinkedAccounts and
-    /// Statistics only when the request's constraints ask for them (the lists are then empty, not null).
+    /// A player's profile. PlayerId and DisplayName are always filled; AvatarUrl and Statistics only when the
+    /// request's constraints ask for them (the lists are empty, not null).
     /// </summary>
     [Serializable]
     public class PlayerProfileModel
@@ -76,7 +74,6 @@ namespace PlayFab.ClientModels
     public class PlayerProfileViewConstraints
     {
         public bool ShowAvatarUrl;
-        public bool ShowLinkedAccounts;
         public bool ShowStatistics;
     }
 
@@ -112,7 +109,6 @@ namespace PlayFab.ClientModels
     public class UserDataRecord
     {
         public string Value;
-        public DateTime LastUpdated;
     }
 
     [Serializable]
@@ -128,7 +124,6 @@ namespace PlayFab.ClientModels
     public class GetUserDataResult : PlayFabResultCommon
     {
         public Dictionary<string, UserDataRecord> Data;
-        public uint DataVersion;
     }
 
     [Serializable]
@@ -141,7 +136,6 @@ namespace PlayFab.ClientModels
     [Serializable]
     public class UpdateUserDataResult : PlayFabResultCommon
     {
-        public uint DataVersion;
     }
 
     // ---- Statistics ----
@@ -174,8 +168,6 @@ namespace PlayFab.ClientModels
     [Serializable]
     public class GetPlayerStatisticsRequest : PlayFabRequestCommon
     {
-        /// <summary>Only these statistics; null means every statistic the player has.</summary>
-        public List<string> StatisticNames;
     }
 
     [Serializable]
@@ -201,7 +193,6 @@ namespace PlayFab.ClientModels
     public class GetLeaderboardRequest : PlayFabRequestCommon
     {
         public string StatisticName;
-        public int StartPosition;
         /// <summary>At most 100; null means 10.</summary>
         public int? MaxResultsCount;
         public PlayerProfileViewConstraints ProfileConstraints;
@@ -219,8 +210,6 @@ namespace PlayFab.ClientModels
     public class GetLeaderboardAroundPlayerRequest : PlayFabRequestCommon
     {
         public string StatisticName;
-        /// <summary>The player to centre on; null means the logged-in player.</summary>
-        public string PlayFabId;
         public int? MaxResultsCount;
         public PlayerProfileViewConstraints ProfileConstraints;
     }
@@ -237,7 +226,6 @@ namespace PlayFab.ClientModels
     public class GetFriendLeaderboardAroundPlayerRequest : PlayFabRequestCommon
     {
         public string StatisticName;
-        public string PlayFabId;
         public int? MaxResultsCount;
         public PlayerProfileViewConstraints ProfileConstraints;
     }

@@ -23,9 +23,7 @@ namespace PlayFab
         {
             public string PlayFabId;
             public string DisplayName;
-            public readonly List<LinkedPlatformAccountModel> Linked = new List<LinkedPlatformAccountModel>();
             public readonly SortedDictionary<string, UserDataRecord> Data = new SortedDictionary<string, UserDataRecord>(StringComparer.Ordinal);
-            public uint DataVersion;
             public readonly SortedDictionary<string, int> Statistics = new SortedDictionary<string, int>(StringComparer.Ordinal);
             public readonly List<string> Friends = new List<string>();
             public string PushDeviceToken;
@@ -56,7 +54,6 @@ namespace PlayFab
         static readonly Dictionary<string, Account> accountsByDevice = new Dictionary<string, Account>(StringComparer.Ordinal);
         static readonly List<Answer> answers = new List<Answer>();
         static string sessionPlayFabId;
-        static int sessionCount;
         static int generation;
         static AnswerDelivery delivery;
 
@@ -71,7 +68,6 @@ namespace PlayFab
                 accountsByDevice.Clear();
                 answers.Clear();
                 sessionPlayFabId = null;
-                sessionCount = 0;
                 generation++;
             }
         }
@@ -118,22 +114,16 @@ namespace PlayFab
                     if (string.IsNullOrEmpty(deviceId)) throw Invalid(provider == LoginIdentityProvider.AndroidDevice ? "AndroidDeviceId" : "DeviceId", "The device id is required.");
                     var key = provider + ":" + deviceId;
                     Account account;
-                    bool created = false;
                     if (!accountsByDevice.TryGetValue(key, out account))
                     {
                         if (createAccount != true) throw new Refusal(PlayFabErrorCode.AccountNotFound, "User not found");
                         account = new Account { PlayFabId = NewPlayFabId(key) };
-                        account.Linked.Add(new LinkedPlatformAccountModel { Platform = provider, PlatformUserId = deviceId });
                         accounts.Add(account.PlayFabId, account);
                         accountsByDevice.Add(key, account);
-                        created = true;
                     }
-                    sessionCount++;
                     result = new LoginResult
                     {
                         PlayFabId = account.PlayFabId,
-                        SessionTicket = account.PlayFabId + "-" + sessionCount.ToString("X8") + "-STANDIN",
-                        NewlyCreated = created,
                         Request = request,
                         CustomData = customData
                     };
@@ -261,8 +251,8 @@ namespace PlayFab
             return account;
         }
 
-        /// <summary>PlayerId and DisplayName always; linked accounts and statistics when asked for. No call sets an
-        /// avatar on this server, so AvatarUrl stays null even when asked for.</summary>
+        /// <summary>PlayerId and DisplayName always; statistics when asked for. No call sets an avatar or links an
+        /// account on this server, so AvatarUrl stays null even when asked for, and LinkedAccounts empty.</summary>
         static PlayerProfileModel Profile(Account account, PlayerProfileViewConstraints constraints)
         {
             var profile = new PlayerProfileModel
@@ -272,9 +262,6 @@ namespace PlayFab
                 LinkedAccounts = new List<LinkedPlatformAccountModel>(),
                 Statistics = new List<StatisticModel>()
             };
-            if (constraints != null && constraints.ShowLinkedAccounts)
-                foreach (var link in account.Linked)
-                    profile.LinkedAccounts.Add(new LinkedPlatformAccountModel { Platform = link.Platform, PlatformUserId = link.PlatformUserId });
             if (constraints != null && constraints.ShowStatistics)
                 foreach (var statistic in account.Statistics)
                     profile.Statistics.Add(new StatisticModel { Name = statistic.Key, Value = statistic.Value });
@@ -311,17 +298,12 @@ namespace PlayFab
                 throw Invalid("Data", "At most " + MaxDataKeysPerUpdate + " keys can be updated in one call.");
             if (data.Keys.Any(string.IsNullOrEmpty))
                 throw Invalid("Data", "Keys must not be empty.");
-            if (data.Count > 0)
+            foreach (var pair in data)
             {
-                var now = DateTime.UtcNow;
-                foreach (var pair in data)
-                {
-                    if (pair.Value == null) caller.Data.Remove(pair.Key);
-                    else caller.Data[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = now };
-                }
-                caller.DataVersion++;
+                if (pair.Value == null) caller.Data.Remove(pair.Key);
+                else caller.Data[pair.Key] = new UserDataRecord { Value = pair.Value };
             }
-            return new UpdateUserDataResult { DataVersion = caller.DataVersion };
+            return new UpdateUserDataResult();
         }
 
         /// <summary>The player's own data; another player's data only as far as it is public, and nothing the
@@ -329,12 +311,12 @@ namespace PlayFab
         internal static GetUserDataResult GetUserData(Account caller, GetUserDataRequest request)
         {
             var target = Target(request.PlayFabId, caller);
-            var result = new GetUserDataResult { Data = new Dictionary<string, UserDataRecord>(), DataVersion = target.DataVersion };
+            var result = new GetUserDataResult { Data = new Dictionary<string, UserDataRecord>() };
             if (target != caller) return result;
             foreach (var pair in target.Data)
             {
                 if (request.Keys != null && !request.Keys.Contains(pair.Key)) continue;
-                result.Data[pair.Key] = new UserDataRecord { Value = pair.Value.Value, LastUpdated = pair.Value.LastUpdated };
+                result.Data[pair.Key] = new UserDataRecord { Value = pair.Value.Value };
             }
             return result;
         }
@@ -356,8 +338,7 @@ namespace PlayFab
         {
             var result = new GetPlayerStatisticsResult { Statistics = new List<StatisticValue>() };
             foreach (var statistic in caller.Statistics)
-                if (request.StatisticNames == null || request.StatisticNames.Contains(statistic.Key))
-                    result.Statistics.Add(new StatisticValue { StatisticName = statistic.Key, Value = statistic.Value });
+                result.Statistics.Add(new StatisticValue { StatisticName = statistic.Key, Value = statistic.Value });
             return result;
         }
 
@@ -365,27 +346,24 @@ namespace PlayFab
         {
             var ranked = Ranked(request.StatisticName, accounts.Values);
             int count = ResultsCount(request.MaxResultsCount);
-            if (request.StartPosition < 0) throw Invalid("StartPosition", "StartPosition must not be negative.");
-            return new GetLeaderboardResult { Leaderboard = Entries(ranked, request.StartPosition, count, request.StatisticName, request.ProfileConstraints) };
+            return new GetLeaderboardResult { Leaderboard = Entries(ranked, 0, count, request.StatisticName, request.ProfileConstraints) };
         }
 
         internal static GetLeaderboardAroundPlayerResult GetLeaderboardAroundPlayer(Account caller, GetLeaderboardAroundPlayerRequest request)
         {
             var ranked = Ranked(request.StatisticName, accounts.Values);
             int count = ResultsCount(request.MaxResultsCount);
-            var target = Target(request.PlayFabId, caller);
             return new GetLeaderboardAroundPlayerResult
             {
-                Leaderboard = Entries(ranked, AroundStart(ranked, target, count), count, request.StatisticName, request.ProfileConstraints)
+                Leaderboard = Entries(ranked, AroundStart(ranked, caller, count), count, request.StatisticName, request.ProfileConstraints)
             };
         }
 
         /// <summary>The board of the player and the player's friends, centred on the player.</summary>
         internal static GetFriendLeaderboardAroundPlayerResult GetFriendLeaderboardAroundPlayer(Account caller, GetFriendLeaderboardAroundPlayerRequest request)
         {
-            var target = Target(request.PlayFabId, caller);
-            var pool = new List<Account> { target };
-            foreach (var id in target.Friends)
+            var pool = new List<Account> { caller };
+            foreach (var id in caller.Friends)
             {
                 Account friend;
                 if (accounts.TryGetValue(id, out friend)) pool.Add(friend);
@@ -394,7 +372,7 @@ namespace PlayFab
             int count = ResultsCount(request.MaxResultsCount);
             return new GetFriendLeaderboardAroundPlayerResult
             {
-                Leaderboard = Entries(ranked, AroundStart(ranked, target, count), count, request.StatisticName, request.ProfileConstraints)
+                Leaderboard = Entries(ranked, AroundStart(ranked, caller, count), count, request.StatisticName, request.ProfileConstraints)
             };
         }
 

@@ -10,8 +10,8 @@ namespace ReportServer
         public int Id;
         public string DeviceId;
         public string Description;
-        /// <summary>Device name, model and game version as the last login sent them.</summary>
-        public string Name, Model, Version;
+        /// <summary>Device name as the last login sent it.</summary>
+        public string Name;
         public bool LoggedIn;
         public DateTime LastSeen;
 
@@ -53,8 +53,7 @@ namespace ReportServer
     public class StoredScreenshot
     {
         public int Id;
-        public string Name, FileName, ContentType;
-        public int FrameCount;
+        public string ContentType;
         public byte[] Data;
     }
 }

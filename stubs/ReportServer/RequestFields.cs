@@ -11,7 +11,6 @@ namespace ReportServer
     /// <summary>An uploaded file of a multipart form.</summary>
     public class UploadedFile
     {
-        public string FileName;
         public string ContentType;
         public byte[] Data;
     }
@@ -112,9 +111,8 @@ namespace ReportServer
             }
             string name = disposition == null ? null : Parameter(disposition, "name");
             if (name == null) return;
-            string fileName = Parameter(disposition, "filename");
-            if (fileName != null)
-                files[name] = new UploadedFile { FileName = fileName, ContentType = type, Data = data };
+            if (Parameter(disposition, "filename") != null)
+                files[name] = new UploadedFile { ContentType = type, Data = data };
             else
                 values[name] = Encoding.UTF8.GetString(data);
         }

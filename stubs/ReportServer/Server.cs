@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -12,10 +11,10 @@ using Newtonsoft.Json;
 namespace ReportServer
 {
     /// <summary>
-    /// The debug server of Beldera.Gameserver.Debugger and the target of Connection's check. Start() picks a free
-    /// port; only devices registered by RegisterTester pass /debug/login/. Everything is kept in memory for the run.
+    /// The debug server of Beldera.Gameserver.Debugger and the target of Connection's check. Only devices
+    /// registered by RegisterTester pass /debug/login/. Everything is kept in memory for the run.
     /// </summary>
-    public class Server : IDisposable
+    public class Server
     {
         /// <summary>Path of the connection check; its reply contains PingText.</summary>
         public const string PingPath = "/debug/ping";
@@ -43,39 +42,18 @@ namespace ReportServer
             foreach (string name in new[] { "Gameplay", "Graphics", "Other" }) AddCategory(name);
         }
 
-        /// <summary>Starts on the given port, or on a free one when it is 0.</summary>
-        public static Server Start(int fixedPort = 0)
+        /// <summary>Starts on the given port.</summary>
+        public static Server Start(int port)
         {
             var server = new Server();
-            for (int attempt = 0; ; attempt++)
-            {
-                int port = fixedPort != 0 ? fixedPort : FreePort();
-                var candidate = new HttpListener();
-                candidate.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                try { candidate.Start(); }
-                catch (HttpListenerException)
-                {
-                    candidate.Close();
-                    if (attempt >= 10 || fixedPort != 0) throw;
-                    continue; // someone took the port in between
-                }
-                server.listener = candidate;
-                server.Port = port;
-                server.Address = "http://127.0.0.1:" + port;
-                break;
-            }
+            server.listener = new HttpListener();
+            server.listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.listener.Start();
+            server.Port = port;
+            server.Address = "http://127.0.0.1:" + port;
             server.thread = new Thread(server.Listen) { IsBackground = true, Name = "ReportServer " + server.Port };
             server.thread.Start();
             return server;
-        }
-
-        static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         public void Stop()
@@ -85,8 +63,6 @@ namespace ReportServer
             listener = null;
             if (thread != null && thread != Thread.CurrentThread) thread.Join(2000);
         }
-
-        public void Dispose() { Stop(); }
 
         #region Server-side calls (tests, tester tools)
 
@@ -236,8 +212,6 @@ namespace ReportServer
                 if (string.IsNullOrEmpty(deviceId) || !testers.TryGetValue(deviceId, out tester))
                     return Reply.Json(new { tester = (object)null, allowed = false, error = "device '" + deviceId + "' is not a registered tester" });
                 tester.Name = f["name"];
-                tester.Model = f["type"];
-                tester.Version = f["version"];
                 tester.LoggedIn = true;
                 tester.LastSeen = DateTime.Now;
                 return Reply.Json(new
@@ -407,7 +381,7 @@ namespace ReportServer
             return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&#39;");
         }
 
-        /// <summary>/debug/screenshot, multipart form with the file field "screenshot", name and frameCount; replies the new id as text.</summary>
+        /// <summary>/debug/screenshot, multipart form with the file field "screenshot"; replies the new id as text.</summary>
         Reply UploadScreenshot(RequestFields f)
         {
             UploadedFile file = f.File("screenshot");
@@ -417,9 +391,6 @@ namespace ReportServer
                 var shot = new StoredScreenshot
                 {
                     Id = nextScreenshotId++,
-                    Name = f["name"],
-                    FrameCount = f.Int("frameCount") ?? 0,
-                    FileName = file.FileName,
                     ContentType = string.IsNullOrEmpty(file.ContentType) ? "image/png" : file.ContentType,
                     Data = file.Data
                 };

@@ -21,10 +21,10 @@ namespace UnityEngine
             m_OutTangent = outTangent;
         }
 
-        public float time { get { return m_Time; } set { m_Time = value; } }
-        public float value { get { return m_Value; } set { m_Value = value; } }
-        public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-        public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+        public float time { get { return m_Time; } }
+        public float value { get { return m_Value; } }
+        public float inTangent { get { return m_InTangent; } }
+        public float outTangent { get { return m_OutTangent; } }
     }
 
     public class AnimationCurve
@@ -39,18 +39,6 @@ namespace UnityEngine
             m_Curve = new List<Keyframe>(keys ?? new Keyframe[0]);
             m_Curve.Sort((p, q) => p.time.CompareTo(q.time));
         }
-
-        /// <summary>Adds a key in time order and returns its index, or -1 when a key already sits at that time.</summary>
-        public int AddKey(Keyframe key)
-        {
-            int i = 0;
-            while (i < m_Curve.Count && m_Curve[i].time < key.time) i++;
-            if (i < m_Curve.Count && m_Curve[i].time == key.time) return -1;
-            m_Curve.Insert(i, key);
-            return i;
-        }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
         /// <summary>
         /// The curve's value at time: a cubic Hermite spline between the two keys around it (the first key's

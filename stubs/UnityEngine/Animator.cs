@@ -60,10 +60,6 @@ namespace UnityEngine
 
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         readonly Dictionary<int, State> states = new Dictionary<int, State>();
-        readonly Dictionary<AvatarIKGoal, Vector3> ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
-        readonly Dictionary<AvatarIKGoal, Quaternion> ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
-        readonly Dictionary<AvatarIKGoal, float> ikPositionWeights = new Dictionary<AvatarIKGoal, float>();
-        readonly Dictionary<AvatarIKGoal, float> ikRotationWeights = new Dictionary<AvatarIKGoal, float>();
         RuntimeAnimatorController controller;
 
         class State
@@ -275,10 +271,11 @@ namespace UnityEngine
             return null;
         }
 
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { ikPositions[goal] = goalPosition; }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { ikRotations[goal] = goalRotation; }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { ikPositionWeights[goal] = value; }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { ikRotationWeights[goal] = value; }
+        /// <summary>No pose is solved, so IK goals and weights are taken and dropped.</summary>
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
+        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
+        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
 
         /// <summary>The animation pass of a frame, between Update and LateUpdate: each active animator with a
         /// controller moves its states on by the frame's time, then calls OnAnimatorMove and OnAnimatorIK(0) on the

@@ -12,14 +12,12 @@ namespace UnityEngine
         }
 
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
 
         /// <summary>Projects a world point to pixels: x and y from the bottom left, z the distance in front.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             var p = transform.InverseTransformPoint(position);
-            float halfHeight = orthographic ? orthographicSize : p.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float halfHeight = p.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             float x = p.x / (halfHeight * aspect), y = p.y / halfHeight;
             return new Vector3((x + 1f) * 0.5f * pixelWidth, (y + 1f) * 0.5f * pixelHeight, p.z);
         }
@@ -30,12 +28,6 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position)
         {
             float x = position.x / pixelWidth * 2f - 1f, y = position.y / pixelHeight * 2f - 1f;
-            if (orthographic)
-            {
-                var origin = transform.position + transform.right * (x * orthographicSize * aspect) + transform.up * (y * orthographicSize)
-                    + transform.forward * nearClipPlane;
-                return new Ray(origin, transform.forward);
-            }
             float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             var direction = transform.rotation * new Vector3(x * halfHeight * aspect, y * halfHeight, 1f);
             return new Ray(transform.position + direction * nearClipPlane, direction);

@@ -23,8 +23,6 @@ namespace UnityEngine
             return byName[name] = method;
         }
 
-        internal static bool Has(Object target, string name) { return Find(target.GetType(), name) != null; }
-
         /// <summary>Calls the message if the target declares it; an exception is logged, as the engine does.</summary>
         internal static object Send(Object target, string name, params object[] args)
         {

@@ -18,10 +18,8 @@ namespace UnityEngine
 
         public float time { get; set; }
 
-        /// <summary>The particles that Emit asked for; none are ever shown.</summary>
-        public int particleCount { get; private set; }
-
-        public void Emit(int count) { particleCount += count; }
+        /// <summary>No particle is ever shown.</summary>
+        public void Emit(int count) { }
 
         /// <summary>Moves the system's time on by t seconds (from zero when restart is set).</summary>
         public void Simulate(float t, bool withChildren = true, bool restart = true) { time = (restart ? 0f : time) + t; }

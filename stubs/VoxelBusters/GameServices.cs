@@ -1,5 +1,5 @@
 // Stand-in for VoxelBusters Cross Platform Native Plugins' game services (Google Play Games on the phone): sign-in succeeds
-// as a player made from the device id, scores and achievement progress are recorded (see GameServicesTestHooks).
+// as a player made from the device id, achievement progress is recorded (see GameServicesTestHooks).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,6 @@ namespace VoxelBusters.NativePlugins
         const string notAuthenticated = "The local user is not authenticated.";
 
         readonly LocalUser localUser = new LocalUser();
-        internal readonly List<Score> reportedScores = new List<Score>();
         internal readonly List<Achievement> reportedProgress = new List<Achievement>();
 
         public bool IsAvailable() { return true; }
@@ -46,7 +45,6 @@ namespace VoxelBusters.NativePlugins
         void Report(string leaderboard, long value, Score.ReportScoreCompletion onCompletion)
         {
             if (!localUser.IsAuthenticated) { if (onCompletion != null) onCompletion(false, notAuthenticated); return; }
-            reportedScores.Add(new Score(leaderboard, value, localUser.Identifier));
             if (onCompletion != null) onCompletion(true, null);
         }
 
@@ -68,9 +66,6 @@ namespace VoxelBusters.NativePlugins
 
         public string Identifier { get; internal set; }
         public string Name { get; internal set; }
-        public string Alias { get { return Name; } }
-
-        public override string ToString() { return string.Format("User(Identifier: {0}, Name: {1})", Identifier, Name); }
     }
 
     public class LocalUser : User
@@ -83,30 +78,13 @@ namespace VoxelBusters.NativePlugins
 
         public bool IsAuthenticated { get; private set; }
 
-        public bool IsUnderAge { get { return false; } }
-
-        /// <summary>Signs in as "g" + 20 digits made from the device id, named "Player" + its last four digits,
-        /// unless GameServicesTestHooks makes this attempt fail or be cancelled.</summary>
+        /// <summary>Signs in as "g" + 20 digits made from the device id, named "Player" + its last four digits.</summary>
         public void Authenticate(AuthenticationCompletion _onCompletion)
         {
-            string error = null;
-            if (GameServicesTestHooks.NextAuthenticationFails)
-            {
-                GameServicesTestHooks.NextAuthenticationFails = false;
-                error = "Sign-in failed.";
-            }
-            else if (GameServicesTestHooks.NextAuthenticationCancelled)
-            {
-                GameServicesTestHooks.NextAuthenticationCancelled = false;
-                error = "Sign-in was cancelled by the user.";
-            }
-            else
-            {
-                Identifier = PlayerId();
-                Name = "Player" + Identifier.Substring(Identifier.Length - 4);
-                IsAuthenticated = true;
-            }
-            if (_onCompletion != null) _onCompletion(error == null, error);
+            Identifier = PlayerId();
+            Name = "Player" + Identifier.Substring(Identifier.Length - 4);
+            IsAuthenticated = true;
+            if (_onCompletion != null) _onCompletion(true, null);
         }
 
         public void SignOut(SignOutCompletion _onCompletion)
@@ -130,22 +108,6 @@ namespace VoxelBusters.NativePlugins
     public class Score
     {
         public delegate void ReportScoreCompletion(bool _success, string _error);
-
-        internal Score(string leaderboardGID, long value, string userID)
-        {
-            LeaderboardGlobalID = LeaderboardID = leaderboardGID;
-            Value = value;
-            UserID = userID;
-            Date = DateTime.Now;
-        }
-
-        public string LeaderboardGlobalID { get; private set; }
-        public string LeaderboardID { get; private set; }
-        public long Value { get; private set; }
-        public string UserID { get; private set; }
-        public DateTime Date { get; private set; }
-
-        public override string ToString() { return string.Format("Score({0}: {1})", LeaderboardGlobalID, Value); }
     }
 
     public class Achievement
@@ -154,18 +116,12 @@ namespace VoxelBusters.NativePlugins
 
         internal Achievement(string achievementGID, double percentage)
         {
-            GlobalIdentifier = Identifier = achievementGID;
+            GlobalIdentifier = achievementGID;
             PercentageCompleted = percentage;
-            LastReportedDate = DateTime.Now;
         }
 
         public string GlobalIdentifier { get; private set; }
-        public string Identifier { get; private set; }
         public double PercentageCompleted { get; private set; }
-        public bool Completed { get { return PercentageCompleted >= 100.0; } }
-        public DateTime LastReportedDate { get; private set; }
-
-        public override string ToString() { return string.Format("Achievement({0}: {1}%)", GlobalIdentifier, PercentageCompleted); }
     }
 
     /// <summary>Only declared by the game (as a field it never fills); nothing here hands one out.</summary>
@@ -173,25 +129,16 @@ namespace VoxelBusters.NativePlugins
     {
     }
 
-    /// <summary>The switches only a test sets (a failing or cancelled next sign-in) and what was reported.</summary>
+    /// <summary>What was reported.</summary>
     public static class GameServicesTestHooks
     {
-        /// <summary>The next Authenticate answers (false, error) and signs nobody in; cleared by that attempt.</summary>
-        public static bool NextAuthenticationFails;
-
-        /// <summary>The next Authenticate answers (false, "...cancelled...") and signs nobody in; cleared by that attempt.</summary>
-        public static bool NextAuthenticationCancelled;
-
-        /// <summary>Every score reported while signed in, in order.</summary>
-        public static IReadOnlyList<Score> ReportedScores { get { return NPBinding.GameServices.reportedScores.AsReadOnly(); } }
 
         /// <summary>Every achievement progress reported while signed in, in order.</summary>
         public static IReadOnlyList<Achievement> ReportedAchievementProgress { get { return NPBinding.GameServices.reportedProgress.AsReadOnly(); } }
 
-        /// <summary>Back to the start: hooks cleared, nobody signed in, nothing reported.</summary>
+        /// <summary>Back to the start: nobody signed in, nothing reported.</summary>
         public static void Reset()
         {
-            NextAuthenticationFails = NextAuthenticationCancelled = false;
             NPBinding.ResetGameServices();
         }
     }

@@ -17,16 +17,12 @@ namespace VoxelBusters.NativePlugins
         {
             public string AlertAction { get; set; }
             public bool HasAction { get; set; }
-            public int BadgeCount { get; set; }
-            public string LaunchImage { get; set; }
         }
 
         public class AndroidSpecificProperties
         {
             public string ContentTitle { get; set; }
             public string TickerText { get; set; }
-            public string Tag { get; set; }
-            public string CustomSound { get; set; }
             public string LargeIcon { get; set; }
         }
 
@@ -44,12 +40,6 @@ namespace VoxelBusters.NativePlugins
         public string GetNotificationID() { return notificationID; }
 
         internal void SetNotificationID(string id) { notificationID = id; }
-
-        public override string ToString()
-        {
-            return string.Format("CrossPlatformNotification(ID: {0}, AlertBody: {1}, FireDate: {2:u}, RepeatInterval: {3})",
-                notificationID, AlertBody, FireDate, RepeatInterval);
-        }
     }
 
     public class NotificationService
@@ -118,8 +108,6 @@ namespace VoxelBusters.NativePlugins
         {
             get { return NPBinding.NotificationService.scheduled.AsReadOnly(); }
         }
-
-        public static NotificationType RegisteredTypes { get { return NPBinding.NotificationService.registeredTypes; } }
 
         public static bool RemoteRegistrationRequested { get { return NPBinding.NotificationService.remoteRegistrationRequested; } }
 

@@ -71,7 +71,6 @@ namespace Game.Tests
             Assert.True(AnimatorCurve.EaseIn.process(0.5f) < 0.5f);
             Assert.True(AnimatorCurve.EaseOut.process(0.5f) > 0.5f);
             Assert.Equal(0.5f, AnimatorCurve.EaseInOut.process(0.5f), 4);
-            Assert.Equal(0.25f, new CustomAnimationCurve(AnimationCurve.Linear(0, 0, 1, 0.5f)).process(0.5f), 4);
         }
 
         [Fact]

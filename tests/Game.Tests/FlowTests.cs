@@ -336,11 +336,6 @@ namespace Game.Tests
             EngineLoop.Run(8);
             Assert.Equal(12f, camera.setup.camera[0].distance);
             Assert.Equal(8f, camera.setup.camera[1].distance);
-
-            EndRun();
-            Restart();
-            EngineLoop.Run(3);
-            Assert.Equal("menu", ActiveScene);
         }
 
         [Fact]

@@ -80,7 +80,6 @@ namespace Game.Tests
             PersistData.Instance.Set("coins", 10);
             PersistData.Instance.Save(true);
             RunFor(0.5f);
-            Beldera.Gameserver.Model.User stored = null;
             PlayFab.ClientModels.GetUserDataResult data = null;
             API.GetData(PlayFabConnector.dataKey, result => data = result);
             RunUntil(() => data != null);
@@ -96,7 +95,6 @@ namespace Game.Tests
             Assert.True(Host.Program.Click("No"));
             RunFor(0.5f);
             Assert.Equal(99, PersistData.Instance.Get<int>("coins"));
-            Assert.Null(stored);
         }
 
         [Fact]

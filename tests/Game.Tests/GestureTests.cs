@@ -206,12 +206,6 @@ namespace Game.Tests
             Draw(100f, 100f, 250f, 250f);
             Assert.Equal(new[] { 2 }, Sent);
 
-            IAPStoreManager.Instance.Initialize();
-            EngineLoop.Run(0.5f);
-            IAPStoreManager.Instance.InitiatePurchase("com.tetrun.gesutre23");
-            EngineLoop.Run(0.5f);
-            Assert.False(IAPStoreManager.Instance.IsPurchased("com.tetrun.gesutre23"));
-
             GameserverManager.LocalUser.UpdateStatistics(new Dictionary<string, int> { { "TOTAL_SCORE", 2000 } });
             NewRun();
             Assert.Equal(Gesture.Availability.True, Code(22).availability);

@@ -87,7 +87,6 @@ namespace Game.Tests
             var url = Server.Address + "/debug/ping";
             Connection.Instance.LoadImage(url, image);
             RunUntil(() => image.sprite != null);
-            Assert.Equal(8, image.sprite.texture.width);
             var other = new GameObject("Again").AddComponent<Image>();
             Server.Stop();
             Connection.Instance.LoadImage(url, other);

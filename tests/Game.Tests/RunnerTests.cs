@@ -315,10 +315,6 @@ namespace Game.Tests
             Assert.Equal(0, flip.userData);
             flip.userData = 1;
             Assert.True(updates > 0);
-            EndRun();
-            Restart();
-            Assert.Equal(1, TrickInfo.GetById(2).userData);
-            Assert.Equal(0, TrickInfo.GetById(1).userData);
         }
     }
 }

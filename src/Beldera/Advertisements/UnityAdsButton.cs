@@ -50,7 +50,7 @@ namespace Beldera.Advertisements
             AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-            currentActivity?.Call<string>("showReward", 0);
+            currentActivity.Call<string>("showReward", 0);
             onFinished.Invoke();
 #else
 
