@@ -19,8 +19,6 @@ namespace UnityEngine.Advertisements
 
         public static bool isInitialized { get; private set; }
 
-        public static void Initialize(string gameId) { Initialize(gameId, false); }
-
         public static void Initialize(string gameId, bool testMode)
         {
             isInitialized = true;

@@ -2,7 +2,6 @@
 // the Graph API answers about that user, and sharing succeeds.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Facebook.Unity
 {
@@ -15,8 +14,6 @@ namespace Facebook.Unity
     /// <summary>Every callback is answered directly, within the call.</summary>
     public static class FB
     {
-        static int postCount;
-
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn { get { return IsInitialized && AccessToken.CurrentAccessToken != null; } }
@@ -29,7 +26,7 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            LogIn(permissions, callback);
+            LogIn(callback);
         }
 
         public static void LogOut()
@@ -50,10 +47,8 @@ namespace Facebook.Unity
             FacebookDelegate<IShareResult> callback = null)
         {
             CheckInit();
-            var user = AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.UserId : "0";
-            var postId = user + "_" + (++postCount);
             FacebookTestHooks.shares.Add(contentURL);
-            var raw = new Dictionary<string, object> { { "postId", postId }, { "posted", true } };
+            var raw = new Dictionary<string, object> { { "posted", true } };
             if (callback != null) callback(new StandInResult(raw));
         }
 
@@ -67,7 +62,7 @@ namespace Facebook.Unity
             }
         }
 
-        static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        static void LogIn(FacebookDelegate<ILoginResult> callback)
         {
             CheckInit();
             StandInResult result;
@@ -84,19 +79,9 @@ namespace Facebook.Unity
             }
             else
             {
-                var granted = permissions != null ? permissions.ToList() : new List<string>();
-                if (!granted.Contains("public_profile")) granted.Insert(0, "public_profile");
-                var token = new AccessToken(StandInIdentity.FacebookToken, StandInIdentity.FacebookUserId, DateTime.UtcNow.AddDays(60));
+                var token = new AccessToken(StandInIdentity.FacebookToken, StandInIdentity.FacebookUserId);
                 AccessToken.CurrentAccessToken = token;
-                var raw = new Dictionary<string, object>
-                {
-                    { "access_token", token.TokenString },
-                    { "user_id", token.UserId },
-                    { "expiration_timestamp", (long)(token.ExpirationTime - new DateTime(1970, 1, 1)).TotalSeconds },
-                    { "permissions", granted.Cast<object>().ToList() },
-                    { "granted_permissions", granted.Cast<object>().ToList() },
-                    { "declined_permissions", new List<object>() }
-                };
+                var raw = new Dictionary<string, object> { { "access_token", token.TokenString }, { "user_id", token.UserId } };
                 result = new StandInResult(raw) { AccessToken = token };
             }
             if (callback != null) callback(result);
@@ -112,7 +97,6 @@ namespace Facebook.Unity
         {
             IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
-            postCount = 0;
         }
     }
 }

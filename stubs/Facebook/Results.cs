@@ -31,11 +31,10 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        internal AccessToken(string tokenString, string userId, DateTime expirationTime)
+        internal AccessToken(string tokenString, string userId)
         {
             TokenString = tokenString;
             UserId = userId;
-            ExpirationTime = expirationTime;
         }
 
         /// <summary>The token of the logged-in user; null when nobody is logged in.</summary>
@@ -43,7 +42,6 @@ namespace Facebook.Unity
 
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
-        public DateTime ExpirationTime { get; private set; }
     }
 
     /// <summary>One result type for every call; RawResult is the answer written as JSON.</summary>
@@ -58,10 +56,5 @@ namespace Facebook.Unity
         public string RawResult { get; private set; }
         public bool Cancelled { get; set; }
         public AccessToken AccessToken { get; set; }
-
-        public override string ToString()
-        {
-            return RawResult;
-        }
     }
 }

@@ -6,20 +6,12 @@ namespace UnityEngine
 {
     public struct Keyframe
     {
+#pragma warning disable CS0649 // filled from serialized data only
         [SerializeField] float m_Time;
         [SerializeField] float m_Value;
         [SerializeField] float m_InTangent;
         [SerializeField] float m_OutTangent;
-
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
-        }
+#pragma warning restore CS0649
 
         public float time { get { return m_Time; } }
         public float value { get { return m_Value; } }
@@ -30,15 +22,6 @@ namespace UnityEngine
     public class AnimationCurve
     {
         [SerializeField] List<Keyframe> m_Curve = new List<Keyframe>();
-
-        public AnimationCurve() { }
-
-        /// <summary>The curve through the keys, taken in time order.</summary>
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            m_Curve = new List<Keyframe>(keys ?? new Keyframe[0]);
-            m_Curve.Sort((p, q) => p.time.CompareTo(q.time));
-        }
 
         /// <summary>
         /// The curve's value at time: a cubic Hermite spline between the two keys around it (the first key's
@@ -60,13 +43,6 @@ namespace UnityEngine
             float s = (time - k0.time) / span, s2 = s * s, s3 = s2 * s;
             return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * span * k0.outTangent
                 + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * span * k1.inTangent;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
     }
 }
