@@ -132,7 +132,6 @@ namespace VoxelBusters.NativePlugins
     /// <summary>What was reported.</summary>
     public static class GameServicesTestHooks
     {
-
         /// <summary>Every achievement progress reported while signed in, in order.</summary>
         public static IReadOnlyList<Achievement> ReportedAchievementProgress { get { return NPBinding.GameServices.reportedProgress.AsReadOnly(); } }
 

@@ -308,7 +308,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFirstStartPlaysTheTutorialAndTheNextStartGoesToTheMenu()
+        public void AFirstStartPlaysTheTutorialToItsEnd()
         {
             Boot();
             EngineLoop.Run(3);

@@ -297,7 +297,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TrickRecordsAreFoundByNameAndIdAndOwnershipIsKeptForTheNextRun()
+        public void TrickRecordsAreFoundByNameAndIdAndAnOwnershipChangeIsAnnounced()
         {
             Boot();
             var flip = TrickInfo.GetByName("Front Flip");
