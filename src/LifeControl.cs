@@ -97,6 +97,10 @@ public class LifeControl : MonoBehaviour {
 			// The hitting part is deleted even when the hit is ignored or absorbed.
 			hittedBy.delete();
 		}
+		// A runner already dying takes no further hit.
+		if(hitted) {
+			return;
+		}
 		// Part hits within safeTimeAfterRessurect of revival are ignored; hit() passes null and
 		// always counts.
 		if(Time.timeSinceLevelLoad < resurrectTime + safeTimeAfterRessurect && hittedBy != null) {

@@ -175,8 +175,8 @@ using UnityEngine;
             // The ring is rotated so building starts at the player's current angle.
             root.eulerAngles = new Vector3(0, -CollisionResolver.getPositionAngle (Level.Instance.Mc.stepCorrected),0);
             root.localPosition = new Vector3(0, height, 0);
-            // Two blocks are placed per tick, one each way, so the ring takes half of circleSteps
-            // ticks and finishes in about pause seconds.
+            // Two blocks are placed per tick, one each way, so the ring takes half as many ticks as
+            // there are preload blocks and finishes in about pause seconds.
             InvokeRepeating("addBlock", 0, pause / Level.Instance.circleSteps * 2 * meshSize);
         }
 
@@ -190,9 +190,9 @@ using UnityEngine;
 
         void addBlock () {
 
-            // The build ends once the two sides have met, e.g. with 64 steps at counter 33, after
-            // counter 32 has shown the middle block.
-            if (counter * 2 > Level.Instance.circleSteps)
+            // The build ends once the two sides have met, e.g. with 64 preload blocks at counter
+            // 33, after counter 32 has shown the middle block.
+            if (counter * 2 > preload.Length)
             {
                 CancelInvoke("addBlock");
                 inProgress = false;

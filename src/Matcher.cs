@@ -5,6 +5,7 @@ using Beldera;
 using Beldera.Terrain;
 using Beldera.JSONBase;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -170,9 +171,9 @@ public class Matcher : MonoBehaviour {
                     }
             }
             // Second argument: TIME
-            actualMatch.time = float.Parse(v[1]);
+            actualMatch.time = float.Parse(v[1], CultureInfo.InvariantCulture);
             // Fourth argument: ALIGN POSITION
-            actualMatch.alignPosition = float.Parse(v[3]);
+            actualMatch.alignPosition = float.Parse(v[3], CultureInfo.InvariantCulture);
             // Third argument: TERRAIN
             actualMatch.terrain = TerrainMatcher.parseTerrain(v[2]);
 
@@ -190,7 +191,7 @@ public class Matcher : MonoBehaviour {
                 } else if (v[i].Contains("of=")) {
                     var f = v[i].Split('=')[1];
 
-                    actualMatch.offset = float.Parse(f);
+                    actualMatch.offset = float.Parse(f, CultureInfo.InvariantCulture);
                 } else if (v[i].Contains("distance=")) {
                     var f = v[i].Split('=')[1];
 

@@ -190,6 +190,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARingOfWiderPreloadBlocksIsBuiltToItsEnd()
+        {
+            var level = Start();
+            var lines = LineAdder.Instance;
+            lines.meshSize = 3;
+            typeof(LineAdder).GetMethod("buildPreload", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(lines, null);
+            var floors = new List<int>();
+            LevelOperations.Instance.subscribe<TerrainFloorCompleted>(e => floors.Add(e.floor));
+            level.terrain.moveTerrainUp();
+            EngineLoop.Run(4);
+            Assert.Equal(new[] { 1 }, floors);
+        }
+
+        [Fact]
         public void RingVisualsAndHelpersDoTheirWork()
         {
             var level = Start();

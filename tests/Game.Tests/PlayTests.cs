@@ -159,7 +159,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FallingPieceKillsTheRunnerAndReviveBringsItBack()
+        public void FallingPieceKillsTheRunnerOnceAndReviveBringsItBack()
         {
             PlayGame();
             Record<DieStart>();
@@ -171,6 +171,9 @@ namespace Game.Tests
             Assert.Equal(1, Count("DieStart"));
             Assert.False(Level.Instance.Mc.enabled);
             Assert.True(Time.timeScale < 1f);
+            // A second piece on the dying runner ends nothing more.
+            PhysicsEvents.CollisionEnter(Body, DropOnRunner().collider);
+            Assert.Equal(1, Count("DieStart"));
 
             EngineLoop.Run(1f);
             Assert.Equal(1, Count("EndGame"));

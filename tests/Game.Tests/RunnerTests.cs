@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Beldera.JSONBase;
 using Beldera.Terrain;
@@ -168,8 +169,15 @@ namespace Game.Tests
             var matcher = mc.GetComponent<Matcher>();
             animator.Play("speedvault");
             EngineLoop.Frame();
-            matcher.match("LF;0.2;=0=1;1.5;VERT");
-            EngineLoop.Frame();
+            // The event's numbers read the same on a device whose decimal separator is a comma.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                matcher.match("LF;0.2;=0=1;1.5;VERT");
+                EngineLoop.Frame();
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
             var align = mc.alignData;
             Assert.NotNull(align);
             Assert.False(matcher.enabled);
