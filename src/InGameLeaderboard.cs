@@ -109,8 +109,8 @@ public class InGameLeaderboard : MonoBehaviour
             
             var entry = entries.Peek();
             // An entry becomes visible when its height (floors × blockHeight) is within
-            // maxHeightToLoad above the current floor.
-            if (entry != null && (entry.StatValue * Level.Instance.blockHeight) <= e.floor + maxHeightToLoad)
+            // maxHeightToLoad above the current floor's height.
+            if (entry != null && (entry.StatValue * Level.Instance.blockHeight) <= e.floor * Level.Instance.blockHeight + maxHeightToLoad)
             {
                 entry = entries.Pop();
                 CLogger.LogFormat("#leaderboard# Adding {0} to position {1}", entry.DisplayName, entry.StatValue);

@@ -73,9 +73,9 @@ public class Level : Singleton<Level, DestroyOnLoad>
 
         stayCubes = LayerMask.GetMask("staycubes");
 
-        playerTr = player.transform;
         if (player  != null)
         {
+            playerTr = player.transform;
             Mc = player.GetComponent<MotionControl>();
             Mc.gesture = gesturator;
         }

@@ -42,7 +42,14 @@ public class MotionParam
         }
         public override void set(Animator animator)
         {
-            animator.SetBool(hash, value);
+            if (value)
+            {
+                animator.SetTrigger(hash);
+            }
+            else
+            {
+                animator.ResetTrigger(hash);
+            }
             Debug.LogFormat("AUTO MP: set trigger {0} to {1}", hash, value);
         }
     }

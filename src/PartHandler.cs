@@ -450,8 +450,8 @@ public class PartHandler : MonoBehaviour, ITouchable
     }
 
     /// <summary>
-    /// Also called from resetPosition, which does not check stay, so calling it twice decrements
-    /// activeCubeCount twice.
+    /// Also called from resetPosition, which calls it only for a piece not yet staying, so
+    /// activeCubeCount is decremented once per fall.
     /// </summary>
     void SetStay()
     {
@@ -475,7 +475,10 @@ public class PartHandler : MonoBehaviour, ITouchable
         var pos = transform.position;
         pos.y = destinationY;
         transform.position = pos;
-        SetStay();
+        if (!stay)
+        {
+            SetStay();
+        }
         fadeout = false;
         velocity = 0f;
     }
@@ -594,6 +597,11 @@ public class PartHandler : MonoBehaviour, ITouchable
             if (value)
             {
                 enabled = true;
+                // A new fade rises from where it starts, not from where an earlier one began.
+                if (!_fadeout)
+                {
+                    originalY = -1f;
+                }
             }
 
             _fadeout = value;

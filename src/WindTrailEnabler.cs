@@ -13,6 +13,7 @@ public class WindTrailEnabler : MonoBehaviour
 	void Start()
 	{
 		Quality.QualityManager.OnQualityChanged += QualityChanged;
+		QualityChanged(Quality.QualityManager.Quality);
 	}
 
 	void Awake()
@@ -26,6 +27,7 @@ public class WindTrailEnabler : MonoBehaviour
 		}
 
 		particles = GetComponent<ParticleSystem>();
+		emitting = particles.emission.enabled;
 	}
 
 	public void OnDestroy()

@@ -132,6 +132,8 @@ namespace Levels
 					isLoading = false;
 				}
 				yield return async;
+			} else {
+				isLoading = false;
 			}
 		}
 
