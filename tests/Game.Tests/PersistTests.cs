@@ -27,11 +27,13 @@ namespace Game.Tests
             persist.Set("title", "twelve");
             persist.Increment("title", 1);
             Assert.Equal("twelve", persist.Get<string>("title"));
+            persist.Set("volume", 0.5f);
 
             EndRun();
             Restart();
             Assert.Equal(12, PersistData.Instance.Get<int>("coins"));
             Assert.Equal(5, PersistData.Instance.Get<int>("lives"));
+            Assert.Equal(0.5f, PersistData.Instance.Get<float>("volume"));
         }
     }
 }

@@ -9,6 +9,7 @@ namespace Beldera.Persist
     using AdvancedInspector;
     using CielaSpike;
     using Newtonsoft.Json;
+    using Newtonsoft.Json.Serialization;
     using UnityEngine;
     using UnityEngine.SceneManagement;
 
@@ -90,7 +91,7 @@ namespace Beldera.Persist
         private readonly Dictionary<String, HashSet<Action<Source>>> callbacks = new Dictionary<string, HashSet<Action<Source>>>();
         private readonly HashSet<Action<Source>> globalCallbacks = new HashSet<Action<Source>>();
 
-        private JsonSerializerSettings settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+        private JsonSerializerSettings settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new SavedTypesBinder() };
         private Boolean applicationIsPlaying;
 
         //this is workaround because Unity runs OnEnable before Awake for ExecuteInEditMode scripts
@@ -375,7 +376,11 @@ namespace Beldera.Persist
                 yield break;
             #endregion
 
-            var strippedData = JsonConvert.SerializeObject(data, settings);
+            String strippedData;
+            lock (data)
+            {
+                strippedData = JsonConvert.SerializeObject(data, settings);
+            }
 
             foreach (KeyValuePair<String, String> keyValuePair in stripLibrary)
             {
@@ -431,7 +436,8 @@ namespace Beldera.Persist
                 {
                     try
                     {
-                        return (T)data[key];
+                        // A number comes back from storage as Int32, Int64 or Double, whatever type it was saved as.
+                        return (T)(typeof(T).IsPrimitive && data[key] is ValueType ? Convert.ChangeType(data[key], typeof(T)) : data[key]);
                     }
                     catch (Exception e)
                     {
@@ -555,6 +561,21 @@ namespace Beldera.Persist
             }
 
             return data;
+        }
+
+        /// <summary>
+        /// Saved data names the types it is read back as; only the store itself and plain values or arrays of them are made.
+        /// </summary>
+        private class SavedTypesBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(String assemblyName, String typeName)
+            {
+                Type type = base.BindToType(assemblyName, typeName);
+                Type element = type.IsArray ? type.GetElementType() : type;
+                if (type == typeof(Dictionary<String, System.Object>) || element.IsPrimitive || element == typeof(String))
+                    return type;
+                throw new JsonSerializationException("#persist# type not allowed in saved data: " + typeName);
+            }
         }
     }
 }

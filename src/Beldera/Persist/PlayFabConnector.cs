@@ -198,7 +198,7 @@ namespace Beldera.Persist
 					API.SetData(doc, () =>
 					{
 						SetSyncedVersion(version);
-						// The skip set by the "Restore server version" choice in the loader lasts
+						// The skip set by the "Use current progress" choice in the loader lasts
 						// for this single upload and is cleared after it succeeds.
 						internalVerificationDisable = false;
 					});
