@@ -226,6 +226,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClothPartSpawnsOnlyUnderABoneThereAndWithItsCategoryWorn()
+        {
+            GoTo("menu");
+            var runner = Find<WearableComponent>();
+            var cap = runner.cloth.GetItem(40);
+            var part = cap.physicsObject[0].prefab;
+            cap.physicsObject = new[]
+            {
+                new SpawnablePart { parentId = new StructureItem("Tail", "Tail"), prefab = part },
+                new SpawnablePart { parentId = new StructureItem("Head", "Head"), prefab = part, onlyWithCategory = (Category)1 },
+                new SpawnablePart { parentId = new StructureItem("Head", "Head"), prefab = part },
+            };
+            runner.setItem(40);
+            Assert.Single(runner.root.Find("Head").GetComponentsInChildren<Beldera.Wearable2.Part>());
+        }
+
+        [Fact]
         public void OldWearablePartsPreviewAnItemAndReset()
         {
             GoTo("menu");

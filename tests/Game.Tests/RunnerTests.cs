@@ -291,6 +291,7 @@ namespace Game.Tests
             Assert.False(matcher.testTerrain(29, 0, TerrainMatcher.parseTerrain("=0=2"), ahead));
             Assert.True(matcher.testTerrain(29, 0, TerrainMatcher.parseTerrain("=0>0?9"), ahead));
             Assert.Equal(1, matcher.refHeight(TerrainMatcher.parseTerrain("?0=1")));
+            Assert.True(matcher.testTerrain(24, 1, TerrainMatcher.parseTerrain("?0=1=1"), -ahead));
 
             var macros = TerrainMacroManager.Instance.macros;
             Func<string, int, bool> fits = (name, start) =>

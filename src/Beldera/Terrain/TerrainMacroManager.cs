@@ -168,9 +168,9 @@ namespace Beldera.Terrain {
 
 			int[] terrain = terrainWhenStateStart ? ts.predictedTerrainOnStateStart : ts.predictedTerrain;
 			// The reference is the height at the anchor segment minus its expected offset, so
-			// later heights are measured from it. The anchor is stepped with the motion direction,
-			// while the loop below steps with the given direction.
-			int reference = absoluteReference ? heightReference : terrain[CollisionResolver.normalizeStep (start + ((int) mc.direction * heightReference))] - condition[heightReference].treshold;
+			// later heights are measured from it. The anchor is stepped with the given direction,
+			// as the loop below steps.
+			int reference = absoluteReference ? heightReference : terrain[CollisionResolver.normalizeStep (start + (direction * heightReference))] - condition[heightReference].treshold;
 
 			for (int i = 0; i < condition.Length; i++) {
 				// Indexes wrap through normalizeStep, so the pattern may run past either end of

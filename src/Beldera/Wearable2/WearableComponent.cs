@@ -130,7 +130,7 @@ namespace Beldera.Wearable2
                         Vector4 area = new Vector4(item.stampSetup.offset.x, item.stampSetup.offset.x + item.stampSetup.clip.width, item.stampSetup.offset.y, item.stampSetup.offset.y + item.stampSetup.clip.height);
                         // The rotation centre uses the unscaled clip size. Example: offset 0.2 and
                         // clip width 0.5 give a centre x of 0.45.
-                        processingMaterial.SetVector("_Center", new Vector4((area.x + area.z) / 2, (area.y + area.w) / 2, 1f, 1f));
+                        processingMaterial.SetVector("_Center", new Vector4((area.x + area.y) / 2, (area.z + area.w) / 2, 1f, 1f));
                         processingMaterial.SetFloat("_Corelation", item.stampSetup.corelation);
                         processingMaterial.SetTexture("_ItemTex", item.stampSetup.texture);
 
@@ -143,8 +143,11 @@ namespace Beldera.Wearable2
                             if(item.physicsObject[j].onlyWithCategory == Category.None||(item.physicsObject[j].onlyWithCategory & c) != Category.None) {
                                 var matchingTr = root.Find(item.physicsObject[j].parentId.pathName);
                                 // Parented under the bone found by path in root, so it follows
-                                // that bone; Find returns null if the path is not present under
-                                // root.
+                                // that bone; a part whose path is not present under root is
+                                // skipped.
+                                if (matchingTr == null) {
+                                    continue;
+                                }
                                 GameObject gm = Instantiate(item.physicsObject [j].prefab.gameObject, matchingTr.position, matchingTr.rotation, matchingTr);
                                 var r = gm.GetComponent<Renderer>();
                                 if (r != null) {
