@@ -95,6 +95,8 @@ namespace Beldera.Challenges {
             circlesCount = 0;
             stepCounter = 0;
             startPos = mc.stepCorrected;
+            lastDirection = mc.direction;
+            expectedNext = CaMath.mod(startPos + (int)mc.direction, Level.Instance.circleSteps);
 
             enabled = true;
         }

@@ -29,8 +29,6 @@ namespace Beldera.Challenges {
 
         // Use this for initialization
         public void OnEnable() {
-            // Only the state subscription is removed in OnDisable, so near-miss events keep
-            // arriving while disabled.
             LevelOperations.Instance.subscribe<PlayerStateChange>(CheckState);
             LevelOperations.Instance.subscribe<NearMissStart>(MissStart);
             LevelOperations.Instance.subscribe<NearMissEnd>(MissEnd);
@@ -60,6 +58,8 @@ namespace Beldera.Challenges {
 
         public void OnDisable() {
             LevelOperations.Unsubscribe<PlayerStateChange>(CheckState);
+            LevelOperations.Unsubscribe<NearMissStart>(MissStart);
+            LevelOperations.Unsubscribe<NearMissEnd>(MissEnd);
         }
 
 
