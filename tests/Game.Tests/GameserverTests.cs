@@ -154,6 +154,11 @@ namespace Game.Tests
             RunFor(0.2f);
             Assert.False(renamed);
             Assert.Equal("Mr. Incognito", Beldera.Gameserver.Model.User.ValidateUsername("", ""));
+
+            bool iconStored = false;
+            API.UpdateIcon("icon.png", () => iconStored = true);
+            RunUntil(() => iconStored, 2);
+            Assert.Equal("icon.png", GameserverManager.LocalUser.GetUserData("avatarUrl"));
         }
 
         [Fact]
@@ -183,6 +188,7 @@ namespace Game.Tests
             var secret = Encryption.Encrypt("coins=500", key, iv);
             Assert.NotEqual("coins=500", secret);
             Assert.Equal("coins=500", Encryption.Decrypt(secret, key, iv));
+            Assert.Equal("Zoë", Encryption.Decrypt(Encryption.Encrypt("Zoë", key, iv), key, iv));
         }
     }
 }

@@ -114,6 +114,10 @@ namespace Game.Tests
             RunFor(1);
             Assert.Equal("Error", Text("Header"));
             Assert.Equal("Authentification canceled.", Text("Text"));
+
+            promo.Send();
+            Assert.True(LoginWindowManager.loginInstance.gameObject.activeSelf);
+            Assert.DoesNotContain(Log, line => line.Contains("Coroutine couldn't be started"));
         }
 
         [Fact]
@@ -161,6 +165,8 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("GameServices"));
             GameserverManager.LocalUser.UpdateAchievement("level_5", 1f);
             Assert.Equal("achievement_mountaineer", GameServicesTestHooks.ReportedAchievementProgress.Single().GlobalIdentifier);
+            LoginWindowManager.loginInstance.ShowLogin(null, null);
+            RunFor(0.3f);
         }
 
         [Fact]
@@ -184,6 +190,10 @@ namespace Game.Tests
             NotificationTestHooks.RaiseDidLaunchWithLocalNotification(reminders[0]);
             NotificationTestHooks.RaiseDidLaunchWithLocalNotification(new CrossPlatformNotification { UserInfo = new Dictionary<string, string>() });
             Assert.Equal(1, clicked);
+
+            manager.enabled = false;
+            manager.enabled = true;
+            Assert.Equal(2, reminders.Count);
         }
     }
 }

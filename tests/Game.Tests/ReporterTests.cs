@@ -80,11 +80,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RemoteImagesLoadIntoAnImageAndComeFromTheCacheAfter()
+        public void RemoteImagesLoadIntoAnImageAndComeFromTheCacheAfterAFailedLoad()
         {
             SignIn();
-            var image = new GameObject("Picture").AddComponent<Image>();
             var url = Server.Address + "/debug/ping";
+            Server.Stop();
+            Connection.Instance.LoadImage(url, new GameObject("Failed").AddComponent<Image>());
+            RunFor(1);
+            Assert.False(Connection.Instance.cache.ContainsKey(url));
+            StartServer();
+            var image = new GameObject("Picture").AddComponent<Image>();
             Connection.Instance.LoadImage(url, image);
             RunUntil(() => image.sprite != null);
             var other = new GameObject("Again").AddComponent<Image>();

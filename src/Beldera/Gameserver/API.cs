@@ -180,7 +180,7 @@ namespace Beldera.Gameserver
       profileRequest.ProfileConstraints = constraints;
 
       PlayFabClientAPI.GetPlayerProfile(profileRequest, (result) => {
-        if(result.PlayerProfile.AvatarUrl != null){
+        if(result.PlayerProfile != null){
           SetData("avatarUrl", icon, () => {
             GameserverManager.CacheInvalidation.Add("LoadLocalUser");
             HandleCallback(success);
@@ -298,7 +298,7 @@ namespace Beldera.Gameserver
           newUser.icon = profile.AvatarUrl;
 
           var statistics = profile.Statistics;
-          foreach(var s in statistics){
+          foreach(var s in statistics ?? new List<StatisticModel>()){
             newUser.SetScore(s.Name, s.Value < int.MaxValue ? (int)s.Value : int.MaxValue);
           }
           

@@ -115,6 +115,10 @@ namespace Beldera.Gameserver
                 WWW www = new WWW(url);
                 yield return www;
 
+                // A failed download is neither shown nor cached, so a later load tries again.
+                if (!string.IsNullOrEmpty(www.error))
+                    yield break;
+
                 Texture2D texture = www.texture;
                 // The pivot is at the bottom-left corner of the texture.
                 Sprite image = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));

@@ -30,7 +30,7 @@ namespace Beldera.Gameserver
 
             MemoryStream memStream = new MemoryStream();
             CryptoStream crptStream = new CryptoStream(memStream, encryptor, CryptoStreamMode.Write);
-            byte[] plainBytes = Encoding.ASCII.GetBytes(sIn);
+            byte[] plainBytes = Encoding.UTF8.GetBytes(sIn);
             crptStream.Write(plainBytes, 0, plainBytes.Length);
             crptStream.FlushFinalBlock();
             byte[] encBytes = memStream.ToArray();
@@ -63,7 +63,7 @@ namespace Beldera.Gameserver
             MemoryStream stream = new MemoryStream(encBytes);
             CryptoStream cryptoStreamIn = new CryptoStream(stream, decryptor, CryptoStreamMode.Read);
             int length = cryptoStreamIn.Read(plain, 0, plain.Length);
-            return System.Text.Encoding.ASCII.GetString(plain, 0, length);
+            return System.Text.Encoding.UTF8.GetString(plain, 0, length);
         }
         public static void GenerateKeyIV(out String key, out String IV)
         {

@@ -25,8 +25,8 @@ public class LoginWindowManager : ConfirmationManager {
 
 	public void ShowLogin( System.Action afterSignIn, System.Action onCancelOrError ) {
 		Debug.LogFormat("#GAME33#showlogin: afterSignIn: {0}, onCancelOrError {1}",afterSignIn!=null?"is set":"is null",onCancelOrError!=null?"is set":"is null");
-		StartCoroutine( PermanteFocus() );
 		gameObject.SetActive( true );
+		StartCoroutine( PermanteFocus() );
 
 		if( !Application.isEditor ) {
 			tryCount = 0;
@@ -50,7 +50,8 @@ public class LoginWindowManager : ConfirmationManager {
 						                         if(spinner != null)
 							                         spinner.SetActive( false );
 						                         hideConfirm();
-						                         afterSignIn();
+						                         if(afterSignIn!=null)
+							                         afterSignIn();
 					                         },
 					                         message => {
 						                         PridaVia.CLogger.LogFormat<GameserverConnector>( "#login window# sign failed on platform {0}", currentPlatform.Key);

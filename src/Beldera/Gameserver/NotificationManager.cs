@@ -50,8 +50,9 @@ namespace Beldera.Gameserver
     public string remingGameText = "Your friends are beating you by now. Let's run Tetrun!";
 
     /// <summary>
-    /// Existing notifications are cleared first, then two weekly repeating reminders are scheduled,
-    /// at 3 days (259200 s) and 7 days (604800 s) from now, each tagged with gameReminder.
+    /// Scheduled notifications are cancelled and delivered ones cleared first, then two weekly
+    /// repeating reminders are scheduled, at 3 days (259200 s) and 7 days (604800 s) from now, each
+    /// tagged with gameReminder.
     /// </summary>
     protected void OnEnable()
     {
@@ -62,6 +63,7 @@ namespace Beldera.Gameserver
       NotificationService.DidReceiveLocalNotificationEvent += DidReceiveLocalNotificationEvent;
       NotificationService.DidReceiveRemoteNotificationEvent += DidReceiveRemoteNotificationEvent;
 
+      CancelAllLocalNotifications();
       ClearNotifications();
       if (remindGame)
       {

@@ -185,13 +185,11 @@ namespace Beldera.Gameserver.Debugger
         /// <returns></returns>
         IEnumerator login()
         {
-            // Device name and model are appended without URL escaping, so spaces or '&' in them
-            // change the query string.
             string url = settings.serverAddress
                 + "/debug/login/?version=" + Application.version
                 + "&deviceId=" + SystemInfo.deviceUniqueIdentifier
-                + "&name=" + SystemInfo.deviceName
-                + "&type=" + SystemInfo.deviceModel;
+                + "&name=" + Uri.EscapeDataString(SystemInfo.deviceName)
+                + "&type=" + Uri.EscapeDataString(SystemInfo.deviceModel);
 
             CLogger.LogFormat<Debugger>("url: " + url);
             UnityEngine.WWW www = new UnityEngine.WWW(url);
