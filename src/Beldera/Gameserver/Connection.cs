@@ -96,7 +96,10 @@ namespace Beldera.Gameserver
 
         private IEnumerator LoadImageAsync(string url, Image destination)
         {
-            if (cache.ContainsKey(url))
+            bool cached;
+            lock (cacheLock)
+                cached = cache.ContainsKey(url);
+            if (cached)
             {
                 // Sprite assignment to an Image has to happen on the Unity thread.
                 yield return Ninja.JumpToUnity;

@@ -157,7 +157,7 @@ namespace Beldera.Gameserver {
 				viewer.Empty();
 
 			var i = start;
-			if(list.Leaderboard.Count == 0 && noResultsSlide != null)
+			if(list.Leaderboard.Count == 0 && start == 0 && noResultsSlide != null)
 				noResultsSlide.gameObject.SetActive(true);
 			
 			foreach (PlayerLeaderboardEntry entry in list.Leaderboard) {

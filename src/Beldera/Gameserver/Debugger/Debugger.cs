@@ -290,10 +290,9 @@ namespace Beldera.Gameserver.Debugger
             form.AddField("text", text);
             form.AddField("author", author);
             form.AddField("category", category);
-            // The buffer is sent and cleared before the response arrives. If the upload fails,
-            // those log entries are lost.
+            // The sent entries leave the buffer only once the upload succeeds.
+            int sent = logs.Count;
             form.AddField("data", (logs.Count <= 0) ? string.Empty : JsonConvert.SerializeObject(logs));
-            logs.Clear();
             form.AddField("report_id", subreport);
             form.AddField("version", Application.version);
             form.AddField("screenshots", screenshots);
@@ -304,6 +303,7 @@ namespace Beldera.Gameserver.Debugger
 
             if (www.error == null)
             {
+                logs.RemoveRange(0, sent);
                 textTodisplay = www.text;
                 CLogger.LogFormat<Debugger>(www.text);
                 Invoke("resetText", 1);

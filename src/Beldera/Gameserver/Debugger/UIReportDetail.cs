@@ -52,7 +52,7 @@ public class UIReportDetail : MonoBehaviour
                 Report report1 = report;
                 // Per-iteration copy so each vote button acts on its own comment.
                 Report comment1 = comment;
-                comments.Add("<b>" + comment1.author + ": </b>" + comment1.text, comment1.votes.Length.ToString(),
+                comments.Add("<b>" + comment1.author + ": </b>" + HttpUtility.HtmlDecode(comment1.text), comment1.votes.Length.ToString(),
                              () =>
                              {
                                  int vote = 0;
