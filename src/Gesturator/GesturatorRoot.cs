@@ -377,7 +377,7 @@ namespace Gesturator
                             float pomAngle = Mathf.Abs(Mathf.DeltaAngle(angle, i * 45));
                             if (pomAngle < minAngle)
                             {
-                                if ((leafs[i].isAllowed()) || tutorial.waitingGesture == leafs[i].getGesture() || CaMath.intToDigits(tutorial.waitingGesture)[0] == leafs[i].getGesture())
+                                if ((leafs[i].isAllowed()) || tutorial != null && (tutorial.waitingGesture == leafs[i].getGesture() || CaMath.intToDigits(tutorial.waitingGesture)[0] == leafs[i].getGesture()))
                                 {
                                     if (pomAngle < 50)
                                     {
@@ -532,7 +532,7 @@ namespace Gesturator
 
             // A sub-leaf the tutorial is waiting for is accepted even if its condition is not met
             // yet.
-            if ((gestureLeafs[0].leafs[dir].isAllowed() || gestureLeafs[0].leafs[dir].getGesture() == tutorial.waitingGesture))
+            if ((gestureLeafs[0].leafs[dir].isAllowed() || tutorial != null && gestureLeafs[0].leafs[dir].getGesture() == tutorial.waitingGesture))
             {
                 setLeaf(gestureLeafs[0].leafs[dir], 1);
             }

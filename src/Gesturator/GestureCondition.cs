@@ -184,6 +184,8 @@ namespace Gesturator
             }
             for (var i = 0; i < rules.Length; i++)
             {
+                // An empty slot, such as one added in the inspector and not yet filled, is skipped.
+                if (rules[i] == null) continue;
                 rules[i].setParet(this);
                 var r = rules[i].resolve(context, checkPosition);
                 rules[i].lastResult = r;

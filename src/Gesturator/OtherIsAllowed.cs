@@ -19,6 +19,7 @@ namespace Gesturator
             // The target is cached and looked up again only if the gesture code changes.
             if (targetGesture == null || targetGesture.gesture != gesture)
             {
+                targetGesture = null;
                 for (int i = 0; i < GesturatorRoot.gestures.Length; i++)
                 {
                     if (GesturatorRoot.gestures[i].gesture == gesture)
@@ -29,8 +30,8 @@ namespace Gesturator
                 }
             }
             // Reads the other gesture's last result, so it depends on the order in which gestures
-            // are resolved.
-            return targetGesture.isAllowed;
+            // are resolved. A code that matches no gesture is not allowed.
+            return targetGesture != null && targetGesture.isAllowed;
         }
 
         public override string ToString()

@@ -130,6 +130,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEmptyRuleSlotIsSkippedAndAnUnknownOtherGestureIsNotAllowed()
+        {
+            Play();
+            var vault = Code(32);
+            var rules = vault.conditions;
+            var other = new OtherIsAllowed { gesture = 1 };
+            vault.conditions = rules.Concat(new[] { new GestureCondition { result = true, rules = new Rule[] { null, other } } }).ToArray();
+            try
+            {
+                EngineLoop.Run(0.5f);
+                Assert.True(menu.IsGestureAllowed(32));
+                other.gesture = 99;
+                EngineLoop.Run(0.5f);
+                Assert.False(menu.IsGestureAllowed(32));
+            }
+            finally
+            {
+                vault.conditions = rules;
+            }
+        }
+
+        [Fact]
         public void UsedAndCancelledGesturesColourAndShrinkTheMenu()
         {
             Play();
