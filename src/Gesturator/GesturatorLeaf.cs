@@ -245,14 +245,14 @@ namespace Gesturator
 	        if (generateLeafFromPrefab != null)
 	        {
 	            // The prefab instance holds the next tier of leaves, and its leaf components
-	            // become this leaf's children.
+	            // become this leaf's children; the tiers that those leaves generate stay theirs.
 	            var childLeafs = (GameObject)Instantiate(generateLeafFromPrefab, Vector3.zero, Quaternion.identity);
 	            childLeafs.transform.SetParent(this.transform);
 	            // Placed first among the siblings so the child tier draws beneath this leaf's own
 	            // images.
 	            childLeafs.transform.SetAsFirstSibling();
 	            childLeafs.name = transform.name + " subleafs";
-	            leafs = childLeafs.GetComponentsInChildren<GesturatorLeaf>();
+	            leafs = System.Array.FindAll(childLeafs.GetComponentsInChildren<GesturatorLeaf>(), leaf => leaf.transform.parent.GetComponentInParent<GesturatorLeaf>() == this);
 
 	            childLeafs.transform.rotation = transform.rotation;
 	            // Doubled scale keeps the child tier at its authored size once this leaf shrinks

@@ -48,11 +48,13 @@ namespace Gesturator
         public void OnEnable()
         {
             tr = transform;
-            // The returned handle is kept so OnDisable can remove exactly this listener.
+            // The returned handle is kept so OnDestroy can remove exactly this listener; it stays
+            // while the component is disabled.
+            SyleMex.DataStore.RemoveListenerUpdated(action);
             action = SyleMex.DataStore.AddListenerUpdated(UpdateScale, GesutatorSizeKey);
         }
 
-        public void OnDisable()
+        public void OnDestroy()
         {
             SyleMex.DataStore.RemoveListenerUpdated(action);
         }

@@ -131,10 +131,11 @@ namespace SkillVisualiser
 				// The value swings between 0 and 1 and drives colour and shadow alpha together.
 				float t = Mathf.Sin(Time.timeSinceLevelLoad * this.blinkSpeed) / 2 + 0.5f;
 				graphicToColorize.color = Color.Lerp(lockedColor, highlightedColor, t);
-				this.shadow.color = new Color(this.shadow.color.r, this.shadow.color.g, this.shadow.color.b, t);
+				if(this.shadow != null)
+					this.shadow.color = new Color(this.shadow.color.r, this.shadow.color.g, this.shadow.color.b, t);
 			}
 
-			if(this.inChallenge && this.challengeIcon.activeSelf) {
+			if(this.inChallenge && this.challengeIcon != null && this.challengeIcon.activeSelf) {
 				// The challenge icon pulses between scale 0.75 and 1.25.
 				float s = Mathf.Sin(Time.timeSinceLevelLoad * this.blinkSpeed) / 4 + 1;
 				this.challengeIcon.transform.localScale = new Vector3(s, s, s);

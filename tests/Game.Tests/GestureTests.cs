@@ -151,6 +151,28 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A prefab holding one leaf, numbered 1, whose own leaves are made from the next prefab.</summary>
+        static GameObject Tier(GameObject next)
+        {
+            var tier = EngineLoop.NewPrefab("Tier");
+            var go = new GameObject("Leaf", typeof(RectTransform));
+            go.transform.SetParent(tier.transform);
+            var leaf = go.AddComponent<GesturatorLeaf>();
+            leaf.generateLeafFromPrefab = next;
+            leaf.leafs = new GesturatorLeaf[0];
+            return tier;
+        }
+
+        [Fact]
+        public void LeavesThatSubLeavesGenerateStayTheirsAndExtendTheirCode()
+        {
+            Play();
+            var top = Object.Instantiate(Tier(Tier(Tier(null)))).GetComponentInChildren<GesturatorLeaf>();
+            top.setParent(menu);
+            var sub = Assert.Single(top.leafs);
+            Assert.Equal(111, Assert.Single(sub.leafs).getGesture());
+        }
+
         [Fact]
         public void UsedAndCancelledGesturesColourAndShrinkTheMenu()
         {
@@ -178,9 +200,13 @@ namespace Game.Tests
             var scaler = GameObject.Find("GestureMenu").GetComponent<GesturatorScaler>();
             Assert.Equal(1.2f, SyleMex.DataStore.Instance.GetFloat(GesturatorScaler.GesutatorSizeKey));
             Assert.Equal(144f, menu.bigPointRadius, 1);
+            // Set twice at once: the menu rescales at each, and the tutorial menu follows the store.
+            scaler.SetSize(1.4f);
             scaler.SetSize(1.5f);
             Assert.Equal(new Vector3(1.5f, 1.5f, 1f), scaler.transform.localScale);
             Assert.Equal(180f, menu.bigPointRadius, 1);
+            EngineLoop.Run(1);
+            Assert.Equal(new Vector3(1.5f, 1.5f, 1f), GameObject.Find("TutorialGestureMenu").transform.localScale);
             NewRun();
             Assert.Equal(180f, menu.bigPointRadius, 1);
             Draw(100f, 100f, 250f, 250f);
