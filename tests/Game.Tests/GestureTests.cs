@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Beldera.Gameserver;
 using Beldera.InApp;
 using Beldera.JSONBase;
@@ -106,7 +107,7 @@ namespace Game.Tests
             Buy(2);
             var vault = Code(32);
             var rules = vault.conditions;
-            vault.conditions = rules.Concat(new[] { new GestureCondition { result = true, fromState = "frontflip", rules = new Rule[0] } }).ToArray();
+            vault.conditions = rules.Concat(new[] { new GestureCondition { result = true, fromState = "frontflip", rules = new Rule[0], alias = 33 } }).ToArray();
             try
             {
                 EngineLoop.Run(2.5f);
@@ -120,7 +121,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { 21 }, Sent);
                 Assert.Same(vault, menu.waitingGesture);
                 EngineLoop.Run(2);
-                Assert.Equal(new[] { 21, 32 }, Sent);
+                Assert.Equal(new[] { 21, 33 }, Sent);
                 Assert.Null(menu.waitingGesture);
             }
             finally
@@ -149,6 +150,23 @@ namespace Game.Tests
             {
                 vault.conditions = rules;
             }
+        }
+
+        [Fact]
+        public void LandingPredictionFollowsTheGroundDownEachStep()
+        {
+            Play();
+            // The runner is on floor 3 and the ground ahead steps down to 2, 1 and 0: the fall ends past the last step.
+            int step = runner.stepCorrected, d = menu.direction;
+            for (int i = 0; i < 8; i++)
+            {
+                int height = Mathf.Max(0, 3 - i);
+                runner.terrain.predictedTerrain[CollisionResolver.normalizeStep(step + d * i)] = height;
+                runner.terrain.localPredictedTerrain[i] = height - 3;
+            }
+            runner.floor = 3;
+            menu.updatePlayerPosition();
+            Assert.Equal(CollisionResolver.normalizeStep(step + 4 * d), menu.checkPositions[1].step);
         }
 
         /// <summary>A prefab holding one leaf, numbered 1, whose own leaves are made from the next prefab.</summary>
@@ -327,7 +345,10 @@ namespace Game.Tests
             EndRun();
 
             Restart(false);
+            int thread = Thread.CurrentThread.ManagedThreadId, shownOn = 0;
+            Application.logMessageReceived += (message, stack, type) => { if (message == "In app data goes here!!!") shownOn = Thread.CurrentThread.ManagedThreadId; };
             GoTo("menu");
+            Assert.Equal(thread, shownOn);
             var popup = GameObject.Find("GestureUnlocked");
             Assert.NotNull(popup);
             Assert.Equal("Gesture 23 unlocked", popup.GetComponent<InAppGui>().description.text);
