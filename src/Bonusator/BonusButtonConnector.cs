@@ -52,8 +52,8 @@ namespace Bonusator
         public void updateCounts()
         {
             // Needs initButtons to have run first, since it reads bonuses by the same index as
-            // buttons.
-            for (int i = 0; i < bonuses.Length; i++)
+            // buttons; only the bound buttons are counted.
+            for (int i = 0; i < bonuses.Length && i < buttons.Length; i++)
             {
                 buttons[i].setCount(bonuses[i].getCount());
             }

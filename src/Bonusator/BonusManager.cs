@@ -109,7 +109,8 @@ namespace Bonusator {
 
 		public int getCount()
 		{
-			return bonus.Product.storedCount;
+			// An empty Bonus, returned for an id that is not configured, has none.
+			return bonus == null ? 0 : bonus.Product.storedCount;
 		}
 
 		[Obsolete("Method1 is deprecated, always returns true. Use product store count or getCount() to determine avaiability")]

@@ -55,7 +55,11 @@ namespace Bonusator {
 
 		public float GetProgress()
 		{
-			return (float) Product.storedCount / maxIterations;
+			Product product = Product;
+			if (product == null) {
+				return 0;
+			}
+			return (float) product.storedCount / maxIterations;
 		}
 
 		/// <summary>

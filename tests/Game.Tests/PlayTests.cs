@@ -280,6 +280,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BonusButtonsCountWithFewerButtonsOrABonusLeftOut()
+        {
+            PlayGame(19, 1, 21, 2);
+            var buttons = Object.FindObjectOfType<BonusButtonConnector>().buttons;
+            Object.FindObjectOfType<BonusButtonConnector>().buttons = buttons.Take(2).ToArray();
+            Assert.True(Host.Program.Click("BonusPause"));
+            Assert.Equal("0<size=30>X</size>", buttons[1].count.text);
+
+            BonusManager.Instance.bonuses = BonusManager.Instance.bonuses.Where(b => b.name != "Pause").ToArray();
+            StoreManager.Instance.getProduct(21).storedCount = 3;
+            new GameObject("MoreButtons").AddComponent<BonusButtonConnector>().buttons = buttons;
+            EngineLoop.Frame();
+            Assert.Equal("3<size=30>X</size>", buttons[2].count.text);
+        }
+
+        [Fact]
         public void OwnedBonusesPauseFallingRaiseLevelsAndDestroyATappedPiece()
         {
             PlayGame(17, 1, 19, 1, 21, 2);

@@ -114,6 +114,9 @@ namespace Game.Tests
             Assert.Equal(5, pause.Product.storedCount);
             Assert.False(pause.Increasable());
             Assert.Equal(1f, pause.GetProgress());
+            var unsold = ScriptableObject.CreateInstance<BonusSetup>();
+            unsold.storeId = 99;
+            Assert.Equal(0f, unsold.GetProgress());
         }
 
         [Fact]
