@@ -185,8 +185,13 @@ namespace Confirmator
             windowScale = new Vector3(0.5f, 0.5f, 0.5f);
         }
 
+        /// <summary>
+        /// A press while the dialog already fades out does nothing, so each dialog answers once.
+        /// </summary>
         public void confirmHitted()
         {
+            if (overlayOpacity == 0)
+                return;
             hideConfirm();
 
             if (successAction != null)
@@ -197,6 +202,8 @@ namespace Confirmator
 
         public void cancelHitted()
         {
+            if (overlayOpacity == 0)
+                return;
             hideConfirm();
 
             if (cancelAction != null)

@@ -54,6 +54,7 @@ namespace Game.Tests
             EngineLoop.Run(0.5f);
             Assert.Equal("First", Text("Header").text);
             Assert.True(Host.Program.Click("Yes"));
+            Assert.True(Host.Program.Click("No"));
             EngineLoop.Run(1);
             Assert.Equal("Second", Text("Header").text);
             Assert.True(Host.Program.Click("No"));
