@@ -415,6 +415,18 @@ public class GuiComboHandler : Singleton<GuiComboHandler>
 
             TrickManager.ComboItem item = tm.lastCombo.Pop();
 
+            // Score is counted for every item, also one still queued with no label.
+            if (tm.lastComboCount == 1)
+            {
+                Singleton<LevelStats>.Instance.AddScore(item.score);
+            }
+            else
+            {
+                // Score is multiplied by its position: with 3 items left, the popped one
+                // counts 4 times its score.
+                addToComboTotal((tm.lastCombo.Count + 1) * item.score);
+            }
+
             if (item.visual != null)
             {
                 item.visual.transform.SetParent(comboList.parent);
@@ -448,17 +460,9 @@ public class GuiComboHandler : Singleton<GuiComboHandler>
                      null,
                      TimeType.RealTime
                      );
-
-
-                    Singleton<LevelStats>.Instance.AddScore(item.score);
                 }
                 else
                 {
-                    // Score is multiplied by its position: with 3 items left, the popped one
-                    // counts 4 times its score.
-                    addToComboTotal((tm.lastCombo.Count + 1) * item.score);
-                     
-                    
                     vAnimator.addAnimation(item.visual.transform,
                       new ValueAnimator.MultiValue(new ValueAnimator.Value[] {
                         new ValueAnimator.Offset(new Vector2(25,0),new Vector2(0,-25)),
@@ -481,6 +485,8 @@ public class GuiComboHandler : Singleton<GuiComboHandler>
                 TrickManager.ComboItem[] upper = tm.lastCombo.ToArray();
                 for (int i = 0; i < upper.Length && i < 4; i++)
                 {
+                    // An item still queued has no label to brighten.
+                    if (upper[i].visual == null) continue;
                     vAnimator.addAnimation(upper[i].visual.transform,
                     new ValueAnimator.TMPColor(new Color(1, 1, 1, 1f - i * 0.25f)),
                     effectSpeed,

@@ -82,6 +82,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TricksQueuedBehindAShownLabelStillScoreWhenTheComboEnds()
+        {
+            PlayGame();
+            var tricks = Level.Instance.player.GetComponent<TrickManager>();
+            var label = new GameObject("Label").AddComponent<TrickLabel>();
+            label.show();
+            foreach (var state in new[] { "speedvault", "sideflip", "WalkRun", "", "speedvault", "WalkRun" })
+            {
+                if (state == "") label.hide();
+                else Runner.Play(state);
+                EngineLoop.Run(0.6f);
+            }
+            Assert.Equal(3, tricks.combo.Count);
+            int total = tricks.combo.Select((c, i) => c.score * (i + 1)).Sum();
+            EngineLoop.Run(5f);
+            Assert.Equal(total, LevelStats.Instance.score);
+            Assert.DoesNotContain(Log, line => line.Contains("GuiComboHandler"));
+        }
+
+        [Fact]
         public void FallBreaksAChainOfFlipsIntoOneScoredTrick()
         {
             PlayGame();
