@@ -36,12 +36,12 @@ public class GuiSetColorByScene : MonoBehaviour {
             if (value)
             {
                 // Cancelled before repeating so turning it on twice never runs two timers.
-                CancelInvoke("setColor");
-                InvokeRepeating("setColor", 0.2f, 0.2f);
+                CancelInvoke("SetColor");
+                InvokeRepeating("SetColor", 0.2f, 0.2f);
             }
             else
             {
-                CancelInvoke("setColor");
+                CancelInvoke("SetColor");
             }
             _smooth = value;
         }

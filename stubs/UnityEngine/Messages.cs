@@ -1,5 +1,6 @@
 // Part of the engine stand-in: calls script messages (Awake, Start, Update, ...) by name through
-// reflection, whatever their access modifier, on the most derived class that declares them.
+// reflection, whatever their access modifier, on the most derived class that declares them; of two
+// overloads, the one without a parameter, as Invoke needs.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -19,7 +20,7 @@ namespace UnityEngine
             if (byName.TryGetValue(name, out method)) return method;
             for (var t = type; t != null && method == null; t = t.BaseType)
                 foreach (var m in t.GetMethods(Flags))
-                    if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1) { method = m; break; }
+                    if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1 && (method == null || m.GetParameters().Length == 0)) method = m;
             return byName[name] = method;
         }
 

@@ -49,6 +49,10 @@ namespace Game.Tests
             var tint = GameObject.Find("Play").GetComponent<Image>().color;
             Assert.Equal(Find<SceneSet>().actualScene.mainColor.r, tint.r);
             Assert.Equal(230f / 256f, tint.a);
+            GameObject.Find("Play").GetComponent<GuiSetColorByScene>().Smooth = true;
+            Find<SceneSet>().actualScene.mainColor = Color.red;
+            EngineLoop.Run(0.5f);
+            Assert.Equal(new Color(1f, 0f, 0f, 230f / 256f), GameObject.Find("Play").GetComponent<Image>().color);
 
             Open("Tricks", 3);
             Assert.Equal("tricks", operations.viewName);
