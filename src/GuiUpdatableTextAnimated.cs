@@ -72,9 +72,11 @@ public class GuiUpdatableTextAnimated : GuiUpdatableText {
         }
     }
 
+    /// <summary>
+    /// Only clears the text; the timer armed with the hide ends it, so animEnd runs once per hide.
+    /// </summary>
     private void deleteText() {
         languageExtension.SetTranslatedText(text, string.Empty);
-        animEnd();
     }
     /// <summary>
     /// Disappearance animation. 

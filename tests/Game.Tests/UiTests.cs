@@ -112,6 +112,12 @@ namespace Game.Tests
             EngineLoop.Run(2);
             Assert.False(slot.active);
             Assert.Equal("second", Text("Message").text);
+
+            slot.hideText(true);
+            EngineLoop.Run(0.3f);
+            slot.showText("third", MessagePriority.Overwrite);
+            EngineLoop.Run(0.3f);
+            Assert.True(((GuiUpdatableTextAnimated)slot).animating);
         }
 
         [Fact]
