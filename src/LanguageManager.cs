@@ -93,8 +93,7 @@ public class LanguageManager : Singleton<LanguageManager>
             this.formatData = formatData;
             if (useFormating)
             {
-                // formatData fills the {0}, {1} placeholders. A translation row lacking the
-                // current code throws KeyNotFoundException.
+                // formatData fills the {0}, {1} placeholders.
                 displayed = string.Format(translations[langCode], formatData);
             }
             else
@@ -192,11 +191,12 @@ public class LanguageManager : Singleton<LanguageManager>
 
     private void OnTextChanged(TMP_Text text, string newText)
     {
-        if (newText == ("Original"))
+        // Two labels take fixed Chinese texts, in Chinese only.
+        if (langCode == "zh" && newText == ("Original"))
         {
             newText = ("原始");
         }
-        else if (newText == "Shield")
+        else if (langCode == "zh" && newText == "Shield")
         {
             newText = ("盾牌");
         }
@@ -285,6 +285,12 @@ public class LanguageManager : Singleton<LanguageManager>
         if (data.ContainsKey(parsedKey))
         {
             ix = data[parsedKey];
+            // A row shorter than the header shows the key in the languages it lacks.
+            foreach (var d in data.languages)
+            {
+                if (!ix.ContainsKey(d))
+                    ix.Add(d, key);
+            }
         }
         else
         {

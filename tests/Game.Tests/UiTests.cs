@@ -79,6 +79,9 @@ namespace Game.Tests
             Assert.Equal("Score 42", score.text);
             Assert.Equal("score {0}|42", raw.text);
             Assert.Equal("Unknown key", LanguageManager.Instance.Translated("Unknown key"));
+            var shield = new GameObject("Shield").AddComponent<TextMeshProUGUI>();
+            shield.SetTranslatedText("Shield");
+            Assert.Equal("Shield", shield.text);
 
             Host.Program.Click("Settings");
             EngineLoop.Run(1.5f);
@@ -86,6 +89,11 @@ namespace Game.Tests
             Assert.Equal("Skóre 42", score.text);
             Assert.Equal("Jazyk", Text("Title").text);
             Assert.Equal("cs", PlayerPrefs.GetString("language"));
+            // A row of the table with no Czech cell shows its key.
+            LanguageManager.Instance.data.Add("about", new System.Collections.Generic.Dictionary<string, string> { { "en", "About" } });
+            var about = new GameObject("About").AddComponent<TranslatedText>();
+            about.text = "about";
+            Assert.Equal("about", about.text);
 
             Levels.LevelLoader.Instance.loadLevel("game");
             EngineLoop.Run(3);
