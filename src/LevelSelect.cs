@@ -80,10 +80,10 @@ public class LevelSelect : MonoBehaviour {
 
 	void Update() {
 		if (isActive) {
-			// Position is rounded both ways so the lerp stops once it is within half a unit of the
+			// Position is rounded for the check so the lerp stops once it is within half a unit of the
 			// target instead of creeping forever.
 			if (Mathf.Round(levelContainer.anchoredPosition.x) != containerTargetPosition && !dragging) {
-				levelContainer.anchoredPosition = new Vector3(Mathf.RoundToInt(Mathf.Lerp(levelContainer.anchoredPosition.x, containerTargetPosition, Time.deltaTime * 5)), 0f, 0f);
+				levelContainer.anchoredPosition = new Vector3(Mathf.Lerp(levelContainer.anchoredPosition.x, containerTargetPosition, Time.deltaTime * 5), 0f, 0f);
 				mb.setColor1(levels[selected].background1);
 				mb.setColor2(levels[selected].background2);
 			}

@@ -93,7 +93,7 @@ namespace Game.Tests
             Assert.False(select.prev.interactable);
             Open("NextLevel", 3);
             Assert.Equal(1, select.selected);
-            Assert.InRange(select.levelContainer.anchoredPosition.x, -500f, -494f);
+            Assert.Equal(-500f, select.levelContainer.anchoredPosition.x, 0);
             Assert.Equal(select.levels[1].background2.b, background.GetColor("_Color2").b, 2);
 
             var swipe = Find<LevelSelectDraggingHandler>();
