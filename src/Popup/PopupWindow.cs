@@ -339,7 +339,7 @@ namespace Popup
 		}
         /// <summary>
         /// Runs once the scale-out finishes; isActive stays true until then, so requests during the
-        /// hide are queued.
+        /// hide are queued, and the first one queued shows now.
         /// </summary>
         void HideEnd()
         {
@@ -347,6 +347,10 @@ namespace Popup
             window.gameObject.SetActive(false);
 			overlay.gameObject.SetActive(false);
             isActive = false;
+            if(queue.Count > 0)
+            {
+                ShowPopup(queue.Dequeue());
+            }
         }
 	}
 	public class PopupContent

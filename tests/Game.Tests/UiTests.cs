@@ -43,6 +43,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APopupAskedForWhileAnotherIsOpenShowsWhenItCloses()
+        {
+            PopupWindow.isActive = false;
+            GoTo("menu");
+            Assert.True(Host.Program.Click("Settings"));
+            EngineLoop.Run(1.5f);
+            var page = EngineLoop.NewPrefab("About");
+            page.AddComponent<RectTransform>();
+            PopupWindow.instance.ShowPopup(page, "about");
+            Press(KeyCode.Escape);
+            EngineLoop.Run(1.5f);
+            Assert.True(PopupWindow.isActive);
+            Assert.Equal("about", Text("Title").text);
+            Assert.NotNull(GameObject.Find("Content/About(Clone)"));
+        }
+
+        [Fact]
         public void ConfirmationsQueueAndRunTheChosenAction()
         {
             GoTo("menu");
