@@ -216,7 +216,8 @@ namespace SyleMex
 
         bool something = false;
 
-        foreach (var action in _dataUpdated)
+        // A copy is walked, so a listener may add or remove listeners.
+        foreach (var action in _dataUpdated.ToArray())
         {
           try
           {

@@ -38,6 +38,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AListenerThatRemovesItselfLetsTheOthersRun()
+        {
+            Boot();
+            UpdateAction once = null;
+            int calls = 0;
+            once = DataStore.AddListenerUpdated(() => DataStore.RemoveListenerUpdated(once), "level");
+            DataStore.AddListenerUpdated(() => calls++, "level");
+            EngineLoop.Run(1);
+            DataStore.Instance.SetInt("level", 4);
+            EngineLoop.Run(1);
+            Assert.Equal(1, calls);
+        }
+
+        [Fact]
         public void AValueChangedBehindTheCheckIsRefused()
         {
             var store = DataStore.Instance;
