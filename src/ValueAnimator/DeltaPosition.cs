@@ -33,8 +33,7 @@ namespace ValueAnimator
 			tr = context.tr.GetComponent<RectTransform>();
 			if (context.tr.gameObject.activeSelf == false)
 				context.tr.gameObject.SetActive(true);
-			// The original is read from sizeDelta, but process writes it to localPosition.
-			original = tr.sizeDelta;
+			original = tr.localPosition;
 		}
 
 	}

@@ -41,8 +41,11 @@ namespace ValueAnimator {
         public string id;
         float maxDelta = 1;
 
+        /// <summary>
+        /// Unregisters only itself, so a later animator that took over the id stays found.
+        /// </summary>
         private void OnDestroy() {
-            if (id!=null && instances != null) {
+            if (id!=null && instances != null && instances.ContainsKey(id) && instances[id] == this) {
                 instances.Remove(id);
             }
         }
@@ -272,11 +275,8 @@ namespace ValueAnimator {
                     item.Value.end();
                 }
             }
-            foreach (var item in remove) {
-                // Stops at the first unused slot; a key that sums to 0 would also stop removal
-                // early.
-                if (item == 0) break;
-                animated.Remove(item);
+            for (int i = 0; i < removeInc; i++) {
+                animated.Remove(remove[i]);
             }
             inLoop = false;
             // Replayed commands are added after removals, so they may replace animations that just

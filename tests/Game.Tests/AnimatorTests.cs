@@ -60,6 +60,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADeltaMoveStartsWhereTheTargetIsAndAnIdStaysWithItsLatestAnimator()
+        {
+            PlayPastTutorial();
+            var moved = Target();
+            moved.transform.localPosition = new Vector3(40, 0, 0);
+            ValAnimator.GetById("gui").addAnimation(moved.transform, new DeltaPosition(new Vector2(60, 0)), 1f, null, 0, AnimatorCurve.Linear, TimeType.GameTime);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(50f, moved.transform.localPosition.x, 1);
+            Assert.Equal(0f, moved.transform.localPosition.y, 1);
+
+            ValAnimator Animator()
+            {
+                var go = new GameObject("Animator");
+                go.SetActive(false);
+                var animator = go.AddComponent<ValAnimator>();
+                animator.id = "menu";
+                go.SetActive(true);
+                return animator;
+            }
+            var older = Animator();
+            var newer = Animator();
+            Object.Destroy(older.gameObject);
+            EngineLoop.Frame();
+            Assert.Same(newer, ValAnimator.GetById("menu"));
+        }
+
+        [Fact]
         public void CurvesRunFromZeroToOne()
         {
             foreach (AnimatorCurveList kind in new[] { AnimatorCurveList.Linear, AnimatorCurveList.EaseIn, AnimatorCurveList.EaseOut, AnimatorCurveList.EaseInOut, AnimatorCurveList.SmoothestEaseInOut })
