@@ -60,9 +60,10 @@ public class GuiCountdown : MonoBehaviour {
             {
                 animator.setText(" ");
                 started = false;
+                // Cleared before the call, so a countdown that the callback starts keeps its text.
+                text.text = " ";
                 if (callback != null)
                     callback();
-                text.text = " ";
             }
 
             if (from != 0)

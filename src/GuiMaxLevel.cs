@@ -21,4 +21,12 @@ public class GuiMaxLevel : MonoBehaviour {
         // Floor plus offset is shown, e.g. floor 4 with offset 1 shows "5".
         text.setText(level.floor + offset != 0? "" + (level.floor+offset) : "0");
     }
+
+    /// <summary>
+    /// The subscription would otherwise outlive this object.
+    /// </summary>
+    void OnDestroy()
+    {
+        LevelOperations.Unsubscribe<MaxFloorIncreased>(Change);
+    }
 }

@@ -197,6 +197,10 @@ namespace Game.Tests
             Assert.Equal("250", Text("Score"));
             Assert.InRange(int.Parse(Text("Time").Substring(2)), (int)stats.time - 1, (int)stats.time);
             Assert.Equal("2", Text("Floor"));
+            Object.Destroy(GameObject.Find("Floor"));
+            EngineLoop.Frame();
+            LevelOperations.Instance.call(new MaxFloorIncreased { floor = 3 });
+            Assert.DoesNotContain(Log, line => line.Contains("GuiMaxLevel"));
             Die();
             EngineLoop.Run(2);
             int total = stats.GetTotal();

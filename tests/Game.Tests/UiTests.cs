@@ -166,6 +166,9 @@ namespace Game.Tests
             Assert.False(finished);
             EngineLoop.Run(1.2f);
             Assert.True(finished);
+            countdown.startCountdown(1, "first", () => countdown.startCountdown(2, "second", null));
+            EngineLoop.Run(1.2f);
+            Assert.Equal("second", countdown.text.text);
 
             PersistData.Instance.Set("money", 12);
             var viewer = new GameObject("Coins").AddComponent<GuiStoredIntViewer>();
