@@ -34,7 +34,7 @@ namespace PridaVia
 
 			public override string ToString()
 			{
-				return (type != (SerializableSystemType)null) ? type.ToString() : "error";
+				return (type != null) ? type.ToString() : "error";
 			}
 
 			/// <summary>
