@@ -423,7 +423,7 @@ namespace SyleMex
         return PlayerPrefsElite.GetStringArray(key);
       }
 
-      HackDetected(key.ToString());
+      HackDetected(key);
       return new string[] { string.Empty };
     }
 
@@ -440,10 +440,10 @@ namespace SyleMex
     {
       if (PlayerPrefsElite.VerifyArray(key) || !ControlKey(key, Type.IntArray))
       {
-        return PlayerPrefsElite.GetIntArray(key.ToString());
+        return PlayerPrefsElite.GetIntArray(key);
       }
 
-      HackDetected(key.ToString());
+      HackDetected(key);
       return new int[0];
     }
 
