@@ -208,9 +208,9 @@ namespace Beldera.Persist
                 TrySyncSources();
         }
 
-        public void OnApplicationPause(Boolean focus)
+        public void OnApplicationPause(Boolean pauseStatus)
         {
-            if (!focus)
+            if (!pauseStatus)
                 Save(true);
             else
                 TrySyncSources();
