@@ -16,9 +16,9 @@ namespace ValueAnimator
 		/// </summary>
 		public float time;
 		/// <summary>
-		/// The duration, despite its name. process compares time against it.
+		/// The duration. process compares time against it.
 		/// </summary>
-		public float startTime;
+		public float duration;
 		/**
 		 * A function that is executed after the process of this animation is finished
 		 */
@@ -51,7 +51,7 @@ namespace ValueAnimator
 		/// </summary>
 		public float progress;
 		/// <summary>
-		/// time / startTime, unclamped.
+		/// time / duration, unclamped.
 		/// </summary>
 		public float linearProgress;
 
@@ -62,10 +62,10 @@ namespace ValueAnimator
 			// Durations under 1 ms are treated as instant: both time and duration become 1, so the
 			// first process call finishes the run at full progress.
 			if(time < 0.001) {
-				this.startTime = this.time = 1f;
+				this.duration = this.time = 1f;
 			}
 			else {
-				this.startTime = time;
+				this.duration = time;
 			}
 			this.tr = tr;
 			this.data = data;
@@ -95,12 +95,12 @@ namespace ValueAnimator
 		 */
 		public bool process(float deltaTime) {
 			time += deltaTime;
-			// With an instant duration (time and startTime both 1), this already exceeds 1 on the
+			// With an instant duration (time and duration both 1), this already exceeds 1 on the
 			// first frame.
-			linearProgress = time / startTime;
+			linearProgress = time / duration;
 			// Clamping keeps curve input within 0..1 even when a frame overshoots the duration.
 			progress = this.curve.process(Mathf.Clamp01(linearProgress));
-			if(time > startTime) {
+			if(time > duration) {
 				// Overshoot is forced above 1, so a callback time of exactly 1 still fires on the
 				// final frame.
 				linearProgress = 1.01f;
@@ -118,7 +118,7 @@ namespace ValueAnimator
 
 			// Returns false on the frame time reaches the duration. That frame was still
 			// processed.
-			return time < startTime;
+			return time < duration;
 		}
 
 		/**
