@@ -26,8 +26,7 @@ namespace ValueAnimator
 				for (int i = 0; i < targetValues.Length; i++) {
 					values[i] = targetValues[i].getValue();
 				}
-				var v = new MultiValue(values);
-				return v;
+				return new MultiValue(values);
 			}
 			else {
 				return base.getValue();
