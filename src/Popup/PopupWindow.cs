@@ -226,9 +226,7 @@ namespace Popup
             // taller is capped at maxSize and scrolls.
             if(sizeDelta.y + headerSize < maxSize)
             {
-                float width = popup.width;
-                float height = sizeDelta.y += headerSize;
-                size = new Vector2(width, height);
+                size = new Vector2(popup.width, sizeDelta.y + headerSize);
                 SetScroll(false);
                 SetMask(true);
             }
@@ -289,10 +287,9 @@ namespace Popup
             var sizeDelta = actualContent.GetComponent<RectTransform>().sizeDelta;
             ((RectTransform)content).sizeDelta = sizeDelta;
 
-            float height;
             if(sizeDelta.y + headerSize <= maxSize)
             {
-                ((RectTransform)window).sizeDelta = new Vector2(popup.width, height = sizeDelta.y += headerSize);
+                ((RectTransform)window).sizeDelta = new Vector2(popup.width, sizeDelta.y + headerSize);
                 SetScroll(false);
             }
             else
