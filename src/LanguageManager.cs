@@ -281,30 +281,30 @@ public class LanguageManager : Singleton<LanguageManager>
         if (data == null)
             return null;
 
-        Dictionary<string, string> ix = null;
+        Dictionary<string, string> translations = null;
         if (data.ContainsKey(parsedKey))
         {
-            ix = data[parsedKey];
+            translations = data[parsedKey];
             // A row shorter than the header shows the key in the languages it lacks.
             foreach (var d in data.languages)
             {
-                if (!ix.ContainsKey(d))
-                    ix.Add(d, key);
+                if (!translations.ContainsKey(d))
+                    translations.Add(d, key);
             }
         }
         else
         {
             // Unknown keys are added with the key itself as the text for every language. Missing
             // strings then show untranslated, and later lookups hit this entry.
-            ix = new Dictionary<string, string>();
+            translations = new Dictionary<string, string>();
             foreach (var d in data.languages)
             {
-                ix.Add(d, key);
+                translations.Add(d, key);
             }
 
-            data.Add(parsedKey, ix);
+            data.Add(parsedKey, translations);
         }
-        return ix;
+        return translations;
     }
 
     public string Translated(string key)
