@@ -13,17 +13,17 @@ public class ResourceUtils
     /// </summary>
     public static List<GameObject> LoadPrefabsContaining<T>(string path) where T : Component
     {
-        List<GameObject> components = new List<GameObject>();
+        List<GameObject> prefabs = new List<GameObject>();
         Object[] loadedObjects = Resources.LoadAll(path, typeof(Object));
         foreach (Object loadedObj in loadedObjects) {
             if (loadedObj is GameObject) {
                 GameObject prefab = loadedObj as GameObject;
                 if (prefab.GetComponent<T>() != null) {
-                    components.Add(prefab);
+                    prefabs.Add(prefab);
                 }
             }
         }
-        return components;
+        return prefabs;
     }
 
     public static Mesh copyMesh(Mesh mesh)
