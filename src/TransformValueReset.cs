@@ -36,7 +36,7 @@ public class TransformValueReset : StateMachineBehaviour
                       atribute == Atribute.LocalPosition ? tr.localPosition :
                       tr.position;
         // Keeps the prior value for the log line.
-        Vector3 tmp2 = tmp;
+        Vector3 oldValue = tmp;
 
         tmp = new Vector3(x ? value.x : tmp.x,
                           y ? value.y : tmp.y,
@@ -58,7 +58,7 @@ public class TransformValueReset : StateMachineBehaviour
         }
         else tr.position = tmp;
 
-        PridaVia.CLogger.LogFormat("Reseting {0} from {1} to {2}", atribute.ToString(), tmp2, tmp);
+        PridaVia.CLogger.LogFormat("Reseting {0} from {1} to {2}", atribute.ToString(), oldValue, tmp);
         // Pauses the editor right after each reset.
         Debug.Break();
         invoked = true;
