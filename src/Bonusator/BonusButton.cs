@@ -41,11 +41,11 @@ namespace Bonusator
         /// Counts of zero or less show 0, disable the button and set icon alpha to 0.5. Positive
         /// counts restore full alpha. For example, 3 shows "3" followed by a smaller rich-text X.
         /// </summary>
-        public void setCount(int c1)
+        public void setCount(int amount)
         {
-            if(c1 > 0)
+            if(amount > 0)
             {
-                count.text = c1 + "<size=30>X</size>";
+                count.text = amount + "<size=30>X</size>";
                 button.interactable = true;
                 var c = icon.color;
                 c.a = 1f;
