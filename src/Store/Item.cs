@@ -136,9 +136,9 @@ namespace Store
             else {
                 foreach (Transform t2 in t)
                 {
-                    Transform T = FindChild(name, t2);
-                    if (T != null)
-                        return T;
+                    Transform found = FindChild(name, t2);
+                    if (found != null)
+                        return found;
                 }
             }
             return null;
