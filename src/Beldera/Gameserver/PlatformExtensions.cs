@@ -4,9 +4,9 @@ namespace Beldera.Gameserver
 {
   internal static class PlatformExtensions
   {
-    public static string GetName(this Platform s1)
+    public static string GetName(this Platform platform)
     {
-      switch(s1)
+      switch(platform)
       {
         // The same enum value is shown as Google on Android and Game center on every other
         // platform.
@@ -16,7 +16,7 @@ namespace Beldera.Gameserver
           else
             return "Google";
         default:
-          return s1.ToString();
+          return platform.ToString();
       }
     }
   }
