@@ -339,10 +339,10 @@ namespace Beldera.Gameserver.Model
       if (userData != null)
         foreach (var item in userData)
         {
-          var key = item.Value.Value;
+          var value = item.Value.Value;
           if (!string.IsNullOrEmpty(item.Key) && !user.userData.ContainsKey(item.Key))
-            user.userData.Add(item.Key, key);
-          user.PostProcessDataValue(item.Key, ref key);
+            user.userData.Add(item.Key, value);
+          user.PostProcessDataValue(item.Key, ref value);
         }
 
       return user;
