@@ -274,7 +274,7 @@ namespace Beldera.Gameserver.Model
         afterLoad(imageUrlCache);
         return;
       }
-      void Action(string platformImage)
+      void OnImageUrlLoaded(string platformImage)
       {
         if (imageLoaded)
           return;
@@ -284,7 +284,7 @@ namespace Beldera.Gameserver.Model
       }
       foreach (var platform in GameserverManager.platform)
       {
-        GameserverManager.platform[platform.Key].GetProfileImageUrl(this, Action);
+        GameserverManager.platform[platform.Key].GetProfileImageUrl(this, OnImageUrlLoaded);
       }
     }
     private string imageUrlCache;
