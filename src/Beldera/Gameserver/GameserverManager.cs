@@ -6,7 +6,6 @@ using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Newtonsoft.Json;
-using DevicePlatform = UnityEngine.RuntimePlatform;
 using Beldera.Purchasing;
 
 namespace Beldera.Gameserver{
@@ -196,7 +195,7 @@ public static class GameserverManager
             }
             return;
         }
-        if (UnityEngine.Application.platform == DevicePlatform.Android)
+        if (UnityEngine.Application.platform == RuntimePlatform.Android)
         {
             PridaVia.CLogger.LogFormat("#gameserver# Try to login using android device id...");
             PlayFab.ClientModels.LoginWithAndroidDeviceIDRequest dvc_request = new PlayFab.ClientModels.LoginWithAndroidDeviceIDRequest();
@@ -224,7 +223,7 @@ public static class GameserverManager
                     fail.Invoke();
             });
         }
-        else if (UnityEngine.Application.platform == DevicePlatform.IPhonePlayer)
+        else if (UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer)
         {
             PlayFab.ClientModels.LoginWithIOSDeviceIDRequest dvc_request = new PlayFab.ClientModels.LoginWithIOSDeviceIDRequest();
             dvc_request.DeviceModel = UnityEngine.SystemInfo.deviceModel;
