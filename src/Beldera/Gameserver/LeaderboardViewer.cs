@@ -184,7 +184,7 @@ namespace Beldera.Gameserver {
 
 					// Positions past the end of the colour table reuse its last colour; an empty
 					// table gives black.
-					var diff = colorByPosition.Length > 0 ? colorByPosition[Mathf.Min(i, colorByPosition.Length -1)] : Color.black;
+					var rowColor = colorByPosition.Length > 0 ? colorByPosition[Mathf.Min(i, colorByPosition.Length -1)] : Color.black;
 
 					var name = User.ValidateUsername(entry.DisplayName, entry.Profile.PlayerId);
 					if(entry.PlayFabId == GameserverManager.LocalUser.id){
@@ -192,7 +192,7 @@ namespace Beldera.Gameserver {
 					}
 
 					// Positions are zero-based, so the shown rank is Position + 1.
-					var itemObject = viewer.Add(name, text, action, "" + (entry.Position + 1), diff);
+					var itemObject = viewer.Add(name, text, action, "" + (entry.Position + 1), rowColor);
 					if(itemObject.images.Length > 0){
 						entry.Profile.LoadProfileImage(itemObject.images[0]);
 					}
