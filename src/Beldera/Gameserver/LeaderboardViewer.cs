@@ -211,10 +211,10 @@ namespace Beldera.Gameserver {
 		/// Hides the list while a popup animates and only toggles when that state changes.
 		/// </summary>
 		public void Update() {
-			var popup = !Popup.PopupWindow.isAnimating;
-			if(popup != lastCheck)
-				viewer.gameObject.SetActive(popup);
-			lastCheck = popup;
+			var showList = !Popup.PopupWindow.isAnimating;
+			if(showList != lastCheck)
+				viewer.gameObject.SetActive(showList);
+			lastCheck = showList;
 		}
 	}
 }
