@@ -320,8 +320,8 @@ namespace Beldera.Gameserver
                 GameserverManager.Instance.Ready("LoadLeaderboard");
                 GameserverManager.Instance.Ready("LoadLocalUser");
 
-                var emailIndex = newUser.GetData("userEmail");
-                if(!string.IsNullOrEmpty(emailIndex) || emailIndex == "unset"){
+                var email = newUser.GetData("userEmail");
+                if(!string.IsNullOrEmpty(email) || email == "unset"){
                   GameserverManager.Instance.Ready("LinkUserData");
                 }
               }, 
