@@ -207,7 +207,7 @@ namespace Beldera.Gameserver
     private void ProccessNotification(CrossPlatformNotification _notification, bool notificationClicked)
     {
       string title    = _notification.AlertBody;
-      Debug.Log(JsonConvert.SerializeObject((object) _notification));
+      Debug.Log(JsonConvert.SerializeObject(_notification));
 
       string notifKey = _notification.GetNotificationID();
 
