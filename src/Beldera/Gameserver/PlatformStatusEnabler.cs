@@ -42,8 +42,8 @@ public class PlatformStatusEnabler : MonoBehaviour {
 
 	public void CheckStatus(){
 		// A platform missing from the table counts as not signed in.
-		var isS = GameserverManager.platform.ContainsKey(platform) && GameserverManager.platform[platform].CanBeAuthorised();
-		if(isS){
+		var isSigned = GameserverManager.platform.ContainsKey(platform) && GameserverManager.platform[platform].CanBeAuthorised();
+		if(isSigned){
 		    gameObject.SetActive(showIfSigned);
 		}else{
 			gameObject.SetActive(!showIfSigned);
