@@ -28,7 +28,7 @@ namespace Beldera.Gameserver {
 		/// Mirrors the failure handling in the base viewer: show the error panel, stop the spinner,
 		/// optionally hide content.
 		/// </summary>
-		private void RenderError(PlayFabError a){
+		private void RenderError(PlayFabError playFabError){
 			if(error != null)
 				error.gameObject.SetActive(true);
 
