@@ -133,8 +133,7 @@ namespace Beldera.Gameserver.Debugger
             // Plain logs are skipped, so only warnings, errors, asserts and exceptions reach the
             // report buffer.
             if (type == LogType.Log) return;
-            Debugger.Logs temp = logs;
-            temp.Add(new Debugger.LogMessage { message = logString, trace = stackTrace, type = type.ToString() });
+            logs.Add(new Debugger.LogMessage { message = logString, trace = stackTrace, type = type.ToString() });
 
             //Last error showing in debugbar
             if (lastError != null)
