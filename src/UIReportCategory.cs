@@ -22,16 +22,16 @@ public class UIReportCategory : MonoBehaviour
         {
             // Přidáno na seznam
             reportsList.Empty();
-            foreach (Report cat in result.reports)
+            foreach (Report report in result.reports)
             {
                 // A per-iteration copy, so each list button opens its own report.
-                Report cat2 = cat;
-                GameObject newGO = reportsList.Add(cat.name, new System.Action(() =>
+                Report report1 = report;
+                GameObject newGO = reportsList.Add(report.name, new System.Action(() =>
                 {
-                    PopupWindow.instance.ShowPopup(reportDetail.gameObject, cat2.name, true, (GameObject obj) =>
+                    PopupWindow.instance.ShowPopup(reportDetail.gameObject, report1.name, true, (GameObject obj) =>
                     {
                         UIReportDetail rc = obj.GetComponent<UIReportDetail>();
-                        rc.ShowReport(cat2);
+                        rc.ShowReport(report1);
                     });
                 })).gameObject;
 
@@ -45,14 +45,14 @@ public class UIReportCategory : MonoBehaviour
 
                 int status = -1;
 
-                if (cat.status != null)
+                if (report.status != null)
                 {
-                    status = System.Array.IndexOf(statuses, cat.status);
+                    status = System.Array.IndexOf(statuses, report.status);
                 }
 
                 // Votes
-                if(cat.votes != null)
-                foreach(string vote in cat.votes)
+                if(report.votes != null)
+                foreach(string vote in report.votes)
                 {
                         // Each vote is expected to be "status,author". Any other shape is ignored.
                         string[] statusParts = vote.Split(',');
