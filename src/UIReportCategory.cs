@@ -30,8 +30,8 @@ public class UIReportCategory : MonoBehaviour
                 {
                     PopupWindow.instance.ShowPopup(reportDetail.gameObject, report1.name, true, (GameObject obj) =>
                     {
-                        UIReportDetail rc = obj.GetComponent<UIReportDetail>();
-                        rc.ShowReport(report1);
+                        UIReportDetail detail = obj.GetComponent<UIReportDetail>();
+                        detail.ShowReport(report1);
                     });
                 })).gameObject;
 
