@@ -36,7 +36,7 @@ public class UIReportCategory : MonoBehaviour
                 })).gameObject;
 
                 // Setting color
-                UIListItem la = newGO.GetComponent<UIListItem>();
+                UIListItem listItem = newGO.GetComponent<UIListItem>();
 
                 // The array index matches srtatusColors, and an unknown status stays at -1, which
                 // means no tint.
@@ -73,7 +73,7 @@ public class UIReportCategory : MonoBehaviour
 
                 if (status >= 0)
                 {
-                    la.background.color = srtatusColors[status];
+                    listItem.background.color = srtatusColors[status];
                 }
 
             }
