@@ -26,14 +26,14 @@ public class UIReportCategory : MonoBehaviour
             {
                 // A per-iteration copy, so each list button opens its own report.
                 Report report1 = report;
-                GameObject newGO = reportsList.Add(report.name, new System.Action(() =>
+                GameObject newGO = reportsList.Add(report.name, () =>
                 {
                     PopupWindow.instance.ShowPopup(reportDetail.gameObject, report1.name, true, (GameObject obj) =>
                     {
                         UIReportDetail detail = obj.GetComponent<UIReportDetail>();
                         detail.ShowReport(report1);
                     });
-                })).gameObject;
+                }).gameObject;
 
                 // Setting color
                 UIListItem listItem = newGO.GetComponent<UIListItem>();

@@ -19,14 +19,14 @@ namespace Beldera.Gameserver.Debugger
                     // A per-iteration copy for the closure, because in older C# the foreach
                     // variable is shared across all iterations.
                     Category cat2 = cat;
-                    categoriesList.Add(cat.name, new System.Action(()=>
+                    categoriesList.Add(cat.name, ()=>
                     {
                         PopupWindow.instance.ShowPopup(categoryDetail.gameObject, cat2.name, true, (GameObject obj)=>
                         {
                             UIReportCategory rc = obj.GetComponent<UIReportCategory>();
                             rc.ShowReports(cat2.id);
                         });
-                    }));
+                    });
                 }
                 categoriesList.AutoResize();
             });
