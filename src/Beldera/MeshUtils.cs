@@ -34,8 +34,7 @@ namespace Beldera
 		public static Color GetRandomZeroOneColor() {
 			// The int overload excludes its maximum, so each channel is 0 or 1, giving one of
 			// eight colours with alpha 1.
-			Color grayScale = new Color(UnityEngine.Random.Range(0, 2), UnityEngine.Random.Range(0, 2), UnityEngine.Random.Range(0, 2));
-			return grayScale;
+			return new Color(UnityEngine.Random.Range(0, 2), UnityEngine.Random.Range(0, 2), UnityEngine.Random.Range(0, 2));
 		}
 
 
