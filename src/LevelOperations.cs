@@ -145,7 +145,7 @@ public class LevelOperations : UnityEngine.Singleton<LevelOperations, UnityEngin
         if (cached == null || cached.Length == 0)
         {
             var types = Assembly.GetAssembly(typeof(IBelderaEvent)).GetTypes();
-            cached = types.Cast<Type>().Where(type => typeof(IBelderaEvent).IsAssignableFrom(type)).ToArray();
+            cached = types.Where(type => typeof(IBelderaEvent).IsAssignableFrom(type)).ToArray();
         }
         return cached;
     }
