@@ -150,22 +150,22 @@ public class LevelOperations : UnityEngine.Singleton<LevelOperations, UnityEngin
         return cached;
     }
 
-    static SerializableSystemType[] cached2;
+    static SerializableSystemType[] cachedSerialised;
     /// <summary>
     /// Same types as getAllEvents, wrapped for inspector selection; built once and reused.
     /// </summary>
     public static SerializableSystemType[] getAllEventsSerialised()
     {
-        if (cached2 == null || cached2.Length == 0)
+        if (cachedSerialised == null || cachedSerialised.Length == 0)
         {
             var types = getAllEvents();
-            cached2 = new SerializableSystemType[types.Length];
+            cachedSerialised = new SerializableSystemType[types.Length];
             for (int i = 0; i < types.Length; i++)
             {
-                cached2[i] = new SerializableSystemType(types[i]);
+                cachedSerialised[i] = new SerializableSystemType(types[i]);
             }
         }
-        return cached2;
+        return cachedSerialised;
     }
 
 
