@@ -319,7 +319,7 @@ public class LevelOperations : UnityEngine.Singleton<LevelOperations, UnityEngin
     /// Dispatches to every subscriber of T; an exception in one handler is logged and the remaining
     /// handlers still run.
     /// </summary>
-    public void call<T>(T type) where T : class, IBelderaEvent
+    public void call<T>(T data) where T : class, IBelderaEvent
     {
         processingCalls.Add(typeof(T));
         if (Debug.isDebugBuild) { }
@@ -338,7 +338,7 @@ public class LevelOperations : UnityEngine.Singleton<LevelOperations, UnityEngin
         {
             try
             {
-                acts[eType][i].call(type);
+                acts[eType][i].call(data);
 
 
             }
@@ -371,7 +371,7 @@ public class LevelOperations : UnityEngine.Singleton<LevelOperations, UnityEngin
     /// Runs handlers whose context matches, plus all handlers when context is null and handlers
     /// subscribed without a context.
     /// </summary>
-    public void call<T>(T type, GameObject context) where T : class, IBelderaEvent
+    public void call<T>(T data, GameObject context) where T : class, IBelderaEvent
     {
         processingCalls.Add(typeof(T));
         if (Debug.isDebugBuild) { }
@@ -392,7 +392,7 @@ public class LevelOperations : UnityEngine.Singleton<LevelOperations, UnityEngin
             {
                 try
                 {
-                    act.call(type);
+                    act.call(data);
                 }
                 catch (Exception e)
                 {
