@@ -58,10 +58,10 @@ using UnityEngine;
         public LinkedList<WaitingData> queue = new LinkedList<WaitingData>();
         public class WaitingData {
             public float height;
-            public float speed;
-            public WaitingData (float height, float speed) {
+            public float pause;
+            public WaitingData (float height, float pause) {
                 this.height = height;
-                this.speed = speed;
+                this.pause = pause;
             }
         }
         
@@ -138,7 +138,7 @@ using UnityEngine;
             if (queue.Count != 0)
             {
                 // The wait before the next entry is that entry's own pause.
-                Invoke("runInQueue", queue.First.Value.speed);
+                Invoke("runInQueue", queue.First.Value.pause);
                 invoking = true;
             }
             else {
@@ -181,7 +181,7 @@ using UnityEngine;
         }
 
         public void addLine(WaitingData data) {
-            addLine(data.height, data.speed);
+            addLine(data.height, data.pause);
         }
 
         int counter;
