@@ -51,34 +51,34 @@ public class TripleSideObject
         position.restore(cube.transform);
         var mr = cube.AddComponent<MeshRenderer>();
         var mf = cube.AddComponent<MeshFilter>();
-        var mt = new GameObject("top");
-        var mr2 = new GameObject("back");
-        mt.transform.parent = cube.transform;
-        mt.transform.localPosition = Vector3.zero;
-        mr2.transform.parent = cube.transform;
-        mr2.transform.localPosition = Vector3.zero;
-        var mt2 = mt.AddComponent<MeshRenderer>();
-        var mr22 = mr2.AddComponent<MeshRenderer>();
-        var mf2 = mt.AddComponent<MeshFilter>();
-        var mf22 = mr2.AddComponent<MeshFilter>();
+        var topObject = new GameObject("top");
+        var backObject = new GameObject("back");
+        topObject.transform.parent = cube.transform;
+        topObject.transform.localPosition = Vector3.zero;
+        backObject.transform.parent = cube.transform;
+        backObject.transform.localPosition = Vector3.zero;
+        var topRenderer = topObject.AddComponent<MeshRenderer>();
+        var rearRenderer = backObject.AddComponent<MeshRenderer>();
+        var topFilter = topObject.AddComponent<MeshFilter>();
+        var rearFilter = backObject.AddComponent<MeshFilter>();
         if (instance)
         {
             mf.mesh = UnityEngine.Object.Instantiate(front);
-            mf2.mesh = UnityEngine.Object.Instantiate(top);
-            mf22.mesh = UnityEngine.Object.Instantiate(rear);
+            topFilter.mesh = UnityEngine.Object.Instantiate(top);
+            rearFilter.mesh = UnityEngine.Object.Instantiate(rear);
         }
         else
         {
             mf.sharedMesh = front;
-            mf2.sharedMesh = top;
-            mf22.sharedMesh = rear;
+            topFilter.sharedMesh = top;
+            rearFilter.sharedMesh = rear;
         }
         
         // All three sides start with the first default material.
         mr.sharedMaterial = SceneSet.Instance.defMaterial[0];
-        mt2.sharedMaterial = SceneSet.Instance.defMaterial[0];
-        mr22.sharedMaterial = SceneSet.Instance.defMaterial[0];
-        return new TripleSideObject(cube.transform, mf, mf2, mf22);
+        topRenderer.sharedMaterial = SceneSet.Instance.defMaterial[0];
+        rearRenderer.sharedMaterial = SceneSet.Instance.defMaterial[0];
+        return new TripleSideObject(cube.transform, mf, topFilter, rearFilter);
     }
 
     /// <summary>
