@@ -402,7 +402,7 @@ public class PartHandler : MonoBehaviour, ITouchable
     /// Result is cached for the frame, so a second call in the same frame returns the first answer
     /// whatever time or column it is given.
     /// </summary>
-    public bool stayAfter(float time, int payerPos)
+    public bool stayAfter(float time, int playerPos)
     {
         if (resolvedInThisFrame)
         {
@@ -410,7 +410,7 @@ public class PartHandler : MonoBehaviour, ITouchable
         }
 
         resolvedInThisFrame = true;
-        stayResult =  resolveHeightAfter(time) - 0.05f < destinationY && (terrainGenerator.activeColumns.get(payerPos) != this || upside) ;
+        stayResult =  resolveHeightAfter(time) - 0.05f < destinationY && (terrainGenerator.activeColumns.get(playerPos) != this || upside) ;
         return stayResult;
     }
 
