@@ -214,7 +214,7 @@ public class JumpResolver : MonoBehaviour {
 
 	private void ReenableJump() {
 		// Writes jumpState 2 (inJump) straight to the animator without changing jump.jumpType.
-		mc.mp.SetInteger(mc.mp.jumpState, 2);
+		mc.mp.SetInteger(mc.mp.jumpState, (int)JumpType.inJump);
 	}
 
 	void Update () {
@@ -322,7 +322,7 @@ public class JumpResolver : MonoBehaviour {
 			mc.mp.SetTrigger(mc.mp.jump);
 			PridaVia.CLogger.LogFormat<JumpResolver>("JUMP: imediate jump 1");
 			jump = new Jump(this);
-			mc.mp.SetInteger(mc.mp.jumpState, 3);
+			mc.mp.SetInteger(mc.mp.jumpState, (int)JumpType.disabled);
 			Invoker.InvokeDelayed(ReenableJump, reenableAfter, TimeType.GameTime);
 			return true;
 		}
