@@ -12,7 +12,7 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
             float angle = playerAngle +  (1 + step) * (mc.direction != MotionControl.Direction.Left ? Level.Instance.angleStep : - Level.Instance.angleStep);
             float x = Mathf.Cos(angle * Mathf.Deg2Rad) * Level.Instance.radius;
             Vector3 position = new Vector3(x, player.transform.position.y + this.maxheight , Mathf.Sin(angle * Mathf.Deg2Rad) * Level.Instance.radius);
-            if(Physics.Raycast(position, -Vector3.up, out hit, 100.0f, (int) Level.Instance.stayCubes)) {
+            if(Physics.Raycast(position, -Vector3.up, out hit, 100.0f, Level.Instance.stayCubes)) {
                 float distance = hit.distance;
                 // Height counts down from the ray's start, so maxheight 3 and a hit 2.0 below
                 // gives a step height of 1. On a miss, this entry keeps its previous value and the
@@ -45,7 +45,7 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
 
             Vector3 oppPosition = new Vector3(Mathf.Cos(oppAngle * Mathf.Deg2Rad) * Level.Instance.radius, player.transform.position.y + 0.5f, Mathf.Sin(oppAngle * Mathf.Deg2Rad) * Level.Instance.radius);
             Vector3 direction = oppPosition - position;
-            if(Physics.Raycast(position, direction, out hit, 1.1f, (int) Level.Instance.stayCubes)) {
+            if(Physics.Raycast(position, direction, out hit, 1.1f, Level.Instance.stayCubes)) {
                 // Whole segments passed plus the hit distance: a hit 0.4 into the fourth segment
                 // (i = 3) gives 3.4.
                 distanceLow = i + hit.distance;
@@ -87,7 +87,7 @@ public class RaycastCircleTerrainScanner : CircleTerrainScanner {
 
             Vector3 oppPosition = new Vector3(Mathf.Cos(oppAngle * Mathf.Deg2Rad) * Level.Instance.radius, player.transform.position.y + 1.5f, Mathf.Sin(oppAngle * Mathf.Deg2Rad) * Level.Instance.radius);
             Vector3 direction = oppPosition - position;
-            if(Physics.Raycast(position, direction, out hit, 1.1f, (int) Level.Instance.stayCubes)) {
+            if(Physics.Raycast(position, direction, out hit, 1.1f, Level.Instance.stayCubes)) {
                 distanceHigh = i + hit.distance;
                 Debug.DrawLine(position, hit.point, Color.green);
                 detectFloor = true;
