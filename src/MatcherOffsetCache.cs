@@ -21,9 +21,8 @@ public class MatcherOffsetCache
     private static void init()
     {
         db = JSONBaseManager.getDatabase<MatchOffset>();
-        Dictionary<int, MatchOffset> o = db.data;
         data = new Dictionary<int, MatchOffset>();
-        foreach (var item in o)
+        foreach (var item in db.data)
         {
             data.Add(item.Value.stateHash, item.Value);
         }
