@@ -56,9 +56,9 @@ public class StopByFalling : StateMachineBehaviour
             // Looks one step ahead in the facing direction, wrapped by normalizeStep.
             var currentStep = CollisionResolver.normalizeStep(mc.stepCorrected + (int)mc.direction);
             var stack = terrain.activeColumns.activeFallings[currentStep];
-            PartHandler grr = stack.Peek();
+            PartHandler topPart = stack.Peek();
 
-            if (grr != null)
+            if (topPart != null)
             {
                 // Converts the angular gap between the hand and the target step into a length, so
                 // the hand height is compared as if the hand stood at that step.
@@ -70,14 +70,14 @@ public class StopByFalling : StateMachineBehaviour
                 // one.
                 if (mc.direction == MotionControl.Direction.Left)
                 {
-                    cornerHeight = grr.part.heights[grr.rotation][0] + grr.transform.position.y;
+                    cornerHeight = topPart.part.heights[topPart.rotation][0] + topPart.transform.position.y;
                 }
                 else
                 {
-                    cornerHeight = grr.part.heights[grr.rotation][grr.part.heights[grr.rotation].Length - 1] + grr.transform.position.y;
+                    cornerHeight = topPart.part.heights[topPart.rotation][topPart.part.heights[topPart.rotation].Length - 1] + topPart.transform.position.y;
                 }
 
-                float topHeight = grr.transform.position.y;
+                float topHeight = topPart.transform.position.y;
 
                 Debug.DrawLine(new Vector3(hands[0].point.position.x,          handeHeight, hands[0].point.position.z),
                                new Vector3(hands[0].point.position.x, cornerHeight, hands[0].point.position.z), Color.red);
