@@ -161,14 +161,14 @@ public class MotionParam
 
     public MotionParam(Animator anim)
     {
-        dig(anim);
+        bind(anim);
     }
 
     /// <summary>
     /// Rebinding resets every cache to its default (false, 0, 0f). The first set of a default value
     /// afterwards is skipped, even if the animator holds something else.
     /// </summary>
-    public void dig(Animator anim)
+    public void bind(Animator anim)
     {
         animator = anim;
         initDict(ref boolValues);
