@@ -481,10 +481,10 @@ public class MotionControl : MonoBehaviour {
 
 		int lastStep = stepCorrected;
 		stepCorrected = CollisionResolver.getStep(positionAngle);
-		int tmp = Mathf.Abs(stepCorrected - lastStep);
+		int stepsMoved = Mathf.Abs(stepCorrected - lastStep);
 		// A normal frame moves 0 to 2 steps. A jump of circleSteps-1 is the wrap from the last
 		// step to step 0. Anything else is only logged, not corrected.
-		if (tmp > 2 && tmp != level.circleSteps - 1) {
+		if (stepsMoved > 2 && stepsMoved != level.circleSteps - 1) {
 			Debug.Log("#Step corrected# changed from " + lastStep + " to " + stepCorrected);
 		}
 		stepPosition = CollisionResolver.getStepPosition(positionAngle, directionAngle);
