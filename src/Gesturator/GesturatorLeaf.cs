@@ -350,7 +350,7 @@ namespace Gesturator
             Vector2 mid = Vector3.Lerp(Vector3.Lerp(corners[0], corners[2], 0.5f), Vector3.Lerp(corners[1], corners[3], 0.5f), 0.5f);
 	        Vector2 v = gesturator.getMousePosition() - mid;
 	        // Degrees measured clockwise from straight up: up is 0, right is 90, left is 270.
-	        angle = Mathf.Acos(v.normalized.y) * 57.29578f;
+	        angle = Mathf.Acos(v.normalized.y) * Mathf.Rad2Deg;
 	        if (v.x < 0)
 	        {
 	            angle = 360.0f - angle;
