@@ -246,7 +246,7 @@ namespace Gesturator
 	        {
 	            // The prefab instance holds the next tier of leaves, and its leaf components
 	            // become this leaf's children; the tiers that those leaves generate stay theirs.
-	            var childLeafs = (GameObject)Instantiate(generateLeafFromPrefab, Vector3.zero, Quaternion.identity);
+	            var childLeafs = Instantiate(generateLeafFromPrefab, Vector3.zero, Quaternion.identity);
 	            childLeafs.transform.SetParent(this.transform);
 	            // Placed first among the siblings so the child tier draws beneath this leaf's own
 	            // images.
