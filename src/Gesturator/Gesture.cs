@@ -169,9 +169,7 @@ namespace Gesturator
         public static Gesture GetByCode(int gesture)
         {
             // Linear search by gesture code; returns null when no gesture matches.
-            var db = JSONBaseManager.getDatabase<Gesture>();
-            var data = db.data;
-            foreach (KeyValuePair<int, Gesture> pair in data)
+            foreach (KeyValuePair<int, Gesture> pair in JSONBaseManager.getDatabase<Gesture>().data)
             {
                 if (pair.Value.gesture == gesture) return pair.Value;
             }
