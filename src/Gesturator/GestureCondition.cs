@@ -122,10 +122,10 @@ namespace Gesturator
         /// State names are built once per run and cached for all conditions; a missing sniffer is
         /// cached too.
         /// </summary>
-        static string[] l;
+        static string[] stateChoices;
         public IList getStates()
         {
-            if (l == null)
+            if (stateChoices == null)
             { 
                 List<string> list = new List<string>();
                 list.Add("Any state");
@@ -137,10 +137,10 @@ namespace Gesturator
                 {
                     list.Add("! Missing AnimatorStateSniffer in scene to build select.");
                 }
-                l = list.ToArray();
+                stateChoices = list.ToArray();
             }
 
-            return l;
+            return stateChoices;
         }
 
         bool inspectIfNotDerived() {
@@ -159,16 +159,16 @@ namespace Gesturator
             {
                 return "Add at least 1 rule.";
             }
-            var ll = string.Empty;
+            var rulesText = string.Empty;
             for (var i = 0; i < rules.Length; i++)
             {
                 if (i != 0)
                 {
-                    ll += " && ";
+                    rulesText += " && ";
                 }
-                ll += rules[i];
+                rulesText += rules[i];
             }
-            return (result ? "Allow gesture if: " : "Remove gesture if: ") + ll;
+            return (result ? "Allow gesture if: " : "Remove gesture if: ") + rulesText;
         }
 
 
