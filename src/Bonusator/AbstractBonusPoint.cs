@@ -97,7 +97,7 @@ namespace Bonusator
                     Used();
                 }
                 else
-                if (((1 << other.gameObject.layer) & (int)Level.Instance.settings.fallingCubeLayer) != 0)
+                if (((1 << other.gameObject.layer) & Level.Instance.settings.fallingCubeLayer) != 0)
                 {
                     DestroyOperation();
                 }
