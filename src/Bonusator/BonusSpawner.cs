@@ -92,10 +92,10 @@ namespace Bonusator {
 			for (int i = 0; i < manager.bonuses.Length; i++) {
 				if (manager.bonuses[i].inGameSpawnObject != null) {
 					spawnable.Add(manager.bonuses[i]);
-					AbstractBonusPoint tmp = Instantiate(manager.bonuses[i].inGameSpawnObject);
-					tmp.gameObject.SetActive(false);
-					tmp.info = manager.bonuses[i];
-					preloaded.Add(tmp);
+					AbstractBonusPoint point = Instantiate(manager.bonuses[i].inGameSpawnObject);
+					point.gameObject.SetActive(false);
+					point.info = manager.bonuses[i];
+					preloaded.Add(point);
 				}
 			}
 		}
