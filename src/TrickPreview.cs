@@ -232,9 +232,8 @@ public class TrickPreview : MonoBehaviour
 		
 		for (int i = 0;i < terrain.Length; i++) {
 			Transform t = cubesManager.get ();
-			Transform cT = t.transform;
 			// Cubes spawn 3 units below their target, and showCube raises them by 3.
-			cT.localPosition = new Vector3 (terrain [i].x, terrain [i].y - 3, 0);
+			t.localPosition = new Vector3 (terrain [i].x, terrain [i].y - 3, 0);
 			t.gameObject.SetActive (true);
 			cubesToShow.Add (t.gameObject);
 		}
