@@ -30,8 +30,7 @@ public class WarningBlur : MonoBehaviour
         // is then multiplied by size (1.5).
         var scale = Mathf.Abs(90 - Mathf.Abs(local.eulerAngles.y - 90)) + 10;
         scale /= 100;
-        var tempScale = new Vector3(scale * size, size, 1);
-        transform.localScale = tempScale;
+        transform.localScale = new Vector3(scale * size, size, 1);
         // Resets to the parent's origin, then moves one unit along the object's own back
         // direction.
         transform.localPosition = Vector3.zero;
