@@ -89,9 +89,9 @@ namespace Beldera.Challenges {
                 changeFrame = Time.frameCount;
                 // Progress of 1 or more means done: the scale goes to 0, and Update hides the
                 // display once the scale reaches 0.
-                var isActive = Mathf.Approximately(progress, 1f) || this.progress > 1;
-                if (!visual.activeSelf && !isActive) { visual.SetActive(true); }
-                targetScale = (isActive) ? 0 : Mathf.Approximately(progress, 0f) ? inActiveScale : 1;
+                var isDone = Mathf.Approximately(progress, 1f) || this.progress > 1;
+                if (!visual.activeSelf && !isDone) { visual.SetActive(true); }
+                targetScale = (isDone) ? 0 : Mathf.Approximately(progress, 0f) ? inActiveScale : 1;
             }
         }
 
