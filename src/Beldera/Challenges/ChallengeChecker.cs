@@ -261,18 +261,18 @@ namespace Beldera.Challenges {
         [AdvancedInspector.Inspect]
         protected override string PickCustom() {
             Database<TrickInfo> infos = JSONBaseManager.getDatabase<TrickInfo>();
-            TrickInfo temp = null;
+            TrickInfo leastUsed = null;
             foreach (var trick in infos.data) {
                 // Picks the trick with the least use among used, multi-countable, not-default
                 // tricks that have no similarTo link.
                 if (trick.Value.userData > 0 && trick.Value.multiCountable && trick.Value.similarTo == -1 && !trick.Value.defaultAllowed) {
-                    if (temp == null || trick.Value.userData < temp.userData) {
-                        temp = trick.Value;
+                    if (leastUsed == null || trick.Value.userData < leastUsed.userData) {
+                        leastUsed = trick.Value;
                     }
                 }
             }
-            if (temp == null) { return "missing trick"; }
-            return temp.name;
+            if (leastUsed == null) { return "missing trick"; }
+            return leastUsed.name;
         }
 
         public override bool CanBeDone() {
