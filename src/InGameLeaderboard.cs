@@ -45,11 +45,11 @@ public class InGameLeaderboard : MonoBehaviour
     {
         if (entry.StatValue > playerScore)
         {
-            var playerName = string.Concat("{0} was overcame|", entry.DisplayName);
-            message.showText(playerName, MessagePriority.Wait);
+            var overcomeText = string.Concat("{0} was overcame|", entry.DisplayName);
+            message.showText(overcomeText, MessagePriority.Wait);
             LevelStats.Instance.bonusMoney += moneyForOvercome;
             
-            gameHighlights.Add(playerName, moneyForOvercome.ToString(), highlightIcon);
+            gameHighlights.Add(overcomeText, moneyForOvercome.ToString(), highlightIcon);
             
             NotificationManager.Instance.SendNotification(entry.PlayFabId,
                 string.Format(LanguageManager.Instance.Translated("{0} has beaten you. Run more on {1} tower..."), 
