@@ -23,7 +23,7 @@ public class IntroSetup
 
     public float cameraBlendStart = 1;
 
-    private float originalBlendSpeed;
+    private float originalBlendDuration;
 
     private CircleCamera camera;
 
@@ -63,7 +63,7 @@ public class IntroSetup
         camera.transform.position = pos;
         camera.newtarget = 0;
         camera.currenttarget = 0;
-        originalBlendSpeed = camera.setup.blendDuration;
+        originalBlendDuration = camera.setup.blendDuration;
         camera.setup.blendDuration = cameraBlendDuration1;
         camera.setBytutorial = true;
         camera.angleLerping = false;
@@ -116,6 +116,6 @@ public class IntroSetup
     public void ResetCameraSetup()
     {
         camera.setup.camera[1] = originalSetup2;
-        camera.setup.blendDuration = originalBlendSpeed;
+        camera.setup.blendDuration = originalBlendDuration;
     }
 }
