@@ -199,8 +199,7 @@ public class LevelStats : UnityEngine.Singleton<LevelStats, UnityEngine.DestroyO
 
         user.UpdateStatistics(currentGameStats);
 
-        var eventName = "game_end";
-        API.CustomEvent(eventName,
+        API.CustomEvent("game_end",
             new Dictionary<string, object>() {
             {"score", total},
             {"level_reach", maxfloor},
