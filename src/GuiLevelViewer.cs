@@ -38,7 +38,7 @@ public class GuiLevelViewer : GuiStoredIntViewer
     public override void Updated(Source source = Source.LocalStorage)
     {
         intToView = "TOTAL_SCORE";
-        int count = (int)GameserverManager.LocalUser.GetStatistic(intToView);
+        int count = GameserverManager.LocalUser.GetStatistic(intToView);
 
         text.SetTranslatedText(prefix + Info.CalculateLevel(count) + postfix);
     }
