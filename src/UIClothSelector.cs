@@ -137,7 +137,7 @@ public class UIClothSelector : MonoBehaviour
 					this.selectedPosition = i;
 					break;
 				} else {
-					CLogger.LogWarningFormat<WearableComponent>("Skipping {0}, missing definition for avatar.", (object)this.actualList[i].name);
+					CLogger.LogWarningFormat<WearableComponent>("Skipping {0}, missing definition for avatar.", this.actualList[i].name);
 				}
 			}
 			this.setItemToCharacter(this.actualList[this.selectedPosition]);
@@ -152,7 +152,7 @@ public class UIClothSelector : MonoBehaviour
 					this.selectedPosition = i;
 					break;
 				} else {
-					CLogger.LogWarningFormat<WearableComponent>("Skipping {0}, missing definition for avatar.", (object)this.actualList[i].name);
+					CLogger.LogWarningFormat<WearableComponent>("Skipping {0}, missing definition for avatar.", this.actualList[i].name);
 				}
 			}
 			this.setItemToCharacter(this.actualList[this.selectedPosition]);
@@ -209,7 +209,7 @@ public class UIClothSelector : MonoBehaviour
 		if (this.character.cloth.hasItem(item.id)) {
 			this.character.setItem(item.id, true);
 		} else {
-			CLogger.LogWarningFormat<WearableComponent>("Can't add {0}, missing definition for avatar.", (object)item.name);
+			CLogger.LogWarningFormat<WearableComponent>("Can't add {0}, missing definition for avatar.", item.name);
 		}
 	}
 
