@@ -31,8 +31,8 @@ namespace Wearable {
         }
 
         public bool previewItem(int id) {
-            foreach (ObjectItem materialItem in items) {
-                if (materialItem.id == id) {
+            foreach (ObjectItem objectItem in items) {
+                if (objectItem.id == id) {
                     itemToPreview = id;
                     updatePart();
                     return true;
@@ -46,13 +46,13 @@ namespace Wearable {
             // leaving the part empty.
             UnityEngine.Object.Destroy(itemInstance);
             int toUse = itemToPreview > 0 ? itemToPreview : defaultItem;
-            foreach (ObjectItem materialItem in items) {
-                if (materialItem.id == toUse) {
-                    if (materialItem.prefab != null) {
-                        itemInstance = GameObject.Instantiate(materialItem.prefab);
+            foreach (ObjectItem objectItem in items) {
+                if (objectItem.id == toUse) {
+                    if (objectItem.prefab != null) {
+                        itemInstance = GameObject.Instantiate(objectItem.prefab);
                         // An item's own parent wins over defParent; the local transform is then
                         // reset so the prefab sits at the parent's origin.
-                        itemInstance.transform.parent = materialItem.parent == null ? defParent : materialItem.parent;
+                        itemInstance.transform.parent = objectItem.parent == null ? defParent : objectItem.parent;
                         itemInstance.transform.localPosition = Vector3.zero;
                         itemInstance.transform.localRotation = Quaternion.identity;
                         itemInstance.transform.localScale = Vector3.one;
