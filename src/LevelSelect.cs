@@ -233,10 +233,10 @@ public class LevelSelect : MonoBehaviour {
 		}
 	}
 
-	public void activateButton(BonusButtonMenu id) {
+	public void activateButton(BonusButtonMenu button) {
 		hoverSelected();
 		for (int i = 0; i < buttons.Length; i++) {
-			if (id == buttons[i]) {
+			if (button == buttons[i]) {
 				buttonHovered = i;
 				buttons[i].hovered = true;
 				if (buttons[i].id != -1) {
@@ -252,20 +252,20 @@ public class LevelSelect : MonoBehaviour {
 	/// A bonus may sit in one slot only: any slot holding it is emptied first, then it goes into
 	/// the hovered slot.
 	/// </summary>
-	public void bonusClick(LevelSelectBonus id) {
+	public void bonusClick(LevelSelectBonus bonus) {
 		for (int i = 0; i < buttons.Length; i++) {
-			if (buttons[i].id == id.id) {
+			if (buttons[i].id == bonus.id) {
 				buttons[i].empty();
 			}
 		}
-		buttons[buttonHovered].id = id.id;
+		buttons[buttonHovered].id = bonus.id;
 		// Moves to the next slot only if that slot is empty; otherwise the hover stays on the
 		// current slot.
 		buttonHovered = buttons[(buttonHovered + 1) % buttonCount].id != -1 ? buttonHovered : (buttonHovered + 1) % buttonCount;
 		activateButton(buttons[buttonHovered]);
 	}
 
-	public void addBonus(LevelSelectBonus id) {
+	public void addBonus(LevelSelectBonus bonus) {
 	
 	}
 
