@@ -70,8 +70,7 @@ public class MenuOperations : MonoBehaviour
 	{
 		// Enum.Parse is case-sensitive and throws ArgumentException for a name that is not in
 		// MenuOperation.
-		MenuOperation parsed = (MenuOperation)Enum.Parse(typeof(MenuOperation), operation);
-		InvokeOperation(parsed);
+		InvokeOperation((MenuOperation)Enum.Parse(typeof(MenuOperation), operation));
 	}
 	
 	public UnityEvent onGameStart = new UnityEvent();
